@@ -1,0 +1,1484 @@
+using Boo.Lang.Runtime;
+using System;
+using System.Collections;
+using System.Text;
+using UnityEngine;
+using UnityScript.Lang;
+
+[Serializable]
+public class Networking : MonoBehaviour
+{
+	private static string SERVER_URL;
+
+	private static string ERROR_SERVER_LOGIN;
+
+	private static string ERROR_CUSTOM_LOGIN;
+
+	private static string ERROR_STR_MAKE_MOVE;
+
+	private static string ERROR_STR_GET_LATEST_MOVE;
+
+	private static string ERROR_STR_LATEST_MOVE_FAILED;
+
+	private static string ERROR_STR_DRAW_FAILED;
+
+	private static string ERROR_STR_DECLINE_DRAW_FAILED;
+
+	private static string MSG_DRAW_OFFERED;
+
+	private static string ERROR_STR_SEND_CHAT;
+
+	public static int GET_LATEST_MOVE_INTERVAL;
+
+	public static int LatestMoveIntervalTime;
+
+	public static int LobbyListDelay;
+
+	public static float EXPIRE_SUCCESS_MSG_DURATION;
+
+	public static float EXPIRE_SUCCESS_MSG_DURATION_CONSTANT;
+
+	public static float EXPIRE_NOTIFICATION_MSG_DURATION;
+
+	private static int LOGIN;
+
+	private static int LOBBY;
+
+	private static int MAKEMOVE;
+
+	private static int CREATE_GAME;
+
+	private static int REVOKE_GAME;
+
+	private static int JOIN_GAME;
+
+	private static int TOP_PLAYERS;
+
+	private static string PLAYER_NETWORK_NAME;
+
+	private static string PLAYER_NETWORK_PASS;
+
+	public static string PLAYER_NETWORK_RATING;
+
+	public static string SID;
+
+	public static string PlayerID;
+
+	public static string PlayerName;
+
+	public static string PlayerPass;
+
+	public static bool GetLogin;
+
+	private static XMLParser XMLParser;
+
+	private bool LoadingLobby;
+
+	private bool LoadingGame;
+
+	private bool LoadingLobbyCollision;
+
+	private bool LoggingIn;
+
+	private int LoginAttempts;
+
+	private int MakeMoveAttempts;
+
+	private int GetLatestMoveAttempts;
+
+	public static bool CallRegister;
+
+	public static XMLNodeList LobbyGames;
+
+	public static XMLNodeList TopPlayers;
+
+	public static bool GetLobbyInfo;
+
+	public static int GetLobbyInfoParam;
+
+	public static bool CallCreateGame;
+
+	public static bool CallRevokeGame;
+
+	public static int CreateGameParam;
+
+	public static string RevokeGameParam;
+
+	public static bool CallJoinGame;
+
+	public static XMLNode JoinGameParam1;
+
+	public static bool JoinGameParam2;
+
+	public static string JoinGameParam;
+
+	public static bool CallLoadGame;
+
+	public static XMLNode LoadGameParam2;
+
+	public static string LoadGameParam;
+
+	public static bool CallMakeMove;
+
+	public static string MakeMoveParam;
+
+	public static bool CallGetLatestMove;
+
+	public static bool CallTopPlayers;
+
+	public static bool CallResign;
+
+	public static bool CallDraw;
+
+	public static bool CallDeclineDraw;
+
+	public static bool CallSendChatMessage;
+
+	public static string SendChatMessageParam;
+
+	public static string LastChatID;
+
+	public static int LobbyListTime;
+
+	public static int LobbyListCount;
+
+	private int QueuedTask;
+
+	private long LastMoveDate;
+
+	private string NetworkServerMessage;
+
+	public static string GetLatestMoveValue;
+
+	private bool ExpireSuccessMsg;
+
+	private float ExpireSuccessMsgStart;
+
+	public static string NetworkStatusText;
+
+	private static string[] DecodedChars;
+
+	private static string[] EncodedChars;
+
+	public static Networking instance;
+
+	public Networking()
+	{
+		QueuedTask = -1;
+		LastMoveDate = -1L;
+		NetworkServerMessage = string.Empty;
+	}
+
+	public virtual void Awake()
+	{
+		instance = this;
+		PlayerName = PlayerPrefs.GetString(PLAYER_NETWORK_NAME);
+		PlayerPass = PlayerPrefs.GetString(PLAYER_NETWORK_PASS);
+		Config.NetworkRating = PlayerPrefs.GetInt(RuntimeServices.op_Addition(RuntimeServices.op_Addition(Config.GAME_SAVE_NAME, "_"), PLAYER_NETWORK_RATING), 1200);
+		if (Config.LOG_ME_IN_AUTOMATICALLY != 0)
+		{
+			PlayerName = Config.NetworkLoginUN;
+			PlayerPass = Config.NetworkLoginPW;
+		}
+	}
+
+	public virtual void Start()
+	{
+		StartCoroutine_Auto(NetworkingLoop());
+		Board.Log("Networking: start end");
+	}
+
+	public virtual void Update()
+	{
+	}
+
+	public virtual IEnumerator NetworkingLoop()
+	{
+		LobbyListTime = checked((int)(Time.time - (float)LobbyListDelay - 1f));
+		while (true)
+		{
+			if (GetLogin)
+			{
+				StartCoroutine_Auto(Login());
+			}
+			if (CallRegister)
+			{
+				StartCoroutine_Auto(RegisterActual());
+			}
+			if (GetLobbyInfo)
+			{
+				GetLobbyInfo = false;
+				if (!((Time.time - (float)LobbyListTime <= (float)LobbyListDelay)))
+				{
+					LobbyListTime = checked((int)Time.time);
+					StartCoroutine_Auto(GetLobbyList(GetLobbyInfoParam));
+				}
+			}
+			if (CallCreateGame)
+			{
+				StartCoroutine_Auto(CreateGameActual(CreateGameParam));
+			}
+			if (CallRevokeGame)
+			{
+				StartCoroutine_Auto(RevokeGameActual(RevokeGameParam));
+			}
+			if (CallJoinGame)
+			{
+				StartCoroutine_Auto(JoinGameActual(JoinGameParam, JoinGameParam2));
+			}
+			if (CallLoadGame)
+			{
+				StartCoroutine_Auto(LoadGameActual(LoadGameParam));
+			}
+			if (CallMakeMove)
+			{
+				StartCoroutine_Auto(MakeMoveActual(MakeMoveParam));
+			}
+			if (CallGetLatestMove)
+			{
+				StartCoroutine_Auto(GetLatestMoveActual());
+			}
+			if (CallTopPlayers)
+			{
+				CallTopPlayers = false;
+				if (!((Time.time - (float)LobbyListTime <= (float)LobbyListDelay)))
+				{
+					LobbyListTime = checked((int)Time.time);
+					StartCoroutine_Auto(GetTopPlayersActual());
+				}
+			}
+			if (CallResign)
+			{
+				StartCoroutine_Auto(ResignActual());
+			}
+			if (CallDraw)
+			{
+				StartCoroutine_Auto(DrawActual());
+			}
+			if (CallDeclineDraw)
+			{
+				StartCoroutine_Auto(DeclineDrawActual());
+			}
+			if (CallSendChatMessage)
+			{
+				StartCoroutine_Auto(SendChatMessageActual(SendChatMessageParam));
+			}
+			if (ExpireSuccessMsg && !((Time.time - (float)ExpireSuccessMsgStart <= EXPIRE_SUCCESS_MSG_DURATION)))
+			{
+				ExpireSuccessMsg = false;
+				NetworkStatusText = NetworkServerMessage;
+			}
+			yield return new WaitForSeconds(1f);
+		}
+	}
+
+	public static void SaveDetails()
+	{
+		PlayerPrefs.SetString(PLAYER_NETWORK_NAME, PlayerName);
+		PlayerPrefs.SetString(PLAYER_NETWORK_PASS, PlayerPass);
+	}
+
+	public virtual string ServerUrl()
+	{
+		return RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(SERVER_URL, "sid="), SID), "&");
+	}
+
+	public virtual void HandleNetworkError(int task, string error)
+	{
+		Board.Log(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("HandleNetworkError: type=", task), ", error="), error));
+		if (error == ERROR_SERVER_LOGIN || error == ERROR_CUSTOM_LOGIN)
+		{
+			QueuedTask = task;
+			RequestLogin();
+		}
+		else
+		{
+			ExecuteTask(task);
+		}
+	}
+
+	public virtual void ExecuteTask(int task)
+	{
+		if (task == LOBBY)
+		{
+			RequestLobbyList(forceLoad: true, Menu.lobbyToolbarInt);
+		}
+		else if (task == MAKEMOVE)
+		{
+			MakeMove(MakeMoveParam);
+		}
+		else if (task == CREATE_GAME)
+		{
+			CreateGame(CreateGameParam);
+		}
+		else if (task == REVOKE_GAME)
+		{
+			RevokeGame(RevokeGameParam);
+		}
+		else if (task == JOIN_GAME)
+		{
+			JoinGame(JoinGameParam, JoinGameParam2);
+		}
+		else if (task == TOP_PLAYERS)
+		{
+			StartCoroutine_Auto(GetTopPlayersActual());
+		}
+	}
+
+	public static void RequestLogin()
+	{
+		GetLogin = true;
+	}
+
+	public virtual IEnumerator Login()
+	{
+		GetLogin = false;
+		if (!LoggingIn)
+		{
+			int num = checked(LoginAttempts++);
+			if (num > 5)
+			{
+				NetworkStatusText = "Login max attempts reached.";
+				Board.Log(NetworkStatusText);
+				LoginAttempts = 0;
+			}
+			else
+			{
+				LoggingIn = true;
+				Board.Log("GetLogin started.");
+				NetworkStatusText = "Logging in...";
+				string text = RuntimeServices.op_Addition(string.Empty, Application.platform);
+				RuntimePlatform platform = Application.platform;
+				if (platform == RuntimePlatform.WindowsPlayer)
+				{
+					text = "w";
+				}
+				else if (platform == RuntimePlatform.OSXPlayer)
+				{
+					text = "m";
+				}
+				else if (platform == RuntimePlatform.IPhonePlayer)
+				{
+					text = "i";
+				}
+				else if (platform == RuntimePlatform.Android)
+				{
+					text = "a";
+				}
+				if (Config.GameCenterLastPlayerId != string.Empty && PlayerName == string.Empty)
+				{
+					PlayerName = Config.GameCenterLastPlayerAlias;
+				}
+				WWWXML _wwwXml = new WWWXML(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(ServerUrl(), "action=login&user="), WWW.EscapeURL(PlayerName)), "&pass="), WWW.EscapeURL(PlayerPass)), "&agcid="), WWW.EscapeURL(Misc.Base64Encode(Config.GameCenterLastPlayerId))), "&agcname="), WWW.EscapeURL(Config.GameCenterLastPlayerAlias)), "&src="), WWW.EscapeURL(text)));
+				yield return StartCoroutine_Auto(ReadData(_wwwXml));
+				if (string.IsNullOrEmpty(_wwwXml.error))
+				{
+					PlayerID = string.Empty;
+					SID = GetXmlValue(_wwwXml.xmlNode, "SERVER>0>RESPONSE>0>SID>0>_text");
+					if (!string.IsNullOrEmpty(SID))
+					{
+						string s = Encoding.UTF8.GetString(Convert.FromBase64String(SID));
+						string[] array = s.Split(new char[1]
+						{
+							"|"[0]
+						});
+						if (Extensions.get_length(array) > 1)
+						{
+							PlayerID = array[1];
+						}
+					}
+					Board.Log(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("PlayerID=", PlayerID), ", task="), QueuedTask));
+					if (PlayerID != string.Empty)
+					{
+						LoginAttempts = 0;
+						Config.LOBBY_PAGE_ROWS = Misc.GetIntFromString(GetXmlValue(_wwwXml.xmlNode, "SERVER>0>RESPONSE>0>LOBBY_LIST_ROW_LIMIT>0>_text"));
+						LobbyListDelay = Misc.GetIntFromString(GetXmlValue(_wwwXml.xmlNode, "SERVER>0>RESPONSE>0>LOBBY_LIST_UPDATE_FREQ>0>_text"));
+						GET_LATEST_MOVE_INTERVAL = Misc.GetIntFromString(GetXmlValue(_wwwXml.xmlNode, "SERVER>0>RESPONSE>0>LAST_MOVE_UPDATE_FREQ>0>_text"));
+						if ((float)Config.LOBBY_PAGE_ROWS > 25f)
+						{
+							Config.LOBBY_PAGE_ROWS = 25;
+						}
+						if ((float)LobbyListDelay < 15f)
+						{
+							LobbyListDelay = 15;
+						}
+						if ((float)GET_LATEST_MOVE_INTERVAL < 5f)
+						{
+							GET_LATEST_MOVE_INTERVAL = 5;
+						}
+						GameCenter.UpdateScore(Misc.GetIntFromString(GetXmlValue(_wwwXml.xmlNode, "SERVER>0>RESPONSE>0>RATING>0>_text")));
+						if (Config.GameCenterLastPlayerId != string.Empty)
+						{
+							PlayerName = Config.GameCenterLastPlayerAlias;
+						}
+						CheckOnlineAchievements(Misc.GetIntFromString(GetXmlValue(_wwwXml.xmlNode, "SERVER>0>RESPONSE>0>WIN>0>_text")));
+						SetNetworkStatusText("Logged in.");
+						if (QueuedTask > 0)
+						{
+							ExecuteTask(QueuedTask);
+							QueuedTask = -1;
+						}
+					}
+					else
+					{
+						_wwwXml.error = ERROR_CUSTOM_LOGIN;
+					}
+				}
+				LoggingIn = false;
+				if (!string.IsNullOrEmpty(_wwwXml.error))
+				{
+					HandleNetworkError(QueuedTask, _wwwXml.error);
+				}
+			}
+		}
+	}
+
+	public static void Logout()
+	{
+		if (SID != string.Empty)
+		{
+			WWWXML _wwwXml = new WWWXML(RuntimeServices.op_Addition(instance.ServerUrl(), "action=logout"));
+		}
+	}
+
+	public static void RequestRegister()
+	{
+		CallRegister = true;
+	}
+
+	public virtual IEnumerator RegisterActual()
+	{
+		CallRegister = false;
+		Board.Log(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("Register: ", Menu.registerUN), ", "), Menu.registerEM));
+		WWWXML _wwwXml = new WWWXML(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(ServerUrl(), "action=register&userid="), WWW.EscapeURL(Menu.registerUN)), "&email="), WWW.EscapeURL(Menu.registerEM)));
+		yield return StartCoroutine_Auto(ReadData(_wwwXml));
+		if (string.IsNullOrEmpty(_wwwXml.error))
+		{
+			string xmlValue = GetXmlValue(_wwwXml.xmlNode, "SERVER>0>RESPONSE>0>REGISTER>0>_text");
+			Board.Log(RuntimeServices.op_Addition("Register return status: ", xmlValue));
+			if (xmlValue.IndexOf("Your account has been created.") != -1)
+			{
+				Menu.networkOptionsRegisterMsgSuccess = xmlValue;
+				Menu.registerUN = string.Empty;
+				Menu.registerEM = string.Empty;
+			}
+			else
+			{
+				Menu.networkOptionsRegisterMsg = xmlValue;
+			}
+		}
+		else
+		{
+			Menu.networkOptionsRegisterMsg = "Network error, try again later.";
+		}
+	}
+
+	public static void ExpireLobbyList()
+	{
+		LobbyListTime = -200;
+	}
+
+	public static void ClearLobbyList()
+	{
+		if (LobbyGames != null)
+		{
+			LobbyGames.Clear();
+		}
+		LobbyListCount = -1;
+	}
+
+	public static void RequestLobbyList(bool forceLoad, int lobbyType)
+	{
+		CallTopPlayers = false;
+		if (forceLoad)
+		{
+			LobbyListTime = -200;
+		}
+		GetLobbyInfoParam = lobbyType;
+		GetLobbyInfo = true;
+	}
+
+	public virtual IEnumerator GetLobbyList(int lobbyType)
+	{
+		if (!LoadingLobby)
+		{
+			LoadingLobby = true;
+			LoadingLobbyCollision = false;
+			Board.Log("GetLobbyList started.");
+			NetworkStatusText = "Getting game list...";
+			string text = "gamelist";
+			if (lobbyType == 1)
+			{
+				text = "openchallenges";
+			}
+			else if (lobbyType == 2)
+			{
+				text = "gamelistcompleted";
+			}
+			int start = checked((Menu.lobbyPage[Menu.lobbyToolbarInt] - 1) * Config.LOBBY_PAGE_ROWS);
+			WWWXML _wwwXml = new WWWXML(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(ServerUrl(), "&action="), text), "&start="), start));
+			yield return StartCoroutine_Auto(ReadData(_wwwXml));
+			if (LoadingLobbyCollision)
+			{
+				ClearLobbyList();
+				HandleNetworkError(LOBBY, string.Empty);
+			}
+			else if (string.IsNullOrEmpty(_wwwXml.error))
+			{
+				NetworkServerMessage = GetXmlValue(_wwwXml.xmlNode, "SERVER>0>RESPONSE>0>SERVERMSG>0>MESSAGE>0>_text");
+				LobbyGames = _wwwXml.xmlNode.GetNodeList("SERVER>0>RESPONSE>0>GAMES");
+				LobbyListCount = Misc.GetIntFromString(GetXmlValue(_wwwXml.xmlNode, "SERVER>0>RESPONSE>0>GAME_CNT>0>_text"));
+				string text2 = string.Empty;
+				bool foundGameNotification = false;
+				if (LobbyGames != null && LobbyGames.length > 0)
+				{
+					text2 = RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("Game list retrieved (showing ", checked(start + 1)), " - "), checked(start + LobbyGames.length)), " of "), LobbyListCount), ").");
+				}
+				XMLNodeList nodeList = _wwwXml.xmlNode.GetNodeList("SERVER>0>RESPONSE>0>NOTIFICATIONS>0>NOTIFICATION");
+				if (nodeList != null && nodeList.length > 0)
+				{
+					string text3 = string.Empty;
+					string text4 = string.Empty;
+					int num = 0;
+					while (num < nodeList.length)
+					{
+						XMLNode xMLNode = (XMLNode)RuntimeServices.Coerce(nodeList[num], typeof(XMLNode));
+						string xmlValue = GetXmlValue(xMLNode, "TYPE>0>_text");
+						string text5 = GetXmlValue(xMLNode, "GAME>0>_text");
+						if (Extensions.get_length(text5) > 6)
+						{
+							text5 = text5.Substring(0, 6);
+						}
+						if (xmlValue == "ACCEPT")
+						{
+							text3 = (string)((!(text3 == string.Empty)) ? ((object)"s") : ((object)text5));
+						}
+						else if (xmlValue == "MOVE")
+						{
+							text4 = (string)((!(text4 == string.Empty)) ? ((object)"s") : ((object)text5));
+						}
+						num = checked(num + 1);
+					}
+					if (text3 == "s")
+					{
+						text2 = "Your games were joined.";
+					}
+					else if (text3 != string.Empty)
+					{
+						text2 = RuntimeServices.op_Addition(RuntimeServices.op_Addition("Game ", text3), " was joined.");
+					}
+					else if (text4 == "s")
+					{
+						text2 = "Moves were made in your games.";
+					}
+					else if (text4 != string.Empty)
+					{
+						text2 = RuntimeServices.op_Addition(RuntimeServices.op_Addition("A move was made in game ", text4), ".");
+					}
+					if (text2 != string.Empty)
+					{
+						if (text != "gamelist")
+						{
+							text2 = RuntimeServices.op_Addition(text2, "  Go to 'My Active Games' to see.");
+						}
+						Board.PlaySound(Config.SOUND_TADA);
+						foundGameNotification = true;
+					}
+				}
+				if (foundGameNotification)
+				{
+					SetNetworkStatusText(text2, EXPIRE_NOTIFICATION_MSG_DURATION);
+				}
+				else
+				{
+					SetNetworkStatusText(text2);
+				}
+			}
+			LoadingLobby = false;
+			if (!string.IsNullOrEmpty(_wwwXml.error))
+			{
+				HandleNetworkError(LOBBY, _wwwXml.error);
+			}
+		}
+		else
+		{
+			LoadingLobbyCollision = true;
+		}
+	}
+
+	public static void ClearTopPlayers()
+	{
+		if (TopPlayers != null)
+		{
+			TopPlayers.Clear();
+		}
+		LobbyListCount = -1;
+	}
+
+	public static void GetTopPlayers(bool forceLoad)
+	{
+		GetLobbyInfo = false;
+		if (forceLoad)
+		{
+			LobbyListTime = -200;
+		}
+		CallTopPlayers = true;
+	}
+
+	public virtual IEnumerator GetTopPlayersActual()
+	{
+		if (!LoadingLobby)
+		{
+			LoadingLobby = true;
+			Board.Log("GetTopPlayersActual started.");
+			NetworkStatusText = "Getting player list...";
+			int start = checked((Menu.lobbyPage[Menu.lobbyToolbarInt] - 1) * Config.LOBBY_PAGE_ROWS);
+			WWWXML _wwwXml = new WWWXML(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(ServerUrl(), "&action=topplayerlist"), "&start="), start));
+			yield return StartCoroutine_Auto(ReadData(_wwwXml));
+			if (string.IsNullOrEmpty(_wwwXml.error))
+			{
+				NetworkServerMessage = GetXmlValue(_wwwXml.xmlNode, "SERVER>0>RESPONSE>0>SERVERMSG>0>MESSAGE>0>_text");
+				TopPlayers = _wwwXml.xmlNode.GetNodeList("SERVER>0>RESPONSE>0>PLAYER");
+				LobbyListCount = Misc.GetIntFromString(GetXmlValue(_wwwXml.xmlNode, "SERVER>0>RESPONSE>0>PLAYER_CNT>0>_text"));
+				string text = string.Empty;
+				if (TopPlayers != null && TopPlayers.length > 0)
+				{
+					text = RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(" (showing ", checked(start + 1)), " - "), checked(start + TopPlayers.length)), " of "), LobbyListCount), ")");
+				}
+				SetNetworkStatusText(RuntimeServices.op_Addition(RuntimeServices.op_Addition("Player list retrieved", text), "."));
+			}
+			LoadingLobby = false;
+			if (!string.IsNullOrEmpty(_wwwXml.error))
+			{
+				HandleNetworkError(TOP_PLAYERS, _wwwXml.error);
+			}
+		}
+	}
+
+	public static void CreateGame()
+	{
+		CallCreateGame = true;
+		CreateGameParam = 0;
+	}
+
+	public static void CreateGame(int optionalOpponentPlayerID)
+	{
+		CallCreateGame = true;
+		CreateGameParam = optionalOpponentPlayerID;
+	}
+
+	public virtual IEnumerator CreateGameActual(int opponentPlayerID)
+	{
+		CallCreateGame = false;
+		Board.Log(RuntimeServices.op_Addition("CreateGameActual: ", opponentPlayerID));
+		WWWXML _wwwXml = new WWWXML(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(ServerUrl(), "action=creategame&oplayerid="), opponentPlayerID), "&"), "mypiececolor=w&fen=&move1=&time1=&move2=&time2=&brtGame=1&precreate=0&"), "brealtimeposs=0&ratingtype=grated&gametime=RT-Slow"));
+		yield return StartCoroutine_Auto(ReadData(_wwwXml));
+		if (string.IsNullOrEmpty(_wwwXml.error))
+		{
+			string xmlValue = GetXmlValue(_wwwXml.xmlNode, "SERVER>0>RESPONSE>0>CREATEGAMECODE>0>_text");
+			if (xmlValue == string.Empty)
+			{
+				NetworkStatusText = "Could not create the game, please try again.";
+				if (opponentPlayerID != 0)
+				{
+					GameCenter.GameCreated(success: false, xmlValue);
+				}
+			}
+			else if (xmlValue == "-1")
+			{
+				NetworkStatusText = "You have reached the maximum number of open games allowed.";
+				if (opponentPlayerID != 0)
+				{
+					GameCenter.GameCreated(success: false, xmlValue);
+				}
+			}
+			else
+			{
+				SetNetworkStatusText(RuntimeServices.op_Addition("Game ", "created."));
+				if (opponentPlayerID == 0)
+				{
+					RequestLobbyList(forceLoad: true, Menu.lobbyToolbarInt);
+				}
+				else
+				{
+					string text = xmlValue;
+					if (Extensions.get_length(text) > 32)
+					{
+						text = text.Substring(0, 32);
+					}
+					GameCenter.GameCreated(success: true, text);
+				}
+			}
+		}
+		else
+		{
+			HandleNetworkError(CREATE_GAME, _wwwXml.error);
+		}
+	}
+
+	public static void RevokeGame(string gameID)
+	{
+		CallRevokeGame = true;
+		RevokeGameParam = gameID;
+	}
+
+	public virtual IEnumerator RevokeGameActual(string gameID)
+	{
+		CallRevokeGame = false;
+		Board.Log(RuntimeServices.op_Addition("RevokeGame: ", gameID));
+		WWWXML _wwwXml = new WWWXML(RuntimeServices.op_Addition(RuntimeServices.op_Addition(ServerUrl(), "action=revokegame&gameid="), gameID));
+		yield return StartCoroutine_Auto(ReadData(_wwwXml));
+		if (string.IsNullOrEmpty(_wwwXml.error))
+		{
+			string xmlValue = GetXmlValue(_wwwXml.xmlNode, "SERVER>0>RESPONSE>0>REVOKEGAME>0>_text");
+			if (xmlValue == "true")
+			{
+				SetNetworkStatusText(RuntimeServices.op_Addition("Game ", "was abandoned."));
+			}
+			else
+			{
+				NetworkStatusText = "Could not leave the game, please try again.";
+			}
+			RequestLobbyList(forceLoad: true, Menu.lobbyToolbarInt);
+		}
+		else
+		{
+			HandleNetworkError(REVOKE_GAME, _wwwXml.error);
+		}
+	}
+
+	public static void JoinGame(string gameID, bool openChallenge)
+	{
+		CallJoinGame = true;
+		JoinGameParam = gameID;
+		JoinGameParam2 = openChallenge;
+	}
+
+	public virtual IEnumerator JoinGameActual(string gameID, bool openChallenge)
+	{
+		CallJoinGame = false;
+		Board.Log(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("AcceptGame: ", gameID), ", openChallenge="), openChallenge));
+		string action = "acceptgame";
+		if (openChallenge)
+		{
+			action = "acceptopenchallenge";
+		}
+		WWWXML _wwwXml = new WWWXML(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(ServerUrl(), "action="), action), "&gameid="), gameID));
+		yield return StartCoroutine_Auto(ReadData(_wwwXml));
+		if (string.IsNullOrEmpty(_wwwXml.error))
+		{
+			string xmlValue = GetXmlValue(_wwwXml.xmlNode, "SERVER>0>RESPONSE>0>ACCEPTGAME>0>_text");
+			if (xmlValue == "true")
+			{
+				SetNetworkStatusText(RuntimeServices.op_Addition("Game ", "was accepted."));
+				LoadGame(gameID);
+			}
+			else
+			{
+				NetworkStatusText = "Could not accept the game, please try again.";
+				RequestLobbyList(forceLoad: true, Menu.lobbyToolbarInt);
+			}
+		}
+		else
+		{
+			HandleNetworkError(JOIN_GAME, _wwwXml.error);
+		}
+	}
+
+	public static void LoadGame(string gameID)
+	{
+		CallLoadGame = true;
+		LoadGameParam = gameID;
+	}
+
+	public virtual IEnumerator LoadGameActual(string gameID)
+	{
+		CallLoadGame = false;
+		if (!LoadingGame)
+		{
+			LoadingGame = true;
+			Board.Log(RuntimeServices.op_Addition("LoadGame: ", gameID));
+			NetworkStatusText = "Loading game...";
+			WWWXML _wwwXml = new WWWXML(RuntimeServices.op_Addition(RuntimeServices.op_Addition(ServerUrl(), "action=getallmoves&gameid="), gameID));
+			yield return StartCoroutine_Auto(ReadData(_wwwXml));
+			if (string.IsNullOrEmpty(_wwwXml.error))
+			{
+				SetNetworkStatusText("Game loaded.");
+				LoadNetworkGame(_wwwXml, gameID);
+				Menu.ShowDialog(show: false, string.Empty, hasYesNoButtons: false, hasOKButton: false, showAsDrawer: false, null, null);
+				Board.Log("-------- this should be after loadnetworkgame finishes.");
+			}
+			else
+			{
+				NetworkStatusText = "Could not load the game, please try again.";
+			}
+			LoadingGame = false;
+		}
+	}
+
+	public static void LoadNetworkGame(string xml)
+	{
+		WWWXML wwwXml = new WWWXML();
+		wwwXml.xmlNode = XMLParser.Parse(xml);
+		instance.LoadNetworkGame(wwwXml, string.Empty);
+	}
+
+	public virtual void LoadNetworkGame(WWWXML wwwXml, string gameID)
+	{
+		int num = 0;
+		try
+		{
+			string xmlValue = GetXmlValue(wwwXml.xmlNode, "SERVER>0>RESPONSE>0>WHITE>0>_text");
+			string xmlValue2 = GetXmlValue(wwwXml.xmlNode, "SERVER>0>RESPONSE>0>OPPONENT_NAME>0>_text");
+			string xmlValue3 = GetXmlValue(wwwXml.xmlNode, "SERVER>0>RESPONSE>0>OPPONENT_ONLINE>0>_text");
+			string xmlValue4 = GetXmlValue(wwwXml.xmlNode, "SERVER>0>RESPONSE>0>OPPONENT_RATING>0>_text");
+			string xmlValue5 = GetXmlValue(wwwXml.xmlNode, "SERVER>0>RESPONSE>0>NUMBEROFMOVES>0>_text");
+			int intFromString = Misc.GetIntFromString(xmlValue5);
+			XMLNodeList nodeList = wwwXml.xmlNode.GetNodeList("SERVER>0>RESPONSE>0>MOVES>0>MOVE");
+			LastChatID = string.Empty;
+			Board.Log(RuntimeServices.op_Addition("numberOfMoves=", intFromString));
+			if (!string.IsNullOrEmpty(xmlValue5))
+			{
+				Board.LoadGame(0, 0);
+				GetLatestMoveValue = string.Empty;
+				Board.BoardMain.game = 0;
+				Board.BoardMain.networked = true;
+				Board.BoardMain.networkedGameId = gameID;
+				Board.BoardMain.networkedOpponentName = xmlValue2;
+				Board.BoardMain.networkedOpponentNameShort = xmlValue2;
+				if (!string.IsNullOrEmpty(xmlValue2) && Extensions.get_length(xmlValue2) > 8)
+				{
+					Board.BoardMain.networkedOpponentNameShort = xmlValue2.Substring(0, 8);
+				}
+				Board.BoardMain.networkedOpponentRating = xmlValue4;
+				Board.BoardMain.networkedOpponentOnline = xmlValue3 == "Online";
+				Board.BoardMain.computer = true;
+				Board.BoardMain.comptype = 0;
+				Board.BoardMain.computerLevel = 0;
+				Board.BoardMain.colour = ((!(PlayerID == xmlValue)) ? Config.PIECE_BTYPE : Config.PIECE_WTYPE);
+				Board.BoardMain.is2PlayerLocal = false;
+				Board.BoardMain.isBluetooth = false;
+				Board.BoardMain.gameLoadedToCompletion = ((Board.BoardMain.game != 0) ? true : false);
+				if (nodeList != null && nodeList.length > 0)
+				{
+					Board.Log(RuntimeServices.op_Addition("moves=", nodeList.length));
+					Board.BoardMain.networkedLoadingGame = true;
+					num = 0;
+					while (num < nodeList.length)
+					{
+						XMLNode xMLNode = (XMLNode)RuntimeServices.Coerce(nodeList[num], typeof(XMLNode));
+						string xmlValue6 = GetXmlValue(xMLNode, "MOVENOCOMMA>0>_text");
+						if (!string.IsNullOrEmpty(xmlValue6))
+						{
+							if (!MoveFromNetwork(xmlValue6, moveMustBeValid: true))
+							{
+								throw new Exception("Unable to move.  Load game aborted.");
+							}
+							num = checked(num + 1);
+							continue;
+						}
+						throw new Exception("Invalid move.  Load game aborted.");
+					}
+				}
+				Menu.ChatButtonEnabled();
+				Menu.ShowChat(show: true);
+				ProcessChatMessages(wwwXml.xmlNode);
+				Board.BoardMain.cycling = 0;
+				Board.BoardMain.PrintCollisionGrid(isClaimable: false);
+				faile.display_board(0);
+				SetNetworkStatusText("Launching game...");
+				Board.BoardMain.SetCameraView();
+				Board.BoardMain.WriteTurn();
+				Menu.ShowOpponentInfo(show: true);
+				Menu.ShowPromotion(show: false);
+				Board.BoardMain.promotionPending = false;
+				Board.ClearMoveDots(forceClear: true);
+				Board.ClearAttackHighlight();
+				PieceSelector.Select(null);
+				Board.SetLastMoveSquares();
+				Menu.instance.MenuInGameCheck.enabled = Pieces.InCheck();
+				if (Board.BoardMain.game == 0)
+				{
+					Menu.ClearEndGame();
+				}
+				Menu.SetUndoButton(show: false);
+				Menu.instance.UnPauseGame();
+			}
+			else
+			{
+				throw new Exception("Load game is not valid.");
+			}
+		}
+		catch (Exception ex)
+		{
+			NetworkStatusText = ex.Message;
+			Board.Log(NetworkStatusText);
+		}
+		if (Board.BoardMain != null)
+		{
+			Board.BoardMain.networkedLoadingGame = false;
+		}
+		Board.Log("--- loadnetworkgame finished!");
+	}
+
+	public static void MakeMove(string move)
+	{
+		CallMakeMove = true;
+		MakeMoveParam = move;
+	}
+
+	public virtual IEnumerator MakeMoveActual(string move)
+	{
+		CallMakeMove = false;
+		Board.Log(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("MakeMove: ", move), ", "), GetLatestMoveValue));
+		if (!string.IsNullOrEmpty(GetLatestMoveValue) && ((Extensions.get_length(GetLatestMoveValue) > 3 && Extensions.get_length(move) > 3 && GetLatestMoveValue.IndexOf(move, 0, 4) != -1) || (Extensions.get_length(GetLatestMoveValue) > 4 && Extensions.get_length(move) > 4 && GetLatestMoveValue.IndexOf(move, 0, 5) != -1)))
+		{
+			yield break;
+		}
+		else
+		{
+			Board.Log(RuntimeServices.op_Addition("MakeMove: is through: ", move));
+			int num = checked(MakeMoveAttempts++);
+			if (num > 2)
+			{
+				Menu.DialogOnTop(onTop: true);
+				Menu.ShowDialog(show: true, ERROR_STR_MAKE_MOVE, hasYesNoButtons: false, hasOKButton: false, showAsDrawer: true, "QuitGame", null);
+				MakeMoveAttempts = 0;
+			}
+			else
+			{
+				bool movedOkay = false;
+				WWWXML _wwwXml = new WWWXML(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(ServerUrl(), "action=move&gameid="), Board.BoardMain.networkedGameId), "&from="), move.Substring(0, 2)), "&to="), move.Substring(2, checked(Extensions.get_length(move) - 2))));
+				yield return StartCoroutine_Auto(ReadData(_wwwXml));
+				if (string.IsNullOrEmpty(_wwwXml.error))
+				{
+					string xmlValue = GetXmlValue(_wwwXml.xmlNode, "SERVER>0>RESPONSE>0>MOVE>0>_text");
+					string xmlValue2 = GetXmlValue(_wwwXml.xmlNode, "SERVER>0>RESPONSE>0>GAMESTATUS>0>_text");
+					Board.Log(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("MakeMove return status: ", xmlValue), ", "), xmlValue2));
+					HandleGameStatus(xmlValue2, string.Empty);
+					if (xmlValue == "true")
+					{
+						movedOkay = true;
+						MakeMoveAttempts = 0;
+						GameCenter.MakeMoveNotification();
+					}
+				}
+				if (!movedOkay)
+				{
+					HandleNetworkError(MAKEMOVE, _wwwXml.error);
+				}
+			}
+		}
+	}
+
+	public static void GetLatestMove()
+	{
+		GetLatestMove(force: false);
+	}
+
+	public static void GetLatestMove(bool force)
+	{
+		if (force)
+		{
+			LatestMoveIntervalTime = checked((int)(Time.time - (float)GET_LATEST_MOVE_INTERVAL - 1f));
+		}
+		CallGetLatestMove = true;
+	}
+
+	public virtual IEnumerator GetLatestMoveActual()
+	{
+		if (Board.BoardMain != null && Board.BoardMain.networked && Time.time - (float)LatestMoveIntervalTime >= (float)GET_LATEST_MOVE_INTERVAL)
+		{
+			CallGetLatestMove = false;
+			LatestMoveIntervalTime = checked((int)Time.time);
+			Board.DLog(RuntimeServices.op_Addition("GetLatestMove: ", Board.BoardMain.networkedGameId));
+			int num = checked(GetLatestMoveAttempts++);
+			if (num > 5)
+			{
+				Menu.ShowDialog(show: true, ERROR_STR_GET_LATEST_MOVE, hasYesNoButtons: false, hasOKButton: false, showAsDrawer: true, "QuitGame", null);
+				GetLatestMoveAttempts = 0;
+			}
+			else
+			{
+				WWWXML _wwwXml = new WWWXML(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(ServerUrl(), "action=getnewmove&gameid="), Board.BoardMain.networkedGameId), "&lastchatid="), WWW.EscapeURL(LastChatID)));
+				yield return StartCoroutine_Auto(ReadData(_wwwXml));
+				if (string.IsNullOrEmpty(_wwwXml.error))
+				{
+					string xmlValue = GetXmlValue(_wwwXml.xmlNode, "SERVER>0>RESPONSE>0>NEWMOVE>0>MOVENOCOMMA>0>_text");
+					string xmlValue2 = GetXmlValue(_wwwXml.xmlNode, "SERVER>0>RESPONSE>0>GAMESTATUS>0>_text");
+					string xmlValue3 = GetXmlValue(_wwwXml.xmlNode, "SERVER>0>RESPONSE>0>DRAWCODE>0>_text");
+					Board.Log(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("GetLatestMove return status: ", xmlValue), ", "), xmlValue2), ", "), xmlValue3));
+					string xmlValue4 = GetXmlValue(_wwwXml.xmlNode, "SERVER>0>RESPONSE>0>RESIGNED>0>_text");
+					Board.BoardMain.networkedGameResigned = xmlValue4 == "true";
+					HandleGameStatus(xmlValue2, xmlValue3);
+					Board.BoardMain.networkedOpponentRating = GetXmlValue(_wwwXml.xmlNode, "SERVER>0>RESPONSE>0>OPPONENT_RATING>0>_text");
+					string xmlValue5 = GetXmlValue(_wwwXml.xmlNode, "SERVER>0>RESPONSE>0>OPPONENT_ONLINE>0>_text");
+					Board.BoardMain.networkedOpponentOnline = xmlValue5 == "Online";
+					Menu.ShowOpponentInfo(show: true);
+					GameCenter.UpdateScore(Misc.GetIntFromString(GetXmlValue(_wwwXml.xmlNode, "SERVER>0>RESPONSE>0>RATING>0>_text")));
+					CheckOnlineAchievements(Misc.GetIntFromString(GetXmlValue(_wwwXml.xmlNode, "SERVER>0>RESPONSE>0>WIN>0>_text")));
+					ProcessChatMessages(_wwwXml.xmlNode);
+					if (xmlValue == "*")
+					{
+						GetLatestMoveAttempts = 0;
+					}
+					else if (!string.IsNullOrEmpty(xmlValue) && Extensions.get_length(xmlValue) >= 4 && !Board.BoardMain.promotionPending)
+					{
+						GetLatestMoveAttempts = 0;
+						GetLatestMoveValue = xmlValue;
+						bool moved = MoveFromNetwork(xmlValue, moveMustBeValid: false);
+						if (!moved)
+						{
+							Menu.ShowDialog(show: true, ERROR_STR_LATEST_MOVE_FAILED, hasYesNoButtons: false, hasOKButton: false, showAsDrawer: true, "QuitGame", null);
+						}
+					}
+					if (!string.IsNullOrEmpty(xmlValue3) && xmlValue3 == "IDS_DRAW_REQUESTED")
+					{
+						Menu.ShowDialog(show: true, MSG_DRAW_OFFERED, hasYesNoButtons: true, hasOKButton: true, showAsDrawer: false, "AcceptDraw", "DeclineDraw");
+					}
+				}
+				else
+				{
+					HandleNetworkError(-1, _wwwXml.error);
+				}
+			}
+		}
+	}
+
+	public static void RequestResign()
+	{
+		CallResign = true;
+	}
+
+	public virtual IEnumerator ResignActual()
+	{
+		CallResign = false;
+		Board.Log("Resign Game: ");
+		WWWXML _wwwXml = new WWWXML(RuntimeServices.op_Addition(RuntimeServices.op_Addition(ServerUrl(), "action=resigngame&gameid="), Board.BoardMain.networkedGameId));
+		yield return StartCoroutine_Auto(ReadData(_wwwXml));
+		if (string.IsNullOrEmpty(_wwwXml.error))
+		{
+			string xmlValue = GetXmlValue(_wwwXml.xmlNode, "SERVER>0>RESPONSE>0>RESIGN>0>_text");
+			Board.Log(RuntimeServices.op_Addition("Resign return status: ", xmlValue));
+			if (!string.IsNullOrEmpty(xmlValue) && xmlValue == "true")
+			{
+				GameCenter.UpdateScore(Misc.GetIntFromString(GetXmlValue(_wwwXml.xmlNode, "SERVER>0>RESPONSE>0>RATING>0>_text")));
+				Menu.networkOptionsRegisterMsgSuccess = "This game has been resigned.";
+				if (Board.BoardMain != null)
+				{
+					Board.BoardMain.game = ((Board.BoardMain.colour != Config.PIECE_WTYPE) ? 2 : 1);
+				}
+			}
+			else
+			{
+				Menu.networkOptionsRegisterMsg = "Resign game failed, please try again.";
+			}
+		}
+		else
+		{
+			Menu.networkOptionsRegisterMsg = "Network error, try again later.";
+		}
+	}
+
+	public static void RequestDraw()
+	{
+		CallDraw = true;
+	}
+
+	public virtual IEnumerator DrawActual()
+	{
+		CallDraw = false;
+		Board.Log("Offer Draw: ");
+		WWWXML _wwwXml = new WWWXML(RuntimeServices.op_Addition(RuntimeServices.op_Addition(ServerUrl(), "action=drawgame&gameid="), Board.BoardMain.networkedGameId));
+		yield return StartCoroutine_Auto(ReadData(_wwwXml));
+		if (string.IsNullOrEmpty(_wwwXml.error))
+		{
+			string xmlValue = GetXmlValue(_wwwXml.xmlNode, "SERVER>0>RESPONSE>0>DRAW>0>_text");
+			Board.Log(RuntimeServices.op_Addition("Offer Draw return status: ", xmlValue));
+			if (!string.IsNullOrEmpty(xmlValue) && xmlValue == "true")
+			{
+				GameCenter.UpdateScore(Misc.GetIntFromString(GetXmlValue(_wwwXml.xmlNode, "SERVER>0>RESPONSE>0>RATING>0>_text")));
+				Menu.networkOptionsRegisterMsgSuccess = "Draw was successfully offered.";
+			}
+			else
+			{
+				Menu.networkOptionsRegisterMsg = "Draw offer failed, please try again.";
+				if (Board.BoardMain.game == 10)
+				{
+					Menu.ShowDialog(show: true, ERROR_STR_DRAW_FAILED, hasYesNoButtons: false, hasOKButton: false, showAsDrawer: true, "QuitGame", null);
+				}
+			}
+		}
+		else
+		{
+			Menu.networkOptionsRegisterMsg = "Network error, try again later.";
+		}
+	}
+
+	public static void RequestDeclineDraw()
+	{
+		CallDeclineDraw = true;
+	}
+
+	public virtual IEnumerator DeclineDrawActual()
+	{
+		CallDeclineDraw = false;
+		Board.Log("Decline Draw: ");
+		WWWXML _wwwXml = new WWWXML(RuntimeServices.op_Addition(RuntimeServices.op_Addition(ServerUrl(), "action=revokedrawgame&gameid="), Board.BoardMain.networkedGameId));
+		yield return StartCoroutine_Auto(ReadData(_wwwXml));
+		if (string.IsNullOrEmpty(_wwwXml.error))
+		{
+			string xmlValue = GetXmlValue(_wwwXml.xmlNode, "SERVER>0>RESPONSE>0>DRAWCODE>0>_text");
+			Board.Log(RuntimeServices.op_Addition("Decline Draw return status: ", xmlValue));
+			if (!string.IsNullOrEmpty(xmlValue) && xmlValue == "true")
+			{
+				yield break;
+			}
+			Menu.ShowDialog(show: true, ERROR_STR_DECLINE_DRAW_FAILED, hasYesNoButtons: false, hasOKButton: false, showAsDrawer: true, "QuitGame", null);
+			yield break;
+		}
+		Menu.ShowDialog(show: true, ERROR_STR_DECLINE_DRAW_FAILED, hasYesNoButtons: false, hasOKButton: false, showAsDrawer: true, "QuitGame", null);
+	}
+
+	public static void SendChatMessage(string msg)
+	{
+		CallSendChatMessage = true;
+		SendChatMessageParam = msg;
+	}
+
+	public virtual IEnumerator SendChatMessageActual(string msg)
+	{
+		CallSendChatMessage = false;
+		Board.Log(RuntimeServices.op_Addition("SendChatMessageActual: ", msg));
+		bool sent = false;
+		WWWXML _wwwXml = new WWWXML(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(ServerUrl(), "action=sendgamechat&gameid="), Board.BoardMain.networkedGameId), "&msg="), WWW.EscapeURL(msg)));
+		yield return StartCoroutine_Auto(ReadData(_wwwXml));
+		if (string.IsNullOrEmpty(_wwwXml.error))
+		{
+			string xmlValue = GetXmlValue(_wwwXml.xmlNode, "SERVER>0>RESPONSE>0>SENTMSG>0>_text");
+			Board.Log(RuntimeServices.op_Addition("SendChatMessage return status: ", xmlValue));
+			if (xmlValue == "true")
+			{
+				sent = true;
+				int intFromString = Misc.GetIntFromString(GetXmlValue(_wwwXml.xmlNode, "SERVER>0>RESPONSE>0>CHATID>0>_text"));
+				if (intFromString != 0)
+				{
+					LastChatID = RuntimeServices.op_Addition(intFromString, string.Empty);
+				}
+				Menu.SetKeyboardText(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("<", PlayerName), "> "), msg));
+			}
+		}
+		if (!sent)
+		{
+			Menu.DialogOnTop(onTop: false);
+			Menu.ShowDialog(show: true, ERROR_STR_SEND_CHAT, hasYesNoButtons: false, hasOKButton: false, showAsDrawer: true, null, null);
+		}
+	}
+
+	public virtual void HandleGameStatus(string gameState, string drawState)
+	{
+		if (gameState == "BLACK WON")
+		{
+			Board.BoardMain.game = 1;
+		}
+		else if (gameState == "WHITE WON")
+		{
+			Board.BoardMain.game = 2;
+		}
+		else if (gameState == "DRAW")
+		{
+			Board.BoardMain.game = 10;
+		}
+		else if (gameState == "IN CHECK" && drawState == "IDS_DRAW")
+		{
+			Board.BoardMain.game = 10;
+		}
+	}
+
+	public static void SetNetworkStatusText(string s)
+	{
+		SetNetworkStatusText(s, EXPIRE_SUCCESS_MSG_DURATION_CONSTANT);
+	}
+
+	public static void SetNetworkStatusText(string s, float duration)
+	{
+		NetworkStatusText = s;
+		instance.ExpireSuccessMsg = true;
+		instance.ExpireSuccessMsgStart = Time.time;
+		EXPIRE_SUCCESS_MSG_DURATION = duration;
+	}
+
+	public virtual IEnumerator ReadData(WWWXML wwwXml)
+	{
+		yield return wwwXml.www;
+		if (string.IsNullOrEmpty(wwwXml.www.error))
+		{
+			wwwXml.xmlNode = XMLParser.Parse(wwwXml.www.text);
+			wwwXml.error = GetXmlValue(wwwXml.xmlNode, "SERVER>0>RESPONSE>0>ERROR>0>_text");
+		}
+		else
+		{
+			wwwXml.error = wwwXml.www.error;
+		}
+		if (!string.IsNullOrEmpty(wwwXml.error))
+		{
+			Board.DLog(RuntimeServices.op_Addition("Error downloading or parsing: ", wwwXml.error));
+		}
+		else
+		{
+			Board.DLog(wwwXml.www.text);
+		}
+	}
+
+	public virtual bool MoveFromNetwork(string move, bool moveMustBeValid)
+	{
+		int num = faile.ConvertChessNotationToCoordinateX(move, sourceSquare: true);
+		int num2 = faile.ConvertChessNotationToCoordinateZ(move, sourceSquare: true);
+		int num3 = faile.ConvertChessNotationToCoordinateX(move, sourceSquare: false);
+		int num4 = faile.ConvertChessNotationToCoordinateZ(move, sourceSquare: false);
+		int id = Board.BoardMain.FindPiece(num, num2);
+		Board.Log(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("id=", id), ", move="), move), ", cx="), num), ", cz="), num2), ", dcx="), num3), ", dcz="), num4));
+		if (id != -1)
+		{
+			Piece piece = Board.BoardMain.pieces[id];
+			if ((Board.BoardMain.turn != 0 && !Misc.ISWHITE(piece.type)) || (Board.BoardMain.turn == 0 && Misc.ISWHITE(piece.type)))
+			{
+				if (Pieces.MovePiece(piece, num3, num4, pawnDoubleHop: false, null, dontMove: true))
+				{
+					if (Board.BoardMain.networkedLoadingGame)
+					{
+						if (piece.isKillingOnFinalMove)
+						{
+							Pieces.StartPieceDestruction(Board.BoardMain.pieces[piece.isKillingPieceID], piece);
+							Board.BoardMain.RemovePiece(piece.isKillingPieceID);
+						}
+						Board.BoardMain.SetPiece(piece.id, num3, num4, print: false);
+						if (Extensions.get_length(move) == 5)
+						{
+							int makeType = 0;
+							switch (move[4])
+							{
+							case 'Q':
+								makeType = Config.PIECE_QUEEN;
+								break;
+							case 'R':
+								makeType = Config.PIECE_ROOK;
+								break;
+							case 'N':
+								makeType = Config.PIECE_KNIGHT;
+								break;
+							case 'B':
+								makeType = Config.PIECE_BISHOP;
+								break;
+							default:
+								return false;
+							}
+							Board board = Board.BoardMain;
+							int turn;
+							if (Board.BoardMain.turn == 1)
+							{
+								turn = 0;
+							}
+							else
+							{
+								turn = 1;
+							}
+							board.turn = turn;
+							Board.BoardMain.promotionPending = true;
+							Pieces.PromotePiece(piece, makeType);
+						}
+					}
+					return true;
+				}
+				return false;
+			}
+		}
+		if (moveMustBeValid)
+		{
+			return false;
+		}
+		return true;
+	}
+
+	public static void CheckOnlineAchievements(int wins)
+	{
+		if (wins >= 5)
+		{
+			GameCenter.QueueAchievement("Win_five_games_online", 100);
+		}
+	}
+
+	public static void ProcessChatMessages(XMLNode node)
+	{
+		string text = GetXmlValue(node, "SERVER>0>RESPONSE>0>MSG>0>_text");
+		int num = 0;
+		if (!string.IsNullOrEmpty(text))
+		{
+			num = 0;
+			while (num < Extensions.get_length((System.Array)DecodedChars))
+			{
+				text = text.Replace(EncodedChars[num], DecodedChars[num]);
+				num = checked(num + 1);
+			}
+			text = text.Replace("&#x10;&#x10;", "\n");
+			string[] array = text.Split(new char[1]
+			{
+				"\n"[0]
+			});
+			if (array != null)
+			{
+				text = string.Empty;
+				for (num = 0; num < Extensions.get_length((System.Array)array); num = checked(num + 1))
+				{
+					int num2 = array[num].IndexOf(" ");
+					if (num2 == -1)
+					{
+						continue;
+					}
+					string text2 = array[num].Substring(0, num2);
+					Board.Log(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("Processingchatmsg: ", text2), ", lastchatid="), LastChatID));
+					if (!(LastChatID == text2))
+					{
+						LastChatID = text2;
+						if (text != string.Empty)
+						{
+							text = RuntimeServices.op_Addition(text, "\n");
+						}
+						text = RuntimeServices.op_Addition(text, array[num].Substring(checked(num2 + 1)));
+					}
+				}
+			}
+			if (Extensions.get_length(text) > 0)
+			{
+				Menu.SetKeyboardText(text);
+			}
+		}
+	}
+
+	public static string GetXmlValue(XMLNode node, string s)
+	{
+		string result = null;
+		try
+		{
+			if (node != null)
+			{
+				result = node.GetValue(s);
+			}
+		}
+		catch (Exception)
+		{
+		}
+		return result;
+	}
+
+	public static string print_r(object val, int d)
+	{
+		string text = string.Empty;
+		for (int i = 0; i < d; i = checked(i + 1))
+		{
+			text = RuntimeServices.op_Addition(text, " ");
+		}
+		if (val is string)
+		{
+			text = RuntimeServices.op_Addition(text, " '");
+			text = RuntimeServices.op_Addition(RuntimeServices.op_Addition(text, val), "'");
+		}
+		else if (val is Hashtable)
+		{
+			text = RuntimeServices.op_Addition(text, "{\n");
+			IEnumerator enumerator = UnityRuntimeServices.GetEnumerator(val);
+			while (enumerator.MoveNext())
+			{
+				DictionaryEntry dictionaryEntry = (DictionaryEntry)enumerator.Current;
+				text = RuntimeServices.op_Addition(text, RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(dictionaryEntry.Key, " => "), print_r(dictionaryEntry.Value, checked(d + 1))), ", "));
+			}
+			text = RuntimeServices.op_Addition(text, " }");
+		}
+		else if (val is UnityScript.Lang.Array)
+		{
+			text = RuntimeServices.op_Addition(text, "[\n");
+			IEnumerator enumerator2 = UnityRuntimeServices.GetEnumerator(val);
+			while (enumerator2.MoveNext())
+			{
+				object current = enumerator2.Current;
+				text = RuntimeServices.op_Addition(text, RuntimeServices.op_Addition(print_r(current, checked(d + 1)), ", "));
+			}
+			text = RuntimeServices.op_Addition(text, " }");
+		}
+		return text;
+	}
+
+	public virtual void Main()
+	{
+	}
+
+	static Networking()
+	{
+		SERVER_URL = "http://chess.example/mobile.php?";
+		ERROR_SERVER_LOGIN = "IDS_SESSION_ID_INVALID";
+		ERROR_CUSTOM_LOGIN = "Invalid username and/or password.";
+		ERROR_STR_MAKE_MOVE = "Could not make the last move.\nThe network may be down.\nPlease load the game and try again.";
+		ERROR_STR_GET_LATEST_MOVE = "Could not contact the server.\nThe network may be down.\nPlease load the game and try again.";
+		ERROR_STR_LATEST_MOVE_FAILED = "Illegal move from the server.\nThe network may be down.\nPlease load the game and try again.";
+		ERROR_STR_DRAW_FAILED = "Accept draw failed.\nThe network may be down.\nPlease load the game and try again.";
+		ERROR_STR_DECLINE_DRAW_FAILED = "Decline draw failed.\nThe network may be down.\nPlease load the game and try again.";
+		MSG_DRAW_OFFERED = "A draw has been offered.\nDo you accept?";
+		ERROR_STR_SEND_CHAT = "Your message was not sent.\nThe network may be down.";
+		GET_LATEST_MOVE_INTERVAL = 15;
+		LobbyListDelay = 30;
+		EXPIRE_SUCCESS_MSG_DURATION = 5f;
+		EXPIRE_SUCCESS_MSG_DURATION_CONSTANT = 5f;
+		EXPIRE_NOTIFICATION_MSG_DURATION = 15f;
+		LOGIN = 1;
+		LOBBY = 5;
+		MAKEMOVE = 10;
+		CREATE_GAME = 15;
+		REVOKE_GAME = 20;
+		JOIN_GAME = 25;
+		TOP_PLAYERS = 30;
+		PLAYER_NETWORK_NAME = "PlayerNetworkName";
+		PLAYER_NETWORK_PASS = "PlayerNetworkPass";
+		PLAYER_NETWORK_RATING = "PlayerNetworkRating";
+		SID = string.Empty;
+		PlayerID = string.Empty;
+		PlayerName = string.Empty;
+		PlayerPass = string.Empty;
+		XMLParser = new XMLParser();
+		LobbyGames = new XMLNodeList();
+		TopPlayers = new XMLNodeList();
+		RevokeGameParam = string.Empty;
+		JoinGameParam = string.Empty;
+		LoadGameParam = string.Empty;
+		MakeMoveParam = string.Empty;
+		SendChatMessageParam = string.Empty;
+		LastChatID = string.Empty;
+		GetLatestMoveValue = string.Empty;
+		NetworkStatusText = string.Empty;
+		DecodedChars = new string[10]
+		{
+			"<",
+			">",
+			"'",
+			"\"",
+			"\"",
+			"\"",
+			",",
+			"'",
+			"'",
+			","
+		};
+		EncodedChars = new string[10]
+		{
+			"&lt;",
+			"&gt;",
+			"&#x27;",
+			"&#x22;",
+			"&#x201C;",
+			"&#x201D;",
+			"&#x201E;",
+			"&#x2018;",
+			"&#x2019;",
+			"&#x201A;"
+		};
+	}
+}

@@ -1,0 +1,32 @@
+using System;
+using Boo.Lang.Runtime;
+using UnityEngine;
+using UnityScript.Lang;
+
+[System.Serializable]
+public class WWWXML
+{
+	public WWW www;
+	public XMLNode xmlNode;
+	public string error;
+	bool dl;
+	
+	public WWWXML()
+	{
+		// dl starts false for each new instance, so this guard never returns early.
+		if (dl) return;
+		dl = (true);
+	}
+	
+	public WWWXML(string url)
+	{
+		if (!dl)
+		{
+			dl = (true);
+		}
+		
+		Board.Log(RuntimeServices.op_Addition(("WWWXML: "), url));
+		// The request is started here; xmlNode and error are not filled by this constructor.
+		www = (new WWW(url));
+	}
+}
