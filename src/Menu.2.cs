@@ -4,7 +4,7 @@ using Object = UnityEngine.Object;
 
 public partial class Menu : MonoBehaviour
 {
-	public override void Start()
+	public virtual void Start()
 	{
 		Board.Log("menu: start: " + DateTime.Now);
 		EaseObjectOnAndOffScreen ease = null;
@@ -65,8 +65,8 @@ public partial class Menu : MonoBehaviour
 		aiLevel = aiLevelLast = PlayerPrefs.GetFloat(SETTING_AI_LEVEL, 0.2f);
 
 		// Sound and music default to on. Only a stored 1 counts as on.
-		this.soundOn = this.soundOnLast = PlayerPrefs.GetInt(SETTING_SOUND_ON, 1) == 1 ? true : false;
-		this.musicOn = this.musicOnLast = PlayerPrefs.GetInt(SETTING_MUSIC_ON, 1) == 1 ? true : false;
+		soundOn = this.soundOnLast = PlayerPrefs.GetInt(SETTING_SOUND_ON, 1) == 1 ? true : false;
+		musicOn = this.musicOnLast = PlayerPrefs.GetInt(SETTING_MUSIC_ON, 1) == 1 ? true : false;
 
 		// Clock setting defaults to 6 when absent.
 		chessTime = PlayerPrefs.GetInt(SETTING_CHESS_TIME, 6);
@@ -84,7 +84,7 @@ public partial class Menu : MonoBehaviour
 		Board.Log("ipad=" + Config.IS_IPAD + ", iph4=" + Config.IS_IPHONE4 + ", var=" + Config.IS_VARIABLE_RESOLUTION + ", width: " + Screen.width + ", height: " + Screen.height);
 		// "_66" is the default suffix. The variable-resolution branch clears it to empty, and the
 		// final else branch replaces it with "_33".
-		this.ResolutionDir = "_66";
+		ResolutionDir = "_66";
 
 		// Only these three device flags take the magnified layout. Every other device falls
 		// through to the fixed 480x320 branch.
@@ -94,13 +94,13 @@ public partial class Menu : MonoBehaviour
 			// is also set.
 			if (Config.IS_VARIABLE_RESOLUTION)
 			{
-				this.ResolutionDir = string.Empty;
+				ResolutionDir = string.Empty;
 				// All GUI coordinates in this method are authored against a 480x320 layout. Here
 				// the scale comes from the actual screen: a 1280x800 screen gives X = 2.6667 and Y
 				// = 2.5, so the aspect may stretch unevenly.
 				Config.GUI_MAGNIFICATION_X = Screen.width / 480f;
 				Config.GUI_MAGNIFICATION_Y = Screen.height / 320f;
-				this.autoRotate = (PlayerPrefs.GetInt(SETTING_AUTO_ROTATE, 0) == 0) ? false : true;
+				autoRotate = (PlayerPrefs.GetInt(SETTING_AUTO_ROTATE, 0) == 0) ? false : true;
 				// All three magnified branches load the same 960 background texture and only
 				// stretch its inset to the screen size.
 				LoadGuiTexture(MenuBG, "board_with_pieces_960");
@@ -121,7 +121,7 @@ public partial class Menu : MonoBehaviour
 				Config.GUI_MAGNIFICATION_Y = 2.4f;
 				// Only this branch defaults auto-rotate to on (1) when the setting is absent. The
 				// other branches default to off.
-				this.autoRotate = (PlayerPrefs.GetInt(SETTING_AUTO_ROTATE, 1) == 0) ? false : true;
+				autoRotate = (PlayerPrefs.GetInt(SETTING_AUTO_ROTATE, 1) == 0) ? false : true;
 				LoadGuiTexture(MenuBG, "board_with_pieces_960");
 				Rect inset = MenuBG.guiTexture.pixelInset;
 				inset.width = 1024;
@@ -135,7 +135,7 @@ public partial class Menu : MonoBehaviour
 				Config.IPHONE4_X2 = 2;
 				// 960x640 is exactly twice 480x320, so both axes share a factor of 2.
 				Config.GUI_MAGNIFICATION_X = Config.GUI_MAGNIFICATION_Y = 2;
-				this.autoRotate = (PlayerPrefs.GetInt(SETTING_AUTO_ROTATE, 0) == 0) ? false : true;
+				autoRotate = (PlayerPrefs.GetInt(SETTING_AUTO_ROTATE, 0) == 0) ? false : true;
 				LoadGuiTexture(MenuBG, "board_with_pieces_960");
 				Rect inset = MenuBG.guiTexture.pixelInset;
 				inset.width = 960;
@@ -255,8 +255,8 @@ public partial class Menu : MonoBehaviour
 			// This is the only place in this method that sets IS_IPHONE3. The background keeps its
 			// existing texture and is sized to 480x320.
 			Config.IS_IPHONE3 = true;
-			this.ResolutionDir = "_33";
-			this.autoRotate = (PlayerPrefs.GetInt(SETTING_AUTO_ROTATE, 0) == 0) ? false : true;
+			ResolutionDir = "_33";
+			autoRotate = (PlayerPrefs.GetInt(SETTING_AUTO_ROTATE, 0) == 0) ? false : true;
 			Rect inset = MenuBG.guiTexture.pixelInset;
 			inset.width = 480;
 			MenuBG.guiTexture.pixelInset = inset;

@@ -9,7 +9,7 @@ public partial class Menu : MonoBehaviour
     /// 252 × 44 at factor 2 gives 504 × 88. The last argument groups each entry under the hash of
     /// the page that shows it.
     /// </summary>
-    public override void InitGuiStyles()
+    public virtual void InitGuiStyles()
     {
         if (!GuiStylesInitialized) {
             Board.Log("set menu items once!");
@@ -154,7 +154,7 @@ public partial class Menu : MonoBehaviour
     /// Runs every IMGUI event while the component is enabled. A visible message box suppresses the
     /// whole menu, including style initialisation, so nothing is drawn or clickable underneath it.
     /// </summary>
-    public override void OnGUI()
+    public virtual void OnGUI()
     {
         if (MessageBoxEnabled()) return;
 
@@ -228,7 +228,7 @@ public partial class Menu : MonoBehaviour
         instance.currentPage = Page.None;
         instance.PauseGame();
         instance.currentPage = p;
-        instance.SelectPage((int)Pages.Difficulty, true);
+        instance.SelectPage((int)Page.Difficulty, true);
     }
 
     #endregion
@@ -236,7 +236,7 @@ public partial class Menu : MonoBehaviour
     #region Menu Pages
     #region Main
 
-    public override void ShowMain()
+    public virtual void ShowMain()
     {
         // With the debug flag set, Game Center is forced to count as available. This makes the
         // extra button and its layout shift appear without a real service.
@@ -265,25 +265,25 @@ public partial class Menu : MonoBehaviour
         // the time scale and switches the menu off.
         if (GUI.Button(new Rect(left, top, Menu1PRRect.width, Menu1PRRect.height), string.Empty, Menu1PR))
         {
-            SelectPage((int)Pages.OnePlayer, true);
+            SelectPage((int)Page.Main, true);
             Board.LoadGame(Config.GI_GAME_ONEPLAYER, pieceColours);
             UnPauseGame();
         }
 
         if (GUI.Button(new Rect(left, top + h, Menu2PRRect.width, Menu2PRRect.height), string.Empty, Menu2PR))
-            SelectPage((int)Pages.FriendOptions, true);
+            SelectPage((int)Page.TwoPlayer, true);
 
         if (Config.GameCenterIsAvailable)
         {
             if (GUI.Button(new Rect(left - (47 * Config.GUI_MAGNIFICATION_X), top + (h * 2), MenuGameCenterRect.width, MenuGameCenterRect.height), string.Empty, MenuGameCenterR))
-                SelectPage((int)Pages.GameCenter, true);
+                SelectPage((int)Page.GameCenter, true);
             // Pushes Options and Quit down one row so they sit below the Game Center button, which
             // is drawn at top + 2h. Without Game Center they take that slot instead.
             top += h;
         }
 
         if (GUI.Button(new Rect(left, top + h * 2, MenuOptionsRect.width, MenuOptionsRect.height), string.Empty, MenuOptionsR))
-            SelectPage((int)Pages.Options, true);
+            SelectPage((int)Page.Options, true);
         if (GUI.Button(new Rect(left, top + h * 3, MenuOptionsQuitRect.width, MenuOptionsQuitRect.height), string.Empty, MenuOptionsQuitR))
             Application.Quit();
     }
@@ -295,7 +295,7 @@ public partial class Menu : MonoBehaviour
     /// stored before anything else. That stored value is what UnPauseGame writes back. enabled =
     /// true is what makes OnGUI run at all.
     /// </summary>
-    public override void PauseGame()
+    public virtual void PauseGame()
     {
         gamePaused = true;
         MainLoop.touchActive = 0;
@@ -311,14 +311,14 @@ public partial class Menu : MonoBehaviour
     /// 1. The page is set to None and the component is disabled before gamePaused is cleared, so
     /// OnGUI stops drawing at once.
     /// </summary>
-    public override void UnPauseGame()
+    public virtual void UnPauseGame()
     {
         MainLoop.touchActive = 1;
         Time.timeScale = savedTimeScale;
 
         EnableGuiTexture(MenuBG, false, false);
 
-        SelectPage((int)Pages.None, false);
+        SelectPage((int)Page.None, false);
         enabled = false;
         gamePaused = false;
 
@@ -326,19 +326,19 @@ public partial class Menu : MonoBehaviour
             MusicRandom.StopMusic();
     }
 
-    public override bool IsGamePaused()
+    public virtual bool IsGamePaused()
     {
         return gamePaused;
     }
 
-    public override void ShowLegal()
+    public virtual void ShowLegal()
     {
         GUI.Label(new Rect(Screen.width - 250, Screen.height - 20, 250, 20), "Copyright (c) 2010 Jane Doe");
     }
     #endregion
 
     #region GameCenter
-    public override void ShowGameCenter()
+    public virtual void ShowGameCenter()
     {
         float left = 60 * Config.GUI_MAGNIFICATION_X;
         float left2 = (LEFT + 20) * Config.GUI_MAGNIFICATION_X;
@@ -384,7 +384,7 @@ public partial class Menu : MonoBehaviour
         }
 
         if (GUI.Button(new Rect(left3 + (137 * Config.GUI_MAGNIFICATION_X), top + h * 3, MenuGCOptionsRect.width, MenuGCOptionsRect.height), string.Empty, MenuGCOptions))
-            SelectPage((int)Pages.GameCenterOptions, true);
+            SelectPage((int)Page.GameCenterOptions, true);
 
         MatrixBegin();
 
@@ -404,7 +404,7 @@ public partial class Menu : MonoBehaviour
     #endregion
 
     #region GameCenter Options
-    public override void ShowGameCenterOptions()
+    public virtual void ShowGameCenterOptions()
     {
         int left, left2;
         int dist = 28;

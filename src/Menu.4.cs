@@ -133,7 +133,7 @@ public partial class Menu:MonoBehaviour {
 		
 		// While a process such as a load is queued, the slot and action buttons are hidden, so a
 		// second load cannot be queued. The status message above is still drawn.
-		if (MainLoop.QueuedProcess != Process.Nothing) return;
+		if (MainLoop.QueuedProcess != Process.None) return;
 		
 		// The slot is sampled before the buttons. A slot picked and acted on in the same frame
 		// still counts as "no slot", and the sound plays when the slot changed or an action ran.

@@ -683,7 +683,7 @@ public static void ShowEndGame(bool you, bool stalemate, bool colour, bool white
 /// Callback names are stored for later use. Pressed-state images are always hidden so that no
 /// button opens looking held down.
 /// </summary>
-public static void ShowDialog(bool show, string msg, bool yes, bool no, bool ok, string yesCallback, string noCallback) {
+public static void ShowDialog(bool show, string msg, bool yes, bool no, bool ok, string yesCallback = null, string noCallback = null) {
 	instance.MenuMessageBox.enabled = show;
 	GameObject.Find("GUIT - Text").guiText.text = msg;
 	GameObject.Find("GUIT - Text").guiText.enabled = show;

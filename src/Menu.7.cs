@@ -42,12 +42,12 @@ public partial class Menu : MonoBehaviour
 		Camera2PlayerRotate.RotateToView(viewCode);
 	}
 	
-	public override void QuitGame()
+	public virtual void QuitGame()
 	{
 		QuitGame(true);
 	}
 	
-	public override void QuitGame(bool logout)
+	public virtual void QuitGame(bool logout)
 	{
 		if (Board.BoardMain != null)
 		{
@@ -77,23 +77,23 @@ public partial class Menu : MonoBehaviour
 		}
 	}
 	
-	public override void AcceptDraw()
+	public virtual void AcceptDraw()
 	{
 		Board.BoardMain.game = 10;
 		Networking.RequestDraw();
 	}
 	
-	public override void DeclineDraw()
+	public virtual void DeclineDraw()
 	{
 		Networking.RequestDeclineDraw();
 	}
 	
-	public override void GameCenterStartGameCancelled()
+	public virtual void GameCenterStartGameCancelled()
 	{
 		GameCenter.StartGameCancelled();
 	}
 	
-	public override void WiFiBluetoothStartGameCancelled()
+	public virtual void WiFiBluetoothStartGameCancelled()
 	{
 		WiFiBluetooth.Disconnect();
 	}
@@ -316,12 +316,12 @@ public partial class Menu : MonoBehaviour
 		}
 	}
 	
-	public override void GUILabel(Rect r, string s)
+	public virtual void GUILabel(Rect r, string s)
 	{
 		GUILabel(r, s, null);
 	}
 		
-	public override void GUILabel(Rect r, string s, GUIStyle gs)
+	public virtual void GUILabel(Rect r, string s, GUIStyle gs)
 	{
 		// The rect is divided by the magnification so that, inside MatrixBegin's scaled
 		// GUI.matrix, it lands at the given screen pixels. With X magnification 2, x = 200 becomes
@@ -340,7 +340,7 @@ public partial class Menu : MonoBehaviour
 		}
 	}
 	
-	public override void GetTimezone(string tz)
+	public virtual void GetTimezone(string tz)
 	{
 		// An unknown name falls back to the first list entry.
 		tzListEntry = (0);
@@ -355,7 +355,7 @@ public partial class Menu : MonoBehaviour
 		SetTimezone(0);
 	}
 	
-	public override void SetTimezone(int increment)
+	public virtual void SetTimezone(int increment)
 	{
 		tzListEntry = checked(tzListEntry + increment);
 		// The index is clamped, not wrapped, so stepping past either end stays on the end entry.
@@ -391,7 +391,7 @@ public partial class Menu : MonoBehaviour
 		return Misc.ConvertTimestampToDateTime(ts).AddHours((double)Config.TIMEZONE_OFFSET);
 	}
 	
-	public override Font GetFont()
+	public virtual Font GetFont()
 	{
 		// Screens narrower than 960 pixels use the base skin and 12-pixel text; wider ones use the
 		// double-size skin and 24.
@@ -403,7 +403,7 @@ public partial class Menu : MonoBehaviour
 		return (Screen.width < 960) ? ((int) (12)) : ((int) (24));
 	}
 	
-	public override void Main()
+	public virtual void Main()
 	{
 	}
 }

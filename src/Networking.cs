@@ -681,7 +681,7 @@ public class Networking : MonoBehaviour
 				NetworkStatusText = "Could not create the game, please try again.";
 				if (opponentPlayerID != 0)
 				{
-					GameCenter.GameCreated(success: false, xmlValue);
+					GameCenter.GameCreated(created: false, xmlValue);
 				}
 			}
 			else if (xmlValue == "-1")
@@ -689,7 +689,7 @@ public class Networking : MonoBehaviour
 				NetworkStatusText = "You have reached the maximum number of open games allowed.";
 				if (opponentPlayerID != 0)
 				{
-					GameCenter.GameCreated(success: false, xmlValue);
+					GameCenter.GameCreated(created: false, xmlValue);
 				}
 			}
 			else
@@ -706,7 +706,7 @@ public class Networking : MonoBehaviour
 					{
 						text = text.Substring(0, 32);
 					}
-					GameCenter.GameCreated(success: true, text);
+					GameCenter.GameCreated(created: true, text);
 				}
 			}
 		}
@@ -805,7 +805,7 @@ public class Networking : MonoBehaviour
 			{
 				SetNetworkStatusText("Game loaded.");
 				LoadNetworkGame(_wwwXml, gameID);
-				Menu.ShowDialog(show: false, string.Empty, hasYesNoButtons: false, hasOKButton: false, showAsDrawer: false, null, null);
+				Menu.ShowDialog(show: false, string.Empty, yes: false, no: false, ok: false, null, null);
 				Board.Log("-------- this should be after loadnetworkgame finishes.");
 			}
 			else
@@ -884,15 +884,15 @@ public class Networking : MonoBehaviour
 				Menu.ShowChat(show: true);
 				ProcessChatMessages(wwwXml.xmlNode);
 				Board.BoardMain.cycling = 0;
-				Board.BoardMain.PrintCollisionGrid(isClaimable: false);
+				Board.BoardMain.PrintCollisionGrid(toScreen: false);
 				faile.display_board(0);
 				SetNetworkStatusText("Launching game...");
 				Board.BoardMain.SetCameraView();
 				Board.BoardMain.WriteTurn();
 				Menu.ShowOpponentInfo(show: true);
-				Menu.ShowPromotion(show: false);
+				Menu.ShowPromotion(b: false);
 				Board.BoardMain.promotionPending = false;
-				Board.ClearMoveDots(forceClear: true);
+				Board.ClearMoveDots(clearDots: true);
 				Board.ClearAttackHighlight();
 				PieceSelector.Select(null);
 				Board.SetLastMoveSquares();
@@ -901,7 +901,7 @@ public class Networking : MonoBehaviour
 				{
 					Menu.ClearEndGame();
 				}
-				Menu.SetUndoButton(show: false);
+				Menu.SetUndoButton(b: false);
 				Menu.instance.UnPauseGame();
 			}
 			else
@@ -941,8 +941,8 @@ public class Networking : MonoBehaviour
 			int num = checked(MakeMoveAttempts++);
 			if (num > 2)
 			{
-				Menu.DialogOnTop(onTop: true);
-				Menu.ShowDialog(show: true, ERROR_STR_MAKE_MOVE, hasYesNoButtons: false, hasOKButton: false, showAsDrawer: true, "QuitGame", null);
+				Menu.DialogOnTop(top: true);
+				Menu.ShowDialog(show: true, ERROR_STR_MAKE_MOVE, yes: false, no: false, ok: true, "QuitGame", null);
 				MakeMoveAttempts = 0;
 			}
 			else
@@ -995,7 +995,7 @@ public class Networking : MonoBehaviour
 			int num = checked(GetLatestMoveAttempts++);
 			if (num > 5)
 			{
-				Menu.ShowDialog(show: true, ERROR_STR_GET_LATEST_MOVE, hasYesNoButtons: false, hasOKButton: false, showAsDrawer: true, "QuitGame", null);
+				Menu.ShowDialog(show: true, ERROR_STR_GET_LATEST_MOVE, yes: false, no: false, ok: true, "QuitGame", null);
 				GetLatestMoveAttempts = 0;
 			}
 			else
@@ -1029,12 +1029,12 @@ public class Networking : MonoBehaviour
 						bool moved = MoveFromNetwork(xmlValue, moveMustBeValid: false);
 						if (!moved)
 						{
-							Menu.ShowDialog(show: true, ERROR_STR_LATEST_MOVE_FAILED, hasYesNoButtons: false, hasOKButton: false, showAsDrawer: true, "QuitGame", null);
+							Menu.ShowDialog(show: true, ERROR_STR_LATEST_MOVE_FAILED, yes: false, no: false, ok: true, "QuitGame", null);
 						}
 					}
 					if (!string.IsNullOrEmpty(xmlValue3) && xmlValue3 == "IDS_DRAW_REQUESTED")
 					{
-						Menu.ShowDialog(show: true, MSG_DRAW_OFFERED, hasYesNoButtons: true, hasOKButton: true, showAsDrawer: false, "AcceptDraw", "DeclineDraw");
+						Menu.ShowDialog(show: true, MSG_DRAW_OFFERED, yes: true, no: true, ok: false, "AcceptDraw", "DeclineDraw");
 					}
 				}
 				else
@@ -1105,7 +1105,7 @@ public class Networking : MonoBehaviour
 				Menu.networkOptionsRegisterMsg = "Draw offer failed, please try again.";
 				if (Board.BoardMain.game == 10)
 				{
-					Menu.ShowDialog(show: true, ERROR_STR_DRAW_FAILED, hasYesNoButtons: false, hasOKButton: false, showAsDrawer: true, "QuitGame", null);
+					Menu.ShowDialog(show: true, ERROR_STR_DRAW_FAILED, yes: false, no: false, ok: true, "QuitGame", null);
 				}
 			}
 		}
@@ -1134,10 +1134,10 @@ public class Networking : MonoBehaviour
 			{
 				yield break;
 			}
-			Menu.ShowDialog(show: true, ERROR_STR_DECLINE_DRAW_FAILED, hasYesNoButtons: false, hasOKButton: false, showAsDrawer: true, "QuitGame", null);
+			Menu.ShowDialog(show: true, ERROR_STR_DECLINE_DRAW_FAILED, yes: false, no: false, ok: true, "QuitGame", null);
 			yield break;
 		}
-		Menu.ShowDialog(show: true, ERROR_STR_DECLINE_DRAW_FAILED, hasYesNoButtons: false, hasOKButton: false, showAsDrawer: true, "QuitGame", null);
+		Menu.ShowDialog(show: true, ERROR_STR_DECLINE_DRAW_FAILED, yes: false, no: false, ok: true, "QuitGame", null);
 	}
 
 	public static void SendChatMessage(string msg)
@@ -1170,8 +1170,8 @@ public class Networking : MonoBehaviour
 		}
 		if (!sent)
 		{
-			Menu.DialogOnTop(onTop: false);
-			Menu.ShowDialog(show: true, ERROR_STR_SEND_CHAT, hasYesNoButtons: false, hasOKButton: false, showAsDrawer: true, null, null);
+			Menu.DialogOnTop(top: false);
+			Menu.ShowDialog(show: true, ERROR_STR_SEND_CHAT, yes: false, no: false, ok: true, null, null);
 		}
 	}
 
@@ -1243,7 +1243,7 @@ public class Networking : MonoBehaviour
 			Piece piece = Board.BoardMain.pieces[id];
 			if ((Board.BoardMain.turn != 0 && !Misc.ISWHITE(piece.type)) || (Board.BoardMain.turn == 0 && Misc.ISWHITE(piece.type)))
 			{
-				if (Pieces.MovePiece(piece, num3, num4, pawnDoubleHop: false, null, dontMove: true))
+				if (Pieces.MovePiece(piece, num3, num4, testMoveOnly: false, null, aiCheck: true))
 				{
 					if (Board.BoardMain.networkedLoadingGame)
 					{
@@ -1252,7 +1252,7 @@ public class Networking : MonoBehaviour
 							Pieces.StartPieceDestruction(Board.BoardMain.pieces[piece.isKillingPieceID], piece);
 							Board.BoardMain.RemovePiece(piece.isKillingPieceID);
 						}
-						Board.BoardMain.SetPiece(piece.id, num3, num4, print: false);
+						Board.BoardMain.SetPiece(piece.id, num3, num4, init: false);
 						if (Extensions.get_length(move) == 5)
 						{
 							int makeType = 0;
@@ -1414,7 +1414,7 @@ public class Networking : MonoBehaviour
 
 	static Networking()
 	{
-		SERVER_URL = "http://chess.example/mobile.php?";
+		SERVER_URL = PlayerPrefs.GetString("ServerURL", "http://chess.example/mobile.php?");
 		ERROR_SERVER_LOGIN = "IDS_SESSION_ID_INVALID";
 		ERROR_CUSTOM_LOGIN = "Invalid username and/or password.";
 		ERROR_STR_MAKE_MOVE = "Could not make the last move.\nThe network may be down.\nPlease load the game and try again.";
