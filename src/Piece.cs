@@ -15,7 +15,7 @@ public class DirMagnitude {
 }
 
 [System.Serializable]
-public class Piece : GO {
+public class Piece : GenericObject {
 	public string pname = string.Empty;
 	public bool isEnabled = true;
 	
@@ -24,7 +24,7 @@ public class Piece : GO {
 	public int[] moves;
 	public bool isKillingOnFinalMove = false;
 	public int isKillingPieceID = -1;
-	public GAnimation anim = new GAnimation();
+	public GenericAnimation anim = new GenericAnimation();
 	public GameObject go = null;
 	
 	/* Revert promotion field */
