@@ -13,6 +13,16 @@ public static class Program
 
 	public static void Main(string[] args)
 	{
+		Start(args);
+		string line;
+		while (!Player.QuitRequested && (line = Console.ReadLine()) != null) Run(line.Trim());
+		Player.Quit();
+		Environment.Exit(0);
+	}
+
+	/// <summary>Sets the --pref settings, builds the start scene and runs the first frames.</summary>
+	public static void Start(string[] args)
+	{
 		Player.Reset();
 		for (int i = 0; i < args.Length - 1; i++)
 			if (args[i] == "--pref")
@@ -25,12 +35,10 @@ public static class Program
 			}
 		Scenes.Start();
 		Frames(3);
-		string line;
-		while ((line = Console.ReadLine()) != null) Run(line.Trim());
-		Quit();
 	}
 
-	static void Run(string line)
+	/// <summary>One command line; tests drive the game through it as a person does.</summary>
+	public static void Run(string line)
 	{
 		var a = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
 		if (a.Length == 0) return;
@@ -73,7 +81,7 @@ public static class Program
 				break;
 			case "type": Player.TypeText(rest); Frames(2); break;
 			case "screen": Console.Write(Player.Dump()); break;
-			case "quit": Quit(); break;
+			case "quit": Player.QuitRequested = true; break;
 			default: Console.WriteLine("Unknown command: " + line); break;
 		}
 	}
@@ -89,16 +97,6 @@ public static class Program
 
 	static void Frames(int count)
 	{
-		for (int i = 0; i < count; i++)
-		{
-			Player.RunFrame();
-			if (Player.QuitRequested) Quit();
-		}
-	}
-
-	static void Quit()
-	{
-		Player.Quit();
-		Environment.Exit(0);
+		for (int i = 0; i < count && !Player.QuitRequested; i++) Player.RunFrame();
 	}
 }
