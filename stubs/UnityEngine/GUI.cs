@@ -22,6 +22,8 @@ namespace UnityEngine
 		public static Color color = Color.white;
 		public static bool changed;
 		public static Matrix4x4 matrix = Matrix4x4.identity;
+		/// <summary>Controls drawn under the pointer in the frame it went down; only these can be clicked (Unity's hot control).</summary>
+		internal static readonly List<Rect> hot = new List<Rect>();
 
 		/// <summary>Fresh state for each OnGUI call.</summary>
 		internal static void Begin()
@@ -37,10 +39,11 @@ namespace UnityEngine
 			var sr = new Rect(Math.Min(a.x, b.x), Math.Min(a.y, b.y), Math.Abs(b.x - a.x), Math.Abs(b.y - a.y));
 			if (string.IsNullOrEmpty(text) && style?.normal.background != null) text = style.normal.background.name;
 			Player.drawing.Add(new DrawnControl { Kind = kind, Rect = sr, Text = text ?? "" });
+			if (Player.down && sr.Contains(Player.pressAt)) hot.Add(sr);
 			return sr;
 		}
-		/// <summary>True on the frame the pointer is released inside r after being pressed inside it.</summary>
-		static bool Clicked(Rect r) => Player.up && r.Contains(Player.pressAt) && r.Contains(Player.pointer);
+		/// <summary>True on the frame the pointer is released inside r after being pressed inside it while it was drawn.</summary>
+		static bool Clicked(Rect r) => Player.up && hot.Contains(r) && r.Contains(Player.pointer);
 
 		public static bool Button(Rect position, string text) => Button(position, text, null);
 		public static bool Button(Rect position, string text, GUIStyle style) => Clicked(Draw("Button", position, text, style)) && (changed = true);

@@ -138,10 +138,11 @@ namespace UnityEngine
 
 	public static class Physics
 	{
-		/// <summary>There is no geometry: the ray hits the scene object that the host's tap named (Player.RaycastTarget).</summary>
+		/// <summary>There is no geometry: the ray hits the scene object that the host's tap named (Player.RaycastTarget), a shown one before a hidden one of that name.</summary>
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance)
 		{
-			var go = Player.RaycastTarget == null ? null : Player.objects.FirstOrDefault(o => !o.destroyed && o.active && o.name == Player.RaycastTarget);
+			var go = Player.RaycastTarget == null ? null : Player.objects.Where(o => !o.destroyed && o.active && o.name == Player.RaycastTarget)
+				.OrderBy(o => o.comps.Any(c => c is Renderer r && !r.enabled)).FirstOrDefault();
 			hitInfo = new RaycastHit { collider = (Collider)go?.GetComponent(typeof(Collider)) };
 			return go != null;
 		}

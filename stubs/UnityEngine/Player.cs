@@ -57,7 +57,7 @@ namespace UnityEngine
 			objects.Clear(); scripts.Clear(); coroutines.Clear();
 		}
 
-		public static void PointerDown(float x, float y) { pointer = pressAt = new Vector2(x, y); held = down = true; }
+		public static void PointerDown(float x, float y) { pointer = pressAt = new Vector2(x, y); held = down = true; GUI.hot.Clear(); }
 		public static void PointerMove(float x, float y) => pointer = new Vector2(x, y);
 		public static void PointerUp(float x, float y) { pointer = new Vector2(x, y); held = false; up = true; }
 		/// <summary>The touches seen from the next frame on (none outside a pinch).</summary>
