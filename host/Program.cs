@@ -25,7 +25,13 @@ public static class Program
 	{
 		Player.Reset();
 		for (int i = 0; i < args.Length - 1; i++)
-			if (args[i] == "--pref")
+			if (args[i] == "--config")
+			{
+				// Config's build switches (e.g. GAME_DEBUG_BLUETOOTH_MENU=1), set as the developer sets them in Config.cs.
+				var kv = args[++i].Split('=', 2);
+				typeof(Config).GetField(kv[0]).SetValue(null, int.Parse(kv[1], CI));
+			}
+			else if (args[i] == "--pref")
 			{
 				var kv = args[++i].Split('=', 2);
 				string k = kv[0], v = kv.Length > 1 ? kv[1] : "";

@@ -53,6 +53,7 @@ namespace UnityEngine
 
 		static void Clear()
 		{
+			foreach (var c in scripts.ToArray()) if (Runs(c)) Call(c, "OnDisable");
 			foreach (var o in objects) o.destroyed = true;
 			objects.Clear(); scripts.Clear(); coroutines.Clear();
 		}
@@ -74,7 +75,8 @@ namespace UnityEngine
 
 		public static void RunFrame()
 		{
-			BeforeFrame?.Invoke();
+			try { BeforeFrame?.Invoke(); }
+			catch (Exception e) { Error(e); }
 			Time.frameCount++;
 			Time.deltaTime = Time.timeScale / 60f;
 			time += Time.deltaTime;

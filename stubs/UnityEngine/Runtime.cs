@@ -74,6 +74,7 @@ namespace UnityEngine
 	{
 		static Dictionary<string, object> d;
 		static bool dirty;
+		static string loaded;
 		static readonly CultureInfo CI = CultureInfo.InvariantCulture;
 		static string Path => Environment.GetEnvironmentVariable("PLAYERPREFS_FILE") is string p && p != "" ? p : "PlayerPrefs.txt";
 		static string Esc(string s) => s.Replace("\\", "\\\\").Replace("\t", "\\t").Replace("\n", "\\n").Replace("\r", "\\r");
@@ -86,8 +87,9 @@ namespace UnityEngine
 			{
 				if (d != null) return d;
 				d = new Dictionary<string, object>();
-				if (File.Exists(Path))
-					foreach (var l in File.ReadAllLines(Path).Select(l => l.Split('\t')).Where(l => l.Length == 3))
+				loaded = Path;
+				if (File.Exists(loaded))
+					foreach (var l in File.ReadAllLines(loaded).Select(l => l.Split('\t')).Where(l => l.Length == 3))
 					{
 						string k = Unesc(l[1]), v = Unesc(l[2]);
 						d[k] = l[0] == "i" ? int.Parse(v, CI) : l[0] == "f" ? float.Parse(v, CI) : v;
@@ -108,12 +110,12 @@ namespace UnityEngine
 		public static string GetString(string key, string defaultValue = "") => D.TryGetValue(key, out var v) ? Convert.ToString(v, CI) : defaultValue;
 		public static void DeleteKey(string key) { if (D.Remove(key)) dirty = true; }
 
-		/// <summary>Writes the file (the player also does so after every frame that changed a setting).</summary>
+		/// <summary>Writes the file they were read from (the player also does so after every frame that changed a setting).</summary>
 		public static void Save()
 		{
 			if (!dirty || d == null) return;
 			dirty = false;
-			File.WriteAllLines(Path, d.Select(e => (e.Value is int ? "i" : e.Value is float ? "f" : "s") + "\t" + Esc(e.Key) + "\t"
+			File.WriteAllLines(loaded, d.Select(e => (e.Value is int ? "i" : e.Value is float ? "f" : "s") + "\t" + Esc(e.Key) + "\t"
 				+ Esc(e.Value is float f ? f.ToString("R", CI) : Convert.ToString(e.Value, CI))));
 		}
 	}
