@@ -135,45 +135,38 @@ public class PeerTests
 	[Fact]
 	public void MatchmakingHandshakesLogsInJoinsTheCreatorsGameAndPlaysThroughTheServer()
 	{
-		var server = new GameServer.Server();
-		server.Start(0);
-		string url = "http://127.0.0.1:" + server.Port + "/mobile.php?";
-		F<Networking>("SERVER_URL").SetValue(null, url); // read once per process, before this test's settings
+		string url = OnlineServer.Url;
 		var http = new HttpClient();
 		Func<string, string> get = q => http.GetStringAsync(url + q).Result;
 		using var peer = new Peer("G:A", "Pia");
-		try
-		{
-			Game.Start("GameCenterPlayerId=G:B", "GameCenterAlias=Bea", "ServerURL=" + url, "PeerConnectPort=" + peer.Port);
-			Game.Press("main/GAMECENTER");
-			Game.Press("main/online");
-			Until(() => Game.Control("Game Center") != null, "the lobby");
-			Game.Press("Game Center");
-			string[] hs = peer.Wait("receiveMessageHandshake").Split('|');
-			Assert.Equal("G:B", hs[0]);
-			peer.Send("receiveMessageHandshake", "G:A|" + hs[1]); // a tie: the lower id, the peer's, creates
-			string bea = peer.Wait("receiveMessageEGPlayerID");
+		Game.Start("GameCenterPlayerId=G:B", "GameCenterAlias=Bea", "ServerURL=" + url, "PeerConnectPort=" + peer.Port);
+		Game.Press("main/GAMECENTER");
+		Game.Press("main/online");
+		Until(() => Game.Control("Game Center") != null, "the lobby");
+		Game.Press("Game Center");
+		string[] hs = peer.Wait("receiveMessageHandshake").Split('|');
+		Assert.Equal("G:B", hs[0]);
+		peer.Send("receiveMessageHandshake", "G:A|" + hs[1]); // a tie: the lower id, the peer's, creates
+		string bea = peer.Wait("receiveMessageEGPlayerID");
 
-			string sid = Regex.Match(get("action=login&user=Pia&pass=&agcid=" + Misc.Base64Encode("G:A") + "&agcname=Pia"), "<SID>(.*?)</SID>").Groups[1].Value;
-			string game = Regex.Match(get("sid=" + sid + "&action=creategame&oplayerid=" + bea), "<CREATEGAMECODE>(.*?)</CREATEGAMECODE>").Groups[1].Value;
-			peer.Send("receiveMessageGameCreated", game);
-			Until(() => B != null && B.networked && Text("GUIT - Opponent Info").StartsWith("Pia"), "the joined game");
+		string sid = Regex.Match(get("action=login&user=Pia&pass=&agcid=" + Misc.Base64Encode("G:A") + "&agcname=Pia"), "<SID>(.*?)</SID>").Groups[1].Value;
+		string game = Regex.Match(get("sid=" + sid + "&action=creategame&oplayerid=" + bea), "<CREATEGAMECODE>(.*?)</CREATEGAMECODE>").Groups[1].Value;
+		peer.Send("receiveMessageGameCreated", game);
+		Until(() => B != null && B.networked && Text("GUIT - Opponent Info").StartsWith("Pia"), "the joined game");
 
-			get("sid=" + sid + "&action=move&gameid=" + game + "&from=e2&to=e4");
-			peer.Send("receiveMessageMoveNotification", "");
-			Until(() => B.historyOfMoves.length == 1, "the peer's move");
-			Game.Run("wait 2", "tap PawnE7", "tap SquareE5");
-			peer.Wait("receiveMessageMoveNotification");
-			Game.Run("tap 456 256", "type hi pia");
-			string news = "";
-			Until(() => (news = get("sid=" + sid + "&action=getnewmove&gameid=" + game + "&lastchatid=0")).Contains("hi pia"), "the chat on the server");
-			Assert.Contains("e7e5", news);
+		get("sid=" + sid + "&action=move&gameid=" + game + "&from=e2&to=e4");
+		peer.Send("receiveMessageMoveNotification", "");
+		Until(() => B.historyOfMoves.length == 1, "the peer's move");
+		Game.Run("wait 2", "tap PawnE7", "tap SquareE5");
+		peer.Wait("receiveMessageMoveNotification");
+		Game.Run("tap 456 256", "type hi pia");
+		string news = "";
+		Until(() => (news = get("sid=" + sid + "&action=getnewmove&gameid=" + game + "&lastchatid=0")).Contains("hi pia"), "the chat on the server");
+		Assert.Contains("e7e5", news);
 
-			peer.Link.Close();
-			Until(() => Dialog == GameCenter.MSG_PLAYER_DISCONNECTED, "the disconnect");
-			Assert.Empty(Player.Errors);
-		}
-		finally { server.Stop(); }
+		peer.Link.Close();
+		Until(() => Dialog == GameCenter.MSG_PLAYER_DISCONNECTED, "the disconnect");
+		Assert.Empty(Player.Errors);
 	}
 
 	[Fact]
