@@ -220,7 +220,7 @@ public partial class Menu : MonoBehaviour
     /// <summary>
     /// Opens the pause menu from outside the menu flow. currentPage is cleared to None around
     /// PauseGame so that PauseGame does not call ShowMainPage. The saved page is then restored, and
-    /// the Difficulty page is selected instead of the main page.
+    /// the in-game options page is selected instead of the main page.
     /// </summary>
     public static void PauseGameFromOutside()
     {
@@ -228,7 +228,7 @@ public partial class Menu : MonoBehaviour
         instance.currentPage = Page.None;
         instance.PauseGame();
         instance.currentPage = p;
-        instance.SelectPage((int)Page.Difficulty, true);
+        instance.SelectPage((int)Page.OptionsFromInGame, true);
     }
 
     #endregion

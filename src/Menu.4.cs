@@ -396,7 +396,7 @@ public partial class Menu:MonoBehaviour {
 			// last button of the new strip.
 			lobbyPage[lobbyToolbarInt] = GetLobbyPaginationStartPage() - 1;
 			lpPrev = -1;
-			lobbyPageToolbar = GetLobbyPaginationEndPage(Networking.LobbyListCount)-1;
+			lobbyPageToolbar = GetLobbyPageToolbarIndex(Networking.LobbyListCount);
 			GUI.changed = true;
 			changed = true;
 		}

@@ -35,12 +35,15 @@ namespace UnityEngine
 			Vector3 a = matrix.MultiplyPoint3x4(new Vector3(r.x + offset.x, r.y + offset.y)),
 				b = matrix.MultiplyPoint3x4(new Vector3(r.x + offset.x + r.width, r.y + offset.y + r.height));
 			var sr = new Rect(Math.Min(a.x, b.x), Math.Min(a.y, b.y), Math.Abs(b.x - a.x), Math.Abs(b.y - a.y));
+			if (Player.down && sr.Contains(Player.pressAt)) hot.Add(sr);
 			if (string.IsNullOrEmpty(text) && style?.normal.background != null) text = style.normal.background.name;
 			Player.drawing.Add(new DrawnControl { Kind = kind, Rect = sr, Text = text ?? "" });
 			return sr;
 		}
-		/// <summary>True on the frame the pointer is released inside r after being pressed inside it.</summary>
-		static bool Clicked(Rect r) => Player.up && r.Contains(Player.pressAt) && r.Contains(Player.pointer);
+		/// <summary>Controls drawn under the pointer in the frame it was pressed: only they take the release, as in Unity.</summary>
+		internal static readonly List<Rect> hot = new List<Rect>();
+		/// <summary>True on the frame the pointer is released inside r after being pressed inside it while r was drawn.</summary>
+		static bool Clicked(Rect r) => Player.up && hot.Contains(r) && r.Contains(Player.pointer);
 
 		public static bool Button(Rect position, string text) => Button(position, text, null);
 		public static bool Button(Rect position, string text, GUIStyle style) => Clicked(Draw("Button", position, text, style)) && (changed = true);
@@ -66,7 +69,7 @@ namespace UnityEngine
 		public static float HorizontalSlider(Rect position, float value, float leftValue, float rightValue)
 		{
 			var r = Draw("Slider", position, value.ToString("0.###", CultureInfo.InvariantCulture));
-			if ((Player.held || Player.up) && r.Contains(Player.pressAt) && r.width > 0)
+			if ((Player.held || Player.up) && hot.Contains(r) && r.width > 0)
 			{
 				float v = leftValue + Math.Clamp((Player.pointer.x - r.x) / r.width, 0, 1) * (rightValue - leftValue);
 				if (v != value) { changed = true; value = v; }

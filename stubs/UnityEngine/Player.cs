@@ -57,7 +57,7 @@ namespace UnityEngine
 			objects.Clear(); scripts.Clear(); coroutines.Clear();
 		}
 
-		public static void PointerDown(float x, float y) { pointer = pressAt = new Vector2(x, y); held = down = true; }
+		public static void PointerDown(float x, float y) { pointer = pressAt = new Vector2(x, y); held = down = true; GUI.hot.Clear(); }
 		public static void PointerMove(float x, float y) => pointer = new Vector2(x, y);
 		public static void PointerUp(float x, float y) { pointer = new Vector2(x, y); held = false; up = true; }
 		/// <summary>The touches seen from the next frame on (none outside a pinch).</summary>
@@ -113,7 +113,7 @@ namespace UnityEngine
 			PlayerPrefs.Save();
 		}
 
-		/// <summary>What the last frame showed: GUI controls, enabled GUITextures and GUITexts, enabled renderers with world positions.</summary>
+		/// <summary>What the last frame showed: GUI controls, enabled GUITextures and GUITexts, enabled renderers and cameras with world positions.</summary>
 		public static string Dump()
 		{
 			var sb = new StringBuilder();
@@ -122,6 +122,7 @@ namespace UnityEngine
 				if (c is GUITexture t && t.enabled) sb.AppendLine("GUITexture \"" + c.name + "\" \"" + t.texture?.name + "\"");
 				else if (c is GUIText x && x.enabled) sb.AppendLine("GUIText \"" + c.name + "\" \"" + x.text?.Replace("\n", "\\n") + "\"");
 				else if (c is Renderer r && r.enabled) sb.AppendLine("Renderer \"" + c.name + "\" " + c.transform.position);
+				else if (c is Camera m && m.enabled) sb.AppendLine("Camera \"" + c.name + "\" " + c.transform.position);
 			return sb.ToString();
 		}
 
