@@ -69,7 +69,7 @@ namespace UnityEngine
 		public static float HorizontalSlider(Rect position, float value, float leftValue, float rightValue)
 		{
 			var r = Draw("Slider", position, value.ToString("0.###", CultureInfo.InvariantCulture));
-			if ((Player.held || Player.up) && r.Contains(Player.pressAt) && r.width > 0)
+			if ((Player.held || Player.up) && hot.Contains(r) && r.width > 0)
 			{
 				float v = leftValue + Math.Clamp((Player.pointer.x - r.x) / r.width, 0, 1) * (rightValue - leftValue);
 				if (v != value) { changed = true; value = v; }
