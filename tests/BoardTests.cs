@@ -242,7 +242,6 @@ public class BoardTests
 		TwoPlayer();
 		Play("PawnE2 E4", "PawnD7 D5", "PawnE2 D5");
 		Tap(new Rect(Screen.width - 30, Screen.height - 30, 10, 10));
-		Game.Press("main/UNDO");
 		Game.Press("options/loadsave");
 		Game.Press("load_save/slot1");
 		Game.Press("load_save/BOTTOM_SAVE");
@@ -252,7 +251,6 @@ public class BoardTests
 		Play("PawnC7 C5");
 		At("PawnC7", "C5");
 		Tap(new Rect(Screen.width - 30, Screen.height - 30, 10, 10));
-		Game.Press("main/UNDO");
 		Game.Press("options/loadsave");
 		Game.Press("load_save/slot1_r");
 		Game.Press("load_save/BOTTOM_LOAD");
@@ -274,7 +272,6 @@ public class BoardTests
 		OnePlayer();
 		Play("PawnE2 E4");
 		Player.Quit();
-		Board.BoardMain = null; // a new process starts with no board
 		Game.Restart();
 		Assert.Null(Game.Control("main/1player"));
 		Assert.True(B.computer);

@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -18,11 +20,25 @@ public static class Game
 		Restart(prefs);
 	}
 
-	/// <summary>Starts again on the same settings file, as after quit.</summary>
+	/// <summary>Starts again on the same settings file, as a new process after quit.</summary>
 	public static void Restart(params string[] prefs)
 	{
+		FreshStatics();
 		Program.Start(prefs.SelectMany(p => new[] { "--pref", p }).ToArray());
 	}
+
+	static List<(FieldInfo field, object value)> fresh;
+
+	/// <summary>The game's static fields as a new process has them: taken before the first start, put back at each.</summary>
+	static void FreshStatics()
+	{
+		fresh ??= typeof(Menu).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters)
+			.SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+			.Where(f => !f.IsLiteral && !f.IsInitOnly).Select(f => (f, Copy(f.GetValue(null)))).ToList();
+		foreach (var (field, value) in fresh) field.SetValue(null, Copy(value));
+	}
+
+	static object Copy(object v) => v is ICloneable c && !(v is string) && c.Clone() is var k && k.GetType() == v.GetType() ? k : v;
 
 	public static void Run(params string[] lines)
 	{

@@ -12,10 +12,11 @@ public class MenuTests : IDisposable
 	const string Back = "main/UNDO";
 	GameServer.Server server;
 
-	/// <summary>A fresh process has no board yet; the tests share one process.</summary>
-	public MenuTests() { Board.BoardMain = null; }
-
 	public void Dispose() { server?.Stop(); }
+
+	/// <summary>Networking's static constructor reads the address once per process: set it as a new process would read it.</summary>
+	static void UseServer(string url) =>
+		typeof(Networking).GetField("SERVER_URL", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, url);
 
 	static bool Shows(string name) => Player.Dump().Contains("\"" + name + "\"");
 	static Vector3 Camera => GameObject.Find("Main Camera").transform.position;
@@ -215,9 +216,7 @@ public class MenuTests : IDisposable
 		server.Start(0);
 		string url = "http://127.0.0.1:" + server.Port + "/mobile.php?";
 		Game.Start("GameCenterPlayerId=G:1", "ServerURL=" + url);
-		// Read once per process by Networking's static constructor: set as a new process would read it.
-		typeof(Networking).GetField("SERVER_URL", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, url);
-		Networking.SID = string.Empty;
+		UseServer(url);
 	}
 
 	string JoinNetworkedGame()

@@ -78,9 +78,6 @@ public class OnlineTests
 	{
 		var me = new Peer();
 		Game.Start();
-		// As in a new process: no session yet, and the move poll's clock at 0 as game time is.
-		Server.ExpireSessions();
-		Networking.LatestMoveIntervalTime = 0;
 		LogIn(me.Name, me.Pass);
 		Tab("My Active\nGames");
 		return me;

@@ -80,28 +80,21 @@ public class PeerTests
 	static void BluetoothPage(Action a)
 	{
 		Config.GAME_DEBUG_BLUETOOTH_MENU = 1;
-		try
-		{
-			Game.Press("main/2player");
-			Game.Press("main/online");
-			a();
-		}
-		finally { Config.GAME_DEBUG_BLUETOOTH_MENU = 0; }
+		Game.Press("main/2player");
+		Game.Press("main/online");
+		a();
 	}
 
 	[Fact]
 	public void GameCenterPageWithoutAndWithSignIn()
 	{
+		Game.Start();
 		Config.GAME_DEBUG_GC = Config.GAME_DEBUG_GC_AUTH = 1;
-		try
-		{
-			Game.Start();
-			Game.Press("main/GAMECENTER");
-			Assert.NotNull(Game.Control("Game Center has not been authenticated yet."));
-			Game.Press("main/AUTH");
-			Assert.NotNull(Game.Control("Game Center Player has NOT been authenticated."));
-		}
-		finally { Config.GAME_DEBUG_GC = Config.GAME_DEBUG_GC_AUTH = 0; }
+		Game.Run("frames 1");
+		Game.Press("main/GAMECENTER");
+		Assert.NotNull(Game.Control("Game Center has not been authenticated yet."));
+		Game.Press("main/AUTH");
+		Assert.NotNull(Game.Control("Game Center Player has NOT been authenticated."));
 
 		Game.Start("GameCenterPlayerId=G:ann", "GameCenterAlias=Ann");
 		Assert.True(Config.GameCenterIsAuthenticated);
@@ -224,7 +217,7 @@ public class PeerTests
 			peer.Wait("WiFiBluetoothReceiveHandshake");
 			peer.Send("WiFiBluetoothReceiveHandshake", "1|50");
 			peer.Send("WiFiBluetoothReceiveLoadGame", xml);
-			Until(() => B.isBluetooth && B.colour == Config.PIECE_BTYPE, "the loaded game");
+			Until(() => B != null && B.isBluetooth && B.colour == Config.PIECE_BTYPE, "the loaded game");
 			Assert.Equal(1, B.historyOfMoves.length);
 			Assert.Equal("Your move.", B.turnString);
 			Assert.Empty(Player.Errors);
@@ -325,8 +318,7 @@ public class PeerTests
 		Game.Run("frames 2");
 		Assert.False(Config.GameCenterIsAuthenticated);
 		Config.GAME_DEBUG_GC = 1; // the page then counts the player as signed in, as the plugin does not
-		try { Game.Press("main/GAMECENTER"); }
-		finally { Config.GAME_DEBUG_GC = 0; }
+		Game.Press("main/GAMECENTER");
 		GameCenter.QueueAchievement("Win_with_Rook", 100);
 		Game.Run("wait 13");
 		Assert.Equal("Win_with_Rook", Queued);
