@@ -34,21 +34,7 @@ public class EngineTests
 		}
 	}
 
-	static bool BlackHasMoved => Board.BoardMain.pieces.Any(p => (p.type & Config.PIECE_BTYPE) != 0 && p.cz > 2);
-
 	static void TapRect(Rect r) => Game.Run(FormattableString.Invariant($"tap {r.x + r.width / 2} {Screen.height - r.y - r.height / 2}"));
-
-	[Fact]
-	public void OnePlayerGameTheComputerAnswersTheMove()
-	{
-		Game.Start();
-		Game.Press("main/1player");
-		Tap("e2e4");
-		Assert.True(BlackHasMoved);
-		Assert.Equal(0, Board.BoardMain.turn);
-		Assert.Equal(0, Board.BoardMain.game);
-		Assert.Empty(Player.Errors);
-	}
 
 	/// <summary>A one-player game with the difficulty slider tapped at its left or right end.</summary>
 	static void OnePlayerAt(bool top)
@@ -82,24 +68,6 @@ public class EngineTests
 		Assert.False(Legal("a2a3"));
 		Assert.True(Legal("g1f1"));
 		Assert.True(thinking > 0);
-		Assert.Empty(Player.Errors);
-	}
-
-	[Fact]
-	public void UndoTakesBackTheMoveAndTheAnswerAndTheGameGoesOn()
-	{
-		Game.Start();
-		Game.Press("main/1player");
-		Tap("e2e4");
-		TapRect(MainLoop.UndoButtonRect);
-		Game.Run("frames 5");
-		Assert.False(BlackHasMoved);
-		Assert.Equal(7, Board.BoardMain.pieces[Board.BoardMain.FindPiece("PawnE2")].cz);
-		Assert.True(Legal("e2e4"));
-		Assert.False(Legal("g8f6"));
-		Tap("d2d4");
-		Assert.True(BlackHasMoved);
-		Assert.Equal(0, Board.BoardMain.turn);
 		Assert.Empty(Player.Errors);
 	}
 

@@ -63,7 +63,7 @@ public class PeerTests
 	static string Text(string obj) => GameObject.Find(obj).guiText.text;
 	static string Dialog => Text("GUIT - Text");
 	static Board B => Board.BoardMain;
-	static T Main<T>() where T : Component => (T)GameObject.Find("Main Camera").GetComponent(typeof(T));
+	static T OnMainCamera<T>() where T : Component => (T)GameObject.Find("Main Camera").GetComponent(typeof(T));
 	static FieldInfo F<T>(string name) => typeof(T).GetField(name, BindingFlags.NonPublic | BindingFlags.Static);
 	static string Queued => string.Join(" ", ((Hashtable)F<GameCenter>("QueuedAchievements").GetValue(null)).Keys.Cast<string>().OrderBy(k => k));
 
@@ -246,7 +246,7 @@ public class PeerTests
 		Game.Start("GameCenterPlayerId=" + me);
 		WiFiBluetooth.ShowPeerPicker(slot);
 		F<WiFiBluetooth>("MyRandomCreateGameNumber").SetValue(null, mine);
-		var w = Main<WiFiBluetooth>();
+		var w = OnMainCamera<WiFiBluetooth>();
 		w.PeerConnected(other);
 		w.WiFiBluetoothReceiveHandshake(msg);
 		Assert.Equal(creator, F<WiFiBluetooth>("GameCreator").GetValue(null));
@@ -262,7 +262,7 @@ public class PeerTests
 	public void MatchmakingHandshakeCreator(int mine, string msg, string me, bool creator)
 	{
 		Game.Start("GameCenterPlayerId=" + me);
-		var g = Main<GameCenter>();
+		var g = OnMainCamera<GameCenter>();
 		GameCenter.showMatchmaker();
 		g.receiveMessageHandshake("G:9|1"); // before a match: ignored
 		Assert.NotEqual("G:9", Config.GameCenterOpponentPlayerId);

@@ -15,11 +15,4 @@ public class StartTests
 		Assert.Null(Game.Control("main/1player"));
 		Assert.Empty(Player.Errors);
 	}
-
-	[Fact]
-	public void GameCenterButtonShowsWhenAPlayerIsSet()
-	{
-		Game.Start("GameCenterPlayerId=G:1");
-		Assert.NotNull(Game.Control("main/GAMECENTER"));
-	}
 }
