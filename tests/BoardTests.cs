@@ -8,7 +8,6 @@ public class BoardTests
 {
 	static Board B => Board.BoardMain;
 	static Piece P(string name) => B.pieces.First(p => p.pname == name);
-	static bool Shown(string name) => Player.Dump().Contains("GUITexture \"" + name + "\"");
 
 	static void OnePlayer()
 	{
@@ -42,7 +41,6 @@ public class BoardTests
 	}
 
 	/// <summary>Taps the centre of one of MainLoop's tap rectangles (bottom-left origin, as the mouse).</summary>
-	static void Tap(Rect r) => Game.Run(FormattableString.Invariant($"tap {r.x + r.width / 2} {Screen.height - r.y - r.height / 2}"));
 
 	static string Hist() => string.Join(" ", B.historyOfMoves.Cast<Move>().Select(m => faile.convert_move_coord_to_string(m.fromX, m.fromZ, m.toX, m.toZ, m.promote, false)));
 
@@ -73,7 +71,7 @@ public class BoardTests
 		OnePlayer();
 		Game.Run("tap PawnE2", "wait 1");
 		Assert.NotEqual(0, P("PawnE2").flags & GenericObject.FLAG_SELECTED);
-		Assert.True(Shown("GUI Texture - P - Pawn"));
+		Assert.True(Game.Shows("GUI Texture - P - Pawn"));
 		var dots = Board.MoveDotGOs.Where(g => g.renderer.enabled).Select(g => g.transform.position).OrderBy(v => v.x).ToArray();
 		Assert.Equal(2, dots.Length);
 		Assert.All(dots, v => Assert.Equal(Config.FADE_MOVE_DOTS_HIGH, v.y, 3));
@@ -98,7 +96,7 @@ public class BoardTests
 		At("KnightB8", "C6");
 		Assert.Equal("e2e4 b8c6", Hist());
 		Assert.Equal(0, B.turn);
-		Assert.True(Shown("GUI Texture - Move Indicator You"));
+		Assert.True(Game.Shows("GUI Texture - Move Indicator You"));
 		Assert.True(Time.time - B.timeTurnStart < 1, "the turn clock starts again");
 		Assert.Equal(0, B.pieces.Count(p => (p.flags & GenericObject.FLAG_CYCLING) != 0));
 		Assert.Empty(Player.Errors);
@@ -113,7 +111,7 @@ public class BoardTests
 		Dead("PawnD7");
 		Assert.Equal(P("PawnD7").id, B.lastMoves[1].killedPieceID);
 		Assert.False(P("PawnE2").isKillingOnFinalMove);
-		Assert.True(Shown("GUI Texture - Move Indicator Black"));
+		Assert.True(Game.Shows("GUI Texture - Move Indicator Black"));
 		Assert.Empty(Player.Errors);
 	}
 
@@ -150,14 +148,14 @@ public class BoardTests
 		TwoPlayer();
 		Play("PawnH2 H4", "PawnG7 G5", "PawnH2 G5", "BishopF8 G7", "PawnH2 G6", "KnightG8 F6", "PawnH2 H7", "RookH8 G8", "PawnH2 H8");
 		Assert.True(B.promotionPending);
-		foreach (var s in "BG Title Rook Knight Bishop Queen".Split(' ')) Assert.True(Shown("GUI Texture - Promo - " + s), s);
+		foreach (var s in "BG Title Rook Knight Bishop Queen".Split(' ')) Assert.True(Game.Shows("GUI Texture - Promo - " + s), s);
 		Assert.Equal(0, B.turn);
 		Game.Run("tap PawnA7", "tap SquareA6", "wait 1");
 		Assert.Equal(9, B.historyOfMoves.length);
-		Tap(MainLoop.PromoKnightRect);
+		Game.Tap(MainLoop.PromoKnightRect);
 		Settle();
 		Assert.False(B.promotionPending);
-		Assert.False(Shown("GUI Texture - Promo - Queen"));
+		Assert.False(Game.Shows("GUI Texture - Promo - Queen"));
 		Piece p = P("PawnH2");
 		Assert.Equal(Config.PIECE_WKNIGHT, p.type);
 		Assert.EndsWith("h7h8n", Hist());
@@ -178,7 +176,7 @@ public class BoardTests
 		Play("KnightG1 H3", "KnightB1 A3", "KnightB1 B1", "KnightB1 C3", "KnightG1 G1", "KnightG1 F3", "KnightG1 E5");
 		Assert.EndsWith("c3b2 f3e5 b2a1q", Hist());
 		Assert.False(B.promotionPending);
-		Assert.False(Shown("GUI Texture - Promo - Queen"));
+		Assert.False(Game.Shows("GUI Texture - Promo - Queen"));
 		Assert.Equal(Config.PIECE_BQUEEN, P("PawnD7").type);
 		At("PawnD7", "A1");
 		Dead("RookA1");
@@ -192,12 +190,12 @@ public class BoardTests
 		OnePlayer();
 		Play("PawnE2 E4", "PawnF2 F3", "KingE1 F2", "KingE1 E3");
 		Assert.EndsWith("d5d4", Hist());
-		Assert.True(Shown("GUIT - Check"));
+		Assert.True(Game.Shows("GUIT - Check"));
 		Play("PawnA2 A3");
 		Assert.EndsWith("d5d4", Hist());
 		Play("KingE1 F4");
 		Assert.EndsWith("e3f4 d8d6", Hist());
-		Assert.True(Shown("GUIT - Check"));
+		Assert.True(Game.Shows("GUIT - Check"));
 		Assert.Empty(Player.Errors);
 	}
 
@@ -208,10 +206,10 @@ public class BoardTests
 		Play("PawnF2 F3", "PawnE7 E5", "PawnG2 G4", "QueenD8 H4");
 		Game.Run("wait 1");
 		Assert.Equal(1, B.game);
-		Assert.True(Shown("GUI Texture - Win Black"));
-		Assert.True(Shown("GUI Texture - Click to Continue"));
-		Assert.False(Shown("GUIT - Undo"));
-		Tap(MainLoop.ContinueRect);
+		Assert.True(Game.Shows("GUI Texture - Win Black"));
+		Assert.True(Game.Shows("GUI Texture - Click to Continue"));
+		Assert.False(Game.Shows("GUIT - Undo"));
+		Game.Tap(MainLoop.ContinueRect);
 		Assert.NotNull(Game.Control("main/1player"));
 		Assert.Null(Game.Control("options/loadsave"));
 		Assert.Empty(Player.Errors);
@@ -223,7 +221,7 @@ public class BoardTests
 		OnePlayer();
 		Play("PawnE2 E4", "PawnD2 D4", "KnightG1 F3");
 		Assert.Equal("e2e4 b8c6 d2d4 d7d5 g1f3 d5e4", Hist());
-		Tap(MainLoop.UndoButtonRect);
+		Game.Tap(MainLoop.UndoButtonRect);
 		Assert.Equal("e2e4 b8c6 d2d4 d7d5", Hist());
 		At("KnightG1", "G1");
 		At("PawnD7", "D5");
@@ -241,7 +239,7 @@ public class BoardTests
 	{
 		TwoPlayer();
 		Play("PawnE2 E4", "PawnD7 D5", "PawnE2 D5");
-		Tap(new Rect(Screen.width - 30, Screen.height - 30, 10, 10));
+		Game.Tap(new Rect(Screen.width - 30, Screen.height - 30, 10, 10));
 		Game.Press("options/loadsave");
 		Game.Press("load_save/slot1");
 		Game.Press("load_save/BOTTOM_SAVE");
@@ -250,7 +248,7 @@ public class BoardTests
 		Game.Press("main/UNDO");
 		Play("PawnC7 C5");
 		At("PawnC7", "C5");
-		Tap(new Rect(Screen.width - 30, Screen.height - 30, 10, 10));
+		Game.Tap(new Rect(Screen.width - 30, Screen.height - 30, 10, 10));
 		Game.Press("options/loadsave");
 		Game.Press("load_save/slot1_r");
 		Game.Press("load_save/BOTTOM_LOAD");
@@ -334,7 +332,7 @@ public class BoardTests
 		Dead("PawnE7");
 		Assert.Equal((P("QueenD1").id, P("PawnE7").id), (B.lastMoves[1].pieceID, B.lastMoves[1].killedPieceID));
 		Assert.Equal(0, B.GetCollisionGridValue(8, 4));
-		Assert.True(Shown("GUIT - Check"));
+		Assert.True(Game.Shows("GUIT - Check"));
 		Assert.Equal(0, Enumerable.Range(1, 8).Count(i => GameObject.Find("AttackDot" + i).renderer.enabled));
 		// The knight takes the queen back: the first killer dies in its turn.
 		Play("KnightB8 E5");
@@ -349,14 +347,14 @@ public class BoardTests
 	{
 		TwoPlayer();
 		Play("PawnE2 E4", "PawnD7 D5", "PawnE2 D5");
-		Tap(MainLoop.UndoButtonRect);
+		Game.Tap(MainLoop.UndoButtonRect);
 		At("PawnE2", "E4");
 		At("PawnD7", "D5");
 		Assert.True(P("PawnD7").go.renderer.enabled);
 		Assert.Equal(0, B.turn);
 		Assert.Equal("e2e4 d7d5", Hist());
 		Play("KnightG1 F3", "PawnE7 E6", "BishopF1 C4", "KnightG8 F6", "KingE1 G1");
-		Tap(MainLoop.UndoButtonRect);
+		Game.Tap(MainLoop.UndoButtonRect);
 		At("KingE1", "E1");
 		At("RookH1", "H1");
 		Assert.Equal(0, B.GetCollisionGridValue(6, 8) | B.GetCollisionGridValue(7, 8));
@@ -373,7 +371,7 @@ public class BoardTests
 	{
 		TwoPlayer();
 		Play("PawnH2 H4", "PawnG7 G5", "PawnH2 G5", "BishopF8 G7", "PawnH2 G6", "KnightG8 F6", "PawnH2 H7", "RookH8 G8", "PawnH2 H8");
-		Tap(MainLoop.PromoKnightRect);
+		Game.Tap(MainLoop.PromoKnightRect);
 		Settle();
 		Play("PawnE7 E5");
 		Assert.False(Board.LoadGameExists("T"));

@@ -34,8 +34,6 @@ public class EngineTests
 		}
 	}
 
-	static void TapRect(Rect r) => Game.Run(FormattableString.Invariant($"tap {r.x + r.width / 2} {Screen.height - r.y - r.height / 2}"));
-
 	/// <summary>A one-player game with the difficulty slider tapped at its left or right end.</summary>
 	static void OnePlayerAt(bool top)
 	{
@@ -79,7 +77,7 @@ public class EngineTests
 		Game.Press("main/2playerlocal");
 		Tap("a2a4 b7b5 a4b5 a7a6 b5a6 c8b7 a6b7 b8c6 b7a8");
 		Assert.True(Board.BoardMain.promotionPending);
-		TapRect(MainLoop.PromoKnightRect);
+		Game.Tap(MainLoop.PromoKnightRect);
 		Tap("e7e6 a8b6");
 		Piece n = Board.BoardMain.pieces[Board.BoardMain.FindPiece(2, 3)];
 		Assert.Equal(Config.PIECE_KNIGHT | Config.PIECE_WTYPE, n.type);

@@ -45,6 +45,12 @@ public static class Game
 		foreach (var l in lines) Program.Run(l);
 	}
 
+	/// <summary>Taps the centre of one of MainLoop's rectangles, which are in Input's bottom-left origin.</summary>
+	public static void Tap(Rect r) => Run(FormattableString.Invariant($"tap {r.x + r.width / 2} {Screen.height - r.y - r.height / 2}"));
+
+	/// <summary>True when the last frame showed the object or control of that name.</summary>
+	public static bool Shows(string name) => Player.Dump().Contains("\"" + name + "\"");
+
 	public static DrawnControl Control(string text) => Player.Drawn.FirstOrDefault(c => c.Text == text);
 
 	/// <summary>Taps the centre of the control drawn last frame with that text or background.</summary>

@@ -18,7 +18,6 @@ public class MenuTests : IDisposable
 	static void UseServer(string url) =>
 		typeof(Networking).GetField("SERVER_URL", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, url);
 
-	static bool Shows(string name) => Player.Dump().Contains("\"" + name + "\"");
 	static Vector3 Camera => GameObject.Find("Main Camera").transform.position;
 	static void Tap(int x, int y) => Game.Run("tap " + x + " " + y);
 	static void Press(params string[] texts) { foreach (var t in texts) Game.Press(t); }
@@ -53,7 +52,7 @@ public class MenuTests : IDisposable
 	{
 		Game.Start();
 		Press("main/options", "options/boards", "colours/board_type_2", "colours/black", Back, Back, "main/1player");
-		Assert.True(Shows("Board_2") && !Shows("Board_1"));
+		Assert.True(Game.Shows("Board_2") && !Game.Shows("Board_1"));
 		Assert.Equal("pawn_4", Texture("PawnE2"));
 		Assert.True(Camera.x > 0, "the player of black looks from black's side");
 		Tap(460, 20);
@@ -61,7 +60,7 @@ public class MenuTests : IDisposable
 		Assert.Null(Game.Control("colours/black_r"));
 		Press("colours/board_type_4");
 		Assert.Equal("pawn_8", Texture("PawnE2"));
-		Assert.True(Shows("Board_4") && !Shows("Board_2"));
+		Assert.True(Game.Shows("Board_4") && !Game.Shows("Board_2"));
 		Press(Back, "options/quit");
 		Player.Quit();
 		Game.Restart();
@@ -84,7 +83,7 @@ public class MenuTests : IDisposable
 		Press("options/quit");
 		Player.Quit();
 		Game.Restart();
-		Assert.True(Shows("GUIT - 2D") && !Shows("GUIT - 3D"));
+		Assert.True(Game.Shows("GUIT - 2D") && !Game.Shows("GUIT - 3D"));
 		Press("main/options", "options/boards");
 		Assert.NotNull(Game.Control("colours/2pl_autorotate_r"));
 		Press(Back, "options/sound");
@@ -122,12 +121,12 @@ public class MenuTests : IDisposable
 		Tap(460, 80);
 		Assert.True(Camera2PlayerRotate.CameraIsRotating());
 		Game.Run("wait 2");
-		Assert.True(Shows("GUIT - 2D"));
+		Assert.True(Game.Shows("GUIT - 2D"));
 		Assert.Equal(30, Camera.y, 1);
 		Assert.Equal(0, Camera.x, 1);
 		Tap(460, 80);
 		Game.Run("wait 2");
-		Assert.True(Shows("GUIT - 3D"));
+		Assert.True(Game.Shows("GUIT - 3D"));
 		Assert.Equal(-21.2f, Camera.x, 1);
 	}
 
@@ -151,13 +150,13 @@ public class MenuTests : IDisposable
 	{
 		Game.Start("SETTING_AUTO_ROTATE=1");
 		Press("main/2player", "main/2playerlocal");
-		Assert.True(Shows("GUI Texture - Move Indicator White"));
+		Assert.True(Game.Shows("GUI Texture - Move Indicator White"));
 		Game.Run("tap PawnE2", "tap SquareE4", "wait 3");
-		Assert.True(Shows("GUI Texture - Move Indicator Black") && !Shows("GUI Texture - Move Indicator White"));
+		Assert.True(Game.Shows("GUI Texture - Move Indicator Black") && !Game.Shows("GUI Texture - Move Indicator White"));
 		Assert.Equal(21.2f, Camera.x, 1);
 		Tap(460, 20);
 		Press("options/quit", "main/1player");
-		Assert.True(Shows("GUI Texture - Move Indicator You"));
+		Assert.True(Game.Shows("GUI Texture - Move Indicator You"));
 	}
 
 	[Fact]
@@ -168,11 +167,11 @@ public class MenuTests : IDisposable
 		Game.Run("tap PawnE2", "tap SquareE4", "wait 2");
 		Player.Quit();
 		Game.Restart("STATIC_SAVE_CHESS_chessTime=0", "STATIC_SAVE_CHESS_whiteTime=60", "STATIC_SAVE_CHESS_blackTime=5");
-		Assert.True(Shows("GUI Texture - Move Indicator Black"));
+		Assert.True(Game.Shows("GUI Texture - Move Indicator Black"));
 		Game.Run("wait 3");
 		Assert.Equal(0, Board.BoardMain.game);
 		Game.Run("wait 3");
-		Assert.True(Shows("GUI Texture - Win White") && Shows("GUI Texture - Click to Continue"));
+		Assert.True(Game.Shows("GUI Texture - Win White") && Game.Shows("GUI Texture - Click to Continue"));
 		Tap(240, 180);
 		Assert.NotNull(Game.Control("main/1player"));
 	}
@@ -253,20 +252,20 @@ public class MenuTests : IDisposable
 		string sid = JoinNetworkedGame();
 		Opponent(sid + "action=drawgame&gameid=1");
 		Game.Run("wait 16");
-		Assert.True(Shows("GUIT - Yes") && Shows("GUIT - No"));
+		Assert.True(Game.Shows("GUIT - Yes") && Game.Shows("GUIT - No"));
 		Tap(300, 185);
-		Assert.False(Shows("GUIT - MsgBox"));
+		Assert.False(Game.Shows("GUIT - MsgBox"));
 		Game.Run("wait 2");
 		Assert.Equal(0, Board.BoardMain.game);
 		Opponent(sid + "action=drawgame&gameid=1");
 		Game.Run("wait 16");
 		Tap(179, 185);
-		Assert.True(Shows("GUI Texture - Win Stalemate"));
+		Assert.True(Game.Shows("GUI Texture - Win Stalemate"));
 		server.Stop();
 		Game.Run("tap 456 256", "type hi", "wait 1");
-		Assert.True(Shows("GUIT - OK"));
+		Assert.True(Game.Shows("GUIT - OK"));
 		Tap(240, 185);
-		Assert.False(Shows("GUIT - MsgBox"));
+		Assert.False(Game.Shows("GUIT - MsgBox"));
 	}
 
 	[Fact]
@@ -275,7 +274,7 @@ public class MenuTests : IDisposable
 		JoinNetworkedGame();
 		Tap(456, 256);
 		Game.Run("type ", "wait 1");
-		Assert.False(Shows("GUIT - MsgBox"));
+		Assert.False(Game.Shows("GUIT - MsgBox"));
 		Game.Run("type hello", "wait 1");
 		Assert.Contains("> hello", GameObject.Find("GUIT - Chat Text").guiText.text);
 	}
@@ -386,6 +385,6 @@ public class MenuTests : IDisposable
 		b.timeTurnStart = Time.time;
 		Game.Run("wait 3");
 		Assert.Equal(1, b.game);
-		Assert.True(Shows("GUI Texture - Win Black"));
+		Assert.True(Game.Shows("GUI Texture - Win Black"));
 	}
 }
