@@ -1911,7 +1911,8 @@ public class Board
             {
                 GameObject go2 = GameObject.Find("SoundMove(Clone)");
                 if (go2 == null) break;
-                if (!go2.audio.isPlaying) GameObject.Destroy(go2);
+                // Destroy takes effect at the frame's end: the copy is renamed so that Find moves on.
+                if (!go2.audio.isPlaying) { go2.name = string.Empty; GameObject.Destroy(go2); }
             }
             if (sound == Config.SOUND_MOVE && go.audio.isPlaying) go = Pieces.CopyObject(go);
             go.audio.Play();

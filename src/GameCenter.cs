@@ -121,12 +121,15 @@ public partial class GameCenter : MonoBehaviour
 					Board.Log("Sending achievement '" + SendingAchievementKey + "' to the Game Center.");
 					v = Misc.GetIntFromString(QueuedAchievements[SendingAchievementKey].ToString());
 					Board.DLog("reportachievement: " + SendingAchievementKey + ", v=" + v);
-					// A stored value of 0 is never reported and stays in the queue. The flag is
-					// released so the loop does not stall on it.
+					// A stored value of 0 is never reported; it leaves the queue and the flag is
+					// released, so the entries behind it are still sent.
 					if(v != 0)
 						GameCenterBinding.reportAchievement(SendingAchievementKey,(float)v);
-					else
+					else {
+						QueuedAchievements.Remove(SendingAchievementKey);
+						SaveQueuedAchievements();
 						SendingAchievement = false;
+					}
 				}
 				else
 					SendingAchievement = false;

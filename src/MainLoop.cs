@@ -120,8 +120,7 @@ public class MainLoop : MonoBehaviour
 		myTransform = base.transform;
 		Config.IS_VARIABLE_RESOLUTION = true;
 		Application.targetFrameRate = 60;
-		// The buffer length is fixed here from SwipeInXSamplingCount. That value must stay at 3 or
-		// more, or the swipe index in GetInput goes out of range.
+		// The buffer length is fixed here from SwipeInXSamplingCount.
 		touchLastAverageDiffForX = (float[])new UnityScript.Lang.Array(SwipeInXSamplingCount).ToBuiltin(typeof(float));
 		Board.Init();
 		Misc.InitRandomSeed();
@@ -452,13 +451,12 @@ public class MainLoop : MonoBehaviour
 					}
 				}
 			}
-			// Only slots 0 to 2 are ever written, because the index wraps after 2. Slots at 3 and
-			// above stay at whatever StopBoardSpin left, normally zero. The spin average below
-			// still divides by SwipeInXSamplingCount (5 by default), so three samples of 10 give a
-			// velocity of 30/5 = 6.
+			// The last SwipeInXSamplingCount (5 by default) horizontal deltas are kept in a ring;
+			// the spin average below divides by the same count, so five samples of 10 give a
+			// velocity of 10.
 			touchLastAverageDiffForX[swipeXCount] = mouseDelta.x;
 			swipeXCount = checked(swipeXCount + 1);
-			if (swipeXCount > 2)
+			if (swipeXCount >= SwipeInXSamplingCount)
 			{
 				swipeXCount = 0;
 			}

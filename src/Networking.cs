@@ -1403,7 +1403,7 @@ public class Networking : MonoBehaviour
 				object current = enumerator2.Current;
 				text = RuntimeServices.op_Addition(text, RuntimeServices.op_Addition(print_r(current, checked(d + 1)), ", "));
 			}
-			text = RuntimeServices.op_Addition(text, " }");
+			text = RuntimeServices.op_Addition(text, " ]");
 		}
 		return text;
 	}

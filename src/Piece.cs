@@ -56,7 +56,7 @@ public class Piece : GenericObject {
 					Board.SetLastMoveSquares();
 					Menu.instance.MenuInGameCheck.enabled = Pieces.InCheck();
 				} else {
-					dir = moves[nmoves-1];
+					dir = moves[nmoves-1] & 0xFF;
 					// Rewinds the callback trigger by one animation length so the callback fires
 					// again for the next queued move.
 					animCallbackTrigger -= (animTo + 1);

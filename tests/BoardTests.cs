@@ -99,6 +99,14 @@ public class BoardTests
 		Assert.True(Game.Shows("GUI Texture - Move Indicator You"));
 		Assert.True(Time.time - B.timeTurnStart < 1, "the turn clock starts again");
 		Assert.Equal(0, B.pieces.Count(p => (p.flags & GenericObject.FLAG_CYCLING) != 0));
+		// A knight's two steps: the second starts in the same direction, without the step's height marker.
+		Game.Run("tap KnightG1", "tap SquareF3");
+		Piece n = P("KnightG1");
+		int dir = n.dir;
+		while (n.nmoves == 2) Game.Run("frames 1");
+		Assert.Equal(dir, n.dir);
+		Settle();
+		At("KnightG1", "F3");
 		Assert.Empty(Player.Errors);
 	}
 

@@ -320,13 +320,15 @@ public class PeerTests
 		Config.GAME_DEBUG_GC = 1; // the page then counts the player as signed in, as the plugin does not
 		Game.Press("main/GAMECENTER");
 		GameCenter.QueueAchievement("Win_with_Rook", 100);
+		GameCenter.QueueAchievement("Win_with_Pawn", 0); // a value of 0 is never reported: it must not hold up the rest
 		Game.Run("wait 13");
-		Assert.Equal("Win_with_Rook", Queued);
+		Assert.Contains("Win_with_Rook", Queued);
 		Assert.False(GameCenter.IsAchievementCompleted("Win_with_Rook"));
 
 		Game.Restart("GameCenterPlayerId=G:retry"); // signed in again: the queue comes back from the settings
-		Game.Run("wait 7");
+		Game.Run("wait 13");
 		Assert.Equal("", Queued);
 		Assert.True(GameCenter.IsAchievementCompleted("Win_with_Rook"));
+		Assert.False(GameCenter.IsAchievementCompleted("Win_with_Pawn"));
 	}
 }
