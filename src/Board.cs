@@ -688,13 +688,14 @@ public class Board
     public virtual void RemovePromotedClones ()
     {
         for (int i = 0; i < pieces.Length; i++) if (pieces[i] != null && pieces[i].goBeforePromotion != null) {
-            // The object is moved below the board and hidden first, because Destroy does not take
-            // effect until the end of the frame.
+            // The object is moved below the board, hidden and renamed first, because Destroy does
+            // not take effect until the end of the frame and the new game finds pieces by name.
             float y = Config.SIX_FEET_UNDER;
             Vector3 v = pieces[i].go.transform.position;
             v.y = y;
             pieces[i].go.transform.position = v;
             EnableMeshRenderer(pieces[i].go, false);
+            pieces[i].go.name = string.Empty;
             GameObject.Destroy(pieces[i].go);
             pieces[i].goBeforePromotion = null;
             pieces[i].typeBeforePromotion = 0;
@@ -1407,6 +1408,7 @@ public class Board
     {
         int i = 0;
 
+        int wasCycling = cycling;
         cycling |= GenericObject.FLAG_CYCLING;
         PlayerPrefs.SetInt("SAVE_GAME_" + saveName, (1));
         
@@ -1492,7 +1494,7 @@ public class Board
             PlayerPrefs.SetInt(saveName + "_move" + i + "_tz", mv.toZ);
             PlayerPrefs.SetInt(saveName + "_move" + i + "_promote", mv.promote);
         }
-        cycling = Misc.XOR(cycling, GenericObject.FLAG_CYCLING);
+        cycling = wasCycling;
     }
     
     public virtual bool Load (String saveName)
@@ -1620,6 +1622,8 @@ public class Board
             // capture animation will not finish.
             if (pieces[i].isKillingOnFinalMove) RemovePiece(pieces[i].isKillingPieceID);
             if ((pieces[i].flags & GenericObject.FLAG_DEAD) != 0) {
+                // A taken piece keeps its promoted kind too, for an undo that brings it back.
+                if (pieces[i].type != PlayerPrefs.GetInt(saveName + "_piece" + i + "_type")) Pieces.PromotePiece(pieces[i], PlayerPrefs.GetInt(saveName + "_piece" + i + "_type"));
                 RemovePiece(pieces[i].id);
             } else {
                 EnableMeshRenderer(pieces[i].go, true);

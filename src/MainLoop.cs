@@ -464,6 +464,7 @@ public class MainLoop : MonoBehaviour
 			{
 				// A click fires only when the button was pressed and the release also lands inside
 				// the same rectangle.
+				bool messageBoxWasUp = Menu.MessageBoxEnabled();
 				MBDown = false;
 				if (Menu.MessageBoxEnabled())
 				{
@@ -530,8 +531,8 @@ public class MainLoop : MonoBehaviour
 				}
 				// A release within 0.25 seconds of the press counts as a tap. Only a tap picks a
 				// square or presses Continue, so a longer drag that rotates the board never
-				// selects anything.
-				if (!(Time.time - MBInitialTimeClicked >= 0.25f))
+				// selects anything; nor does a tap while a message box was up.
+				if (!messageBoxWasUp && !(Time.time - MBInitialTimeClicked >= 0.25f))
 				{
 					if (Board.BoardMain != null && Board.BoardMain.game == 0 && (Board.BoardMain.cycling & GenericObject.FLAG_CYCLING) == 0 && !faile.SearchRootOn)
 					{

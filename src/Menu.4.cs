@@ -322,8 +322,9 @@ public partial class Menu:MonoBehaviour {
 		ShowBackButton();
 		if (GUI.changed) Board.PlaySound(Config.SOUND_FORWARD);
 		// Outside that branch, details are saved only when the name or password text actually
-		// changed this frame.
-		if (GUI.changed) if (lastUN!=Networking.PlayerName ||lastPW!=Networking.PlayerPass) Networking.SaveDetails();
+		// changed this frame; the session of the old details is then dropped, so the next request
+		// logs in with the new ones.
+		if (GUI.changed) if (lastUN!=Networking.PlayerName ||lastPW!=Networking.PlayerPass) { Networking.SaveDetails(); Networking.SID = string.Empty; }
 		GUI.skin = skin;
 	}
 	

@@ -288,7 +288,8 @@ public class Networking : MonoBehaviour
 		Board.Log(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("HandleNetworkError: type=", task), ", error="), error));
 		if (error == ERROR_SERVER_LOGIN || error == ERROR_CUSTOM_LOGIN)
 		{
-			QueuedTask = task;
+			// A request with no task (-1, the poll) leaves a queued one in place.
+			if (task > 0) QueuedTask = task;
 			RequestLogin();
 		}
 		else

@@ -147,6 +147,18 @@ public class OnlineTests
 	}
 
 	[Fact]
+	public void ChangedLoginDetailsAreLoggedInAgain()
+	{
+		Enter();
+		Game.Press("main/UNDO");
+		Game.Press("main/login_register");
+		Game.Run("tap 145 123", "type x");
+		Game.Press("Login!");
+		Game.Run("wait 8");
+		Assert.NotNull(Game.Control("Login max attempts reached."));
+	}
+
+	[Fact]
 	public void LobbyTabsShowTheirListsAndPages()
 	{
 		Enter();
@@ -218,6 +230,21 @@ public class OnlineTests
 	}
 
 	[Fact]
+	public void AMoveSentWithAPollOnAnExpiredSessionIsSentAfterTheLogin()
+	{
+		var (me, peer, id) = Joined();
+		Assert.Equal("true", peer.Get("action=move&gameid=" + id + "&from=e2&to=e4", "MOVE"));
+		Game.Run("wait 6");
+		int poll = Networking.LatestMoveIntervalTime;
+		while (Networking.LatestMoveIntervalTime == poll) Game.Run("frames 1");
+		Game.Run("wait 4", "tap PawnE7", "tap SquareE5");
+		Server.ExpireSessions(); // the move goes out on the next poll's tick
+		Game.Run("wait 4");
+		string sid = Peer.Ask("", "action=login&user=" + peer.Name + "&pass=" + peer.Pass).GetValue("SERVER>0>RESPONSE>0>SID>0>_text");
+		Assert.Equal("e7e5", Peer.Ask(sid, "action=getnewmove&gameid=" + id).GetValue("SERVER>0>RESPONSE>0>NEWMOVE>0>MOVENOCOMMA>0>_text"));
+	}
+
+	[Fact]
 	public void ChatGoesBothWays()
 	{
 		var (me, peer, id) = Joined();
@@ -232,9 +259,12 @@ public class OnlineTests
 	public void DrawOfferedDeclinedThenOfferedAgainAndAccepted()
 	{
 		var (me, peer, id) = Joined();
+		Assert.Equal("true", peer.Get("action=move&gameid=" + id + "&from=e2&to=e4", "MOVE"));
 		Assert.Equal("true", peer.Get("action=drawgame&gameid=" + id, "DRAW"));
 		Game.Run("wait 6");
 		Assert.Equal("A draw has been offered.\nDo you accept?", GameObject.Find("GUIT - Text").guiText.text);
+		Game.Run("tap PawnE7", "tap SquareE5", "wait 1"); // the board takes no tap while the question is up
+		Assert.Equal("PawnE7", At("e7"));
 		Game.Run("tap 291 190", "wait 2");
 		Assert.Equal("", peer.Get("action=getnewmove&gameid=" + id, "DRAWCODE"));
 		DrawResignPage();
