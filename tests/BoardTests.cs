@@ -273,29 +273,6 @@ public class BoardTests
 	}
 
 	[Fact]
-	public void ASaveDuringACaptureKeepsTheBoardBusyAndTheTakenPromotedPieceComesBackByUndo()
-	{
-		TwoPlayer();
-		Play("PawnH2 H4", "PawnG7 G5", "PawnH2 G5", "BishopF8 G7", "PawnH2 G6", "KnightG8 F6", "PawnH2 H7", "RookH8 G8", "PawnH2 H8");
-		Game.Tap(MainLoop.PromoKnightRect);
-		Settle();
-		Game.Run("tap RookH8", "tap SquareH8", "frames 2");
-		Game.Tap(new Rect(Screen.width - 30, Screen.height - 30, 10, 10));
-		Game.Press("options/loadsave");
-		Game.Press("load_save/slot1");
-		Game.Press("load_save/BOTTOM_SAVE");
-		Assert.NotEqual(0, B.cycling & GenericObject.FLAG_CYCLING); // the rook is still on its way
-		Game.Press("load_save/slot1_r");
-		Game.Press("load_save/BOTTOM_LOAD");
-		Game.Run("wait 1");
-		Dead("PawnH2");
-		Game.Tap(MainLoop.UndoButtonRect);
-		Assert.Equal(Config.PIECE_WKNIGHT, P("PawnH2").type);
-		At("PawnH2", "H8");
-		Assert.Empty(Player.Errors);
-	}
-
-	[Fact]
 	public void AnUnfinishedGameComesBackAfterQuit()
 	{
 		OnePlayer();
@@ -422,6 +399,17 @@ public class BoardTests
 		Assert.False(P("PawnH2").goBeforePromotion.renderer.enabled);
 		// The engine replayed the moves: the knight on h8 may go to g6, the pawn on h7 is gone.
 		Assert.True(Can("PawnH2", "G6", true));
+		// Saved while the rook takes the knight: the board stays busy; an undo after the load brings the knight back.
+		Play("PawnA2 A3");
+		Game.Run("tap RookH8", "tap SquareH8", "frames 2");
+		B.Save("T");
+		Assert.NotEqual(0, B.cycling & GenericObject.FLAG_CYCLING);
+		Board.LoadGame(Config.GI_GAME_ONEPLAYER, 0);
+		Assert.True(B.Load("T"));
+		Dead("PawnH2");
+		Game.Tap(MainLoop.UndoButtonRect);
+		Assert.Equal(Config.PIECE_WKNIGHT, P("PawnH2").type);
+		At("PawnH2", "H8");
 		Assert.True(Board.DeleteSavedGame("T"));
 		Assert.False(Board.LoadGameExists("T"));
 		Assert.Empty(Player.Errors);
