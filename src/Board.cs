@@ -1621,9 +1621,10 @@ public class Board
             // A piece that was moving in to capture has its target removed now, because the
             // capture animation will not finish.
             if (pieces[i].isKillingOnFinalMove) RemovePiece(pieces[i].isKillingPieceID);
+            int savedType = PlayerPrefs.GetInt(saveName + "_piece" + i + "_type");
             if ((pieces[i].flags & GenericObject.FLAG_DEAD) != 0) {
                 // A taken piece keeps its promoted kind too, for an undo that brings it back.
-                if (pieces[i].type != PlayerPrefs.GetInt(saveName + "_piece" + i + "_type")) Pieces.PromotePiece(pieces[i], PlayerPrefs.GetInt(saveName + "_piece" + i + "_type"));
+                if (pieces[i].type != savedType) Pieces.PromotePiece(pieces[i], savedType);
                 RemovePiece(pieces[i].id);
             } else {
                 EnableMeshRenderer(pieces[i].go, true);
@@ -1650,7 +1651,7 @@ public class Board
                 scale.z = 1.0f;
                 pieces[i].go.transform.localScale = scale;
                 pieces[i].go.renderer.transform.rotation = pieces[i].originalRotation;
-                if (pieces[i].type != PlayerPrefs.GetInt(saveName + "_piece" + i + "_type")) Pieces.PromotePiece(pieces[i], PlayerPrefs.GetInt(saveName + "_piece" + i + "_type"));
+                if (pieces[i].type != savedType) Pieces.PromotePiece(pieces[i], savedType);
             }
         }
         promotionPending = keepPromoting;

@@ -466,7 +466,7 @@ public class MainLoop : MonoBehaviour
 				// the same rectangle.
 				bool messageBoxWasUp = Menu.MessageBoxEnabled();
 				MBDown = false;
-				if (Menu.MessageBoxEnabled())
+				if (messageBoxWasUp)
 				{
 					if (Menu.IsYesNoButtonDown(true) && YesButtonRect.Contains(mousePosition))
 					{

@@ -29,6 +29,9 @@ public class BoardTests
 			|| B.computer && (B.turn == 0) != (B.colour == Config.PIECE_WTYPE)); i++) Game.Run("frames 1");
 	}
 
+	/// <summary>White's h-pawn takes its way to h8, where it waits for the choice.</summary>
+	static readonly string[] ToPromotion = { "PawnH2 H4", "PawnG7 G5", "PawnH2 G5", "BishopF8 G7", "PawnH2 G6", "KnightG8 F6", "PawnH2 H7", "RookH8 G8", "PawnH2 H8" };
+
 	/// <summary>Each move "PawnE2 E4": tap the piece, tap the square.</summary>
 	static void Play(params string[] moves)
 	{
@@ -154,7 +157,7 @@ public class BoardTests
 	public void PromotionOffersTheChoiceAndGivesThePieceTapped()
 	{
 		TwoPlayer();
-		Play("PawnH2 H4", "PawnG7 G5", "PawnH2 G5", "BishopF8 G7", "PawnH2 G6", "KnightG8 F6", "PawnH2 H7", "RookH8 G8", "PawnH2 H8");
+		Play(ToPromotion);
 		Assert.True(B.promotionPending);
 		foreach (var s in "BG Title Rook Knight Bishop Queen".Split(' ')) Assert.True(Game.Shows("GUI Texture - Promo - " + s), s);
 		Assert.Equal(0, B.turn);
@@ -378,7 +381,7 @@ public class BoardTests
 	public void SaveAndLoadRoundTrip()
 	{
 		TwoPlayer();
-		Play("PawnH2 H4", "PawnG7 G5", "PawnH2 G5", "BishopF8 G7", "PawnH2 G6", "KnightG8 F6", "PawnH2 H7", "RookH8 G8", "PawnH2 H8");
+		Play(ToPromotion);
 		Game.Tap(MainLoop.PromoKnightRect);
 		Settle();
 		Play("PawnE7 E5");
