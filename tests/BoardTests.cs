@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The pieces that move: each job played from the start program, then the rules they rest on.</summary>
+/// <summary>Moves played from the start program, then the rules they rest on.</summary>
 public class BoardTests
 {
 	static Board B => Board.BoardMain;

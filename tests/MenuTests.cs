@@ -6,7 +6,7 @@ using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Issue 6: the menu pages, the kept options, the in-game buttons, clocks and camera views.</summary>
+/// <summary>The menu pages, the kept options, the in-game buttons, clocks and camera views.</summary>
 public class MenuTests : IDisposable
 {
 	const string Back = "main/UNDO";
@@ -298,7 +298,7 @@ public class MenuTests : IDisposable
 		Assert.NotNull(Game.Control("Game list retrieved (showing 15 - 16 of 20)."));
 	}
 
-	// The rules the jobs rest on.
+	// The rules the pages rest on.
 
 	[Fact]
 	public void LobbyPaginationSums()
