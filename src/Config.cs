@@ -173,7 +173,7 @@ public class Config : MonoBehaviour {
             String[] entry = (String[])Config.GAME_MAKE_MOVES[i];
             if (entry == null || entry.Length == 0) {
             } else if (entry[0] == s) return entry;
-            i = checked(i+1);
+            i = i+1;
         }
         return null;
     }
