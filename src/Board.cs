@@ -1522,11 +1522,11 @@ public class Board
         turn = PlayerPrefs.GetInt(saveName + "_turn");
         turnString = PlayerPrefs.GetString(saveName + "_turnString");
         game = PlayerPrefs.GetInt(saveName + "_game");
-        demo = (PlayerPrefs.GetInt(saveName + "_demo") == 1 ? true : false);
-        networked = (PlayerPrefs.GetInt(saveName + "_networked") == 1 ? true : false);
+        demo = (PlayerPrefs.GetInt(saveName + "_demo") == 1);
+        networked = (PlayerPrefs.GetInt(saveName + "_networked") == 1);
         networkedGameId = PlayerPrefs.GetString(saveName + "_networkedGameId");
         networkedGameResigned = false;
-        computer = (PlayerPrefs.GetInt(saveName + "_computer") == 1 ? true : false);
+        computer = (PlayerPrefs.GetInt(saveName + "_computer") == 1);
         comptype = PlayerPrefs.GetInt(saveName + "_comptype");
         computerLevel = PlayerPrefs.GetInt(saveName + "_computerLevel");
         colour = PlayerPrefs.GetInt(saveName + "_colour");
@@ -1535,7 +1535,7 @@ public class Board
         is2PlayerLocal = !networked && !computer;
         isBluetooth = false;
         // A saved game with a result is marked as loaded to completion.
-        gameLoadedToCompletion = (game == 0 ? false : true);
+        gameLoadedToCompletion = !(game == 0);
         checkedAchievementsAfterGame = false;
         Pieces.LastMoveFromCX = PlayerPrefs.GetInt(saveName + "_lastMoveFromCX");
         Pieces.LastMoveFromCZ = PlayerPrefs.GetInt(saveName + "_lastMoveFromCZ");
@@ -1557,30 +1557,30 @@ public class Board
 
         // i equals lastMoves.Length after the loop, so this checks the most recent undo slot.
         Menu.SetUndoButton(lastMoves[(i - 1)].pieceID != -1);
-        promotionPending = (PlayerPrefs.GetInt(saveName + "_promotionPending") == 1 ? true : false);
+        promotionPending = (PlayerPrefs.GetInt(saveName + "_promotionPending") == 1);
         promotionPiece = PlayerPrefs.GetInt(saveName + "_promotionPiece");
 
-        Pieces.EnPassant = (PlayerPrefs.GetInt(saveName + "_enPassant") == 1 ? true : false);
+        Pieces.EnPassant = (PlayerPrefs.GetInt(saveName + "_enPassant") == 1);
         Pieces.EnPassantCX = PlayerPrefs.GetInt(saveName + "_enPassantCX");
         Pieces.EnPassantCZ = PlayerPrefs.GetInt(saveName + "_enPassantCZ");
         Menu.ShowPromotion(promotionPending);
-        Pieces.CastlingRookA8Moved = (PlayerPrefs.GetInt(saveName + "_castlingRookA8Moved") == 1 ? true : false);
-        Pieces.CastlingRookH8Moved = (PlayerPrefs.GetInt(saveName + "_castlingRookH8Moved") == 1 ? true : false);
-        Pieces.CastlingKingE8Moved = (PlayerPrefs.GetInt(saveName + "_castlingKingE8Moved") == 1 ? true : false);
-		Pieces.CastlingRookA1Moved = (PlayerPrefs.GetInt(saveName + "_castlingRookA1Moved") == 1 ? true : false);
-        Pieces.CastlingRookH1Moved = (PlayerPrefs.GetInt(saveName + "_castlingRookH1Moved") == 1 ? true : false);
-        Pieces.CastlingKingE1Moved = (PlayerPrefs.GetInt(saveName + "_castlingKingE1Moved") == 1 ? true : false);
+        Pieces.CastlingRookA8Moved = (PlayerPrefs.GetInt(saveName + "_castlingRookA8Moved") == 1);
+        Pieces.CastlingRookH8Moved = (PlayerPrefs.GetInt(saveName + "_castlingRookH8Moved") == 1);
+        Pieces.CastlingKingE8Moved = (PlayerPrefs.GetInt(saveName + "_castlingKingE8Moved") == 1);
+		Pieces.CastlingRookA1Moved = (PlayerPrefs.GetInt(saveName + "_castlingRookA1Moved") == 1);
+        Pieces.CastlingRookH1Moved = (PlayerPrefs.GetInt(saveName + "_castlingRookH1Moved") == 1);
+        Pieces.CastlingKingE1Moved = (PlayerPrefs.GetInt(saveName + "_castlingKingE1Moved") == 1);
         chessTime = PlayerPrefs.GetInt(saveName + "_chessTime");
         whiteTime = PlayerPrefs.GetInt(saveName + "_whiteTime");
         blackTime = PlayerPrefs.GetInt(saveName + "_blackTime");
 
-        fadeAttackHighlight = (PlayerPrefs.GetInt(saveName + "_fadeAttackHighlight") == 1 ? true : false);
-        fadeInLastMoveSquares = (PlayerPrefs.GetInt(saveName + "_fadeInLastMoveSquares") == 1 ? true : false);
+        fadeAttackHighlight = (PlayerPrefs.GetInt(saveName + "_fadeAttackHighlight") == 1);
+        fadeInLastMoveSquares = (PlayerPrefs.GetInt(saveName + "_fadeInLastMoveSquares") == 1);
 
         i = 0;
         for (; i < pieces.Length; i++)
         {
-            pieces[i].isEnabled = (PlayerPrefs.GetInt(saveName + "_piece" + i + "_isEnabled") == 1 ? true : false);
+            pieces[i].isEnabled = (PlayerPrefs.GetInt(saveName + "_piece" + i + "_isEnabled") == 1);
             pieces[i].flags = PlayerPrefs.GetInt(saveName + "_piece" + i + "_flags");
             pieces[i].x = PlayerPrefs.GetFloat(saveName + "_piece" + i + "_x");
             pieces[i].y = PlayerPrefs.GetFloat(saveName + "_piece" + i + "_y");
@@ -1589,7 +1589,7 @@ public class Board
             pieces[i].cy = PlayerPrefs.GetFloat(saveName + "_piece" + i + "_cy");
             pieces[i].cz = (int)(PlayerPrefs.GetFloat(saveName + "_piece" + i + "_cz"));
             pieces[i].dir = PlayerPrefs.GetInt(saveName + "_piece" + i + "_dir");
-            pieces[i].isKillingOnFinalMove = (PlayerPrefs.GetInt(saveName + "_piece" + i + "_isKillingOnFinalMove") == 1 ? true : false);
+            pieces[i].isKillingOnFinalMove = (PlayerPrefs.GetInt(saveName + "_piece" + i + "_isKillingOnFinalMove") == 1);
             pieces[i].isKillingPieceID = PlayerPrefs.GetInt(saveName + "_piece" + i + "_isKillingPieceID");
             // A piece saved mid-animation loses its cycling flag, so it does not resume a move
             // that has no target.

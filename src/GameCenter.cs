@@ -377,7 +377,7 @@ public partial class GameCenter : MonoBehaviour
 				// evaluates the mirror case, so exactly one becomes creator as long as the ids
 				// differ.
 				if(MyRandomCreateGameNumber == othernr)
-					GameCreator = string.Compare(Config.GameCenterLastPlayerId,Config.GameCenterOpponentPlayerId) >= 0 ? false : true;
+					GameCreator = !(string.Compare(Config.GameCenterLastPlayerId,Config.GameCenterOpponentPlayerId) >= 0);
 				else if(MyRandomCreateGameNumber < othernr)
 					GameCreator = true;
 				Board.Log("Creator: " + GameCreator);
