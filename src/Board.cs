@@ -911,7 +911,7 @@ public class Board
                     }
                     else
                     {
-                        go = (GameObject)MoveDotGOs[(y - 1) * 8 + (x - 1)];
+                        go = MoveDotGOs[(y - 1) * 8 + (x - 1)];
                         int dx = pp.cx - x;
                         dx *= dx;
                         int dy = pp.cz - y;
@@ -927,7 +927,7 @@ public class Board
                         // its height instead of jumping down.
                         if (Mathf.Approximately(go.transform.position.y, Config.FADE_MOVE_DOTS_LOW))
                         {
-                            float height = (float)Config.FADE_MOVE_DOTS_LOW - ((float)length * Config.FADE_MOVE_DOTS_INCREMENTALLY);
+                            float height = Config.FADE_MOVE_DOTS_LOW - ((float)length * Config.FADE_MOVE_DOTS_INCREMENTALLY);
                             Vector3 v = go.transform.position;
                             v.y = height;
                             go.transform.position = v;
@@ -938,7 +938,7 @@ public class Board
                 }
                 else
                 {                
-                    go = (GameObject)MoveDotGOs[(y - 1) * 8 + (x - 1)];
+                    go = MoveDotGOs[(y - 1) * 8 + (x - 1)];
                     // Only visible dots are told to sink. Hidden ones stay idle so they count as
                     // finished straight away.
                     if (go.renderer.enabled) MoveDotInstructions[(y - 1) * 8 + (x - 1)] = Config.PIECE_DESCEND;
@@ -964,10 +964,10 @@ public class Board
             {
                 for (int j = 1; j <= 8; j++)
                 {
-                    go = (GameObject)MoveDotGOs[(i - 1) * 8 + (j - 1)];
+                    go = MoveDotGOs[(i - 1) * 8 + (j - 1)];
                     if (go == null) continue;
                     go.renderer.enabled = false;
-                    Vector3 v = ((GameObject)go).renderer.transform.position;
+                    Vector3 v = go.renderer.transform.position;
                     float height = Config.FADE_MOVE_DOTS_LOW;
                     v.y = height;
                     go.renderer.transform.position = v;
@@ -1001,7 +1001,7 @@ public class Board
                     for (int j = 1; j <= 8; j++)
                     {
                         int index = (i - 1) * 8 + (j - 1);
-                        GameObject go = (GameObject)MoveDotGOs[(i - 1) * 8 + (j - 1)];
+                        GameObject go = MoveDotGOs[(i - 1) * 8 + (j - 1)];
                         if (go == null) continue;
                         // An instruction of 0 or less means the dot has nothing left to do.
                         if (MoveDotInstructions[index] <= 0)
