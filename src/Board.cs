@@ -122,15 +122,15 @@ public class Board
     /// </summary>
     public virtual int SetAndClearCollisionGridValue (int type, int newx, int newz, int oldx, int oldz)
     {
-        // Here z holds the flat index of the destination cell, not a coordinate.
-        int z = (newz * collisionWidth + newx);
-        if (collisionGrid[z] == 0)
+        // Here destIndex holds the flat index of the destination cell, not a coordinate.
+        int destIndex = (newz * collisionWidth + newx);
+        if (collisionGrid[destIndex] == 0)
         {
             collisionGrid[(oldz * collisionWidth + oldx)] = 0;
-            collisionGrid[z] = type;
+            collisionGrid[destIndex] = type;
             return 0;
         }
-        return collisionGrid[z];
+        return collisionGrid[destIndex];
     }
 
     /// <summary>
@@ -447,37 +447,34 @@ public class Board
     /// </summary>
     public virtual void SetPiece (int id, int destX, int destZ, bool init)
     {
-        int i = destZ * BoardMain.collisionWidth + destX;
-        int j = BoardMain.pieces[id].cz * BoardMain.collisionWidth + BoardMain.pieces[id].cx;
+        int destIndex = destZ * BoardMain.collisionWidth + destX;
+        int fromIndex = BoardMain.pieces[id].cz * BoardMain.collisionWidth + BoardMain.pieces[id].cx;
         // The grid stores colour only (PIECE_BTYPE or PIECE_WTYPE), not the piece kind.
-        BoardMain.collisionGrid[i] = Pieces.IsWhite(id) == 0 ? Config.PIECE_BTYPE : Config.PIECE_WTYPE;
-        float f1 = Config.BOARD_X_OFFSET - ((destZ - 1) * Config.MOVE_DISTANCE);
+        BoardMain.collisionGrid[destIndex] = Pieces.IsWhite(id) == 0 ? Config.PIECE_BTYPE : Config.PIECE_WTYPE;
+        float worldX = Config.BOARD_X_OFFSET - ((destZ - 1) * Config.MOVE_DISTANCE);
         Vector3 v1 = BoardMain.pieces[id].go.renderer.transform.position;
-        v1.x = f1;
+        v1.x = worldX;
         BoardMain.pieces[id].go.renderer.transform.position = v1;
 
         v1 = BoardMain.pieces[id].go.renderer.transform.position;
         v1.y = 0.0f;
         BoardMain.pieces[id].go.renderer.transform.position = v1;
 
-        float f2 = Config.BOARD_X_OFFSET - ((destX - 1) * Config.MOVE_DISTANCE);
+        float worldZ = Config.BOARD_X_OFFSET - ((destX - 1) * Config.MOVE_DISTANCE);
         Vector3 v2 = BoardMain.pieces[id].go.renderer.transform.position;
-        v2.z = f2;
+        v2.z = worldZ;
         BoardMain.pieces[id].go.renderer.transform.position = v2;
 
         // Scale is forced back to 1 on each axis, so any scaling left over from an animation is
         // undone.
-        float f3 =1;
         Vector3 scale1 = BoardMain.pieces[id].go.transform.localScale;
-        scale1.x = f3;
+        scale1.x = 1;
         BoardMain.pieces[id].go.transform.localScale = scale1;
-        float f4 = 1;
         Vector3 scale2 = BoardMain.pieces[id].go.transform.localScale;
-        scale2.y = f4;
+        scale2.y = 1;
         BoardMain.pieces[id].go.transform.localScale = scale2;
-        float f5 = 1;
         Vector3 scale3 = BoardMain.pieces[id].go.transform.localScale;
-        scale3.z = f5;
+        scale3.z = 1;
         BoardMain.pieces[id].go.transform.localScale = scale3;
       
         // Rotation is reset only for pieces that are not promotion clones. A clone keeps the
