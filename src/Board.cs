@@ -665,18 +665,18 @@ public class Board
         else which_board = GameTextures.instance.board_4;
         for (int i = 0; i < 4; i++)
         {
-            GameObject pB = null;
-            if (i == 0) pB = GameTextures.instance.board_1;
-            else if (i == 1) pB = GameTextures.instance.board_2;
-            else if (i == 2) pB = GameTextures.instance.board_3;
-            else pB = GameTextures.instance.board_4;
+            GameObject board = null;
+            if (i == 0) board = GameTextures.instance.board_1;
+            else if (i == 1) board = GameTextures.instance.board_2;
+            else if (i == 2) board = GameTextures.instance.board_3;
+            else board = GameTextures.instance.board_4;
             // Renderers are searched from each board's parent, and only the square, plane and
             // "Board_" meshes are toggled. Other children keep their state.
-            foreach (Component c in pB.transform.parent.gameObject.GetComponentsInChildren(typeof(MeshRenderer)))
+            foreach (Component c in board.transform.parent.gameObject.GetComponentsInChildren(typeof(MeshRenderer)))
             {
                 if (c.name == "Black_Squares" || c.name == "White_Squares" || c.name == "Plane" || c.name.IndexOf("Board_") != -1)
                 {
-                    c.renderer.enabled = which_board == pB;
+                    c.renderer.enabled = which_board == board;
                 }
             }
         }
@@ -877,8 +877,8 @@ public class Board
     /// </summary>
     public static bool ShowMoveDots (GameObject piece)
     {
-        Piece pp = BoardMain.GetPiece(piece.name);
-        if (pp == null) return false;
+        Piece boardPiece = BoardMain.GetPiece(piece.name);
+        if (boardPiece == null) return false;
         GameObject go = null;
         int attackDotIndex = 1;
         for (int y = 1; y <= BoardMain.boardLength; y++)
@@ -887,7 +887,7 @@ public class Board
             {
                 // The move is only probed here; Pieces.WillEncounterEnemyPieceOnMove is read
                 // straight after, so it reflects this probe.
-                if (Pieces.MovePiece(pp, x, y, true, null, true))
+                if (Pieces.MovePiece(boardPiece, x, y, true, null, true))
                 {
                     if (Pieces.WillEncounterEnemyPieceOnMove != -1)
                     {
@@ -909,9 +909,9 @@ public class Board
                     else
                     {
                         go = MoveDotGOs[(y - 1) * 8 + (x - 1)];
-                        int dx = pp.cx - x;
+                        int dx = boardPiece.cx - x;
                         dx *= dx;
-                        int dy = pp.cz - y;
+                        int dy = boardPiece.cz - y;
                         dy *= dy;
                         // Squares further away start lower, so they reach the top later and the
                         // dots appear to spread outwards. For example, from (1,1) to (4,5): dx²=9,
@@ -1343,21 +1343,21 @@ public class Board
                     if (lookups[hash] != null) continue;
                     UnityScript.Lang.Array newMovesArray = new UnityScript.Lang.Array();
                     pMoves += "PreProcessedMoveLocations[" + hash + "] = new Array (";
-                    for (int cyy = 1; cyy <= BoardMain.boardLength; cyy++)
+                    for (int destZ = 1; destZ <= BoardMain.boardLength; destZ++)
                     {
-                        for (int cxx = 1; cxx <= BoardMain.boardWidth; cxx++)
+                        for (int destX = 1; destX <= BoardMain.boardWidth; destX++)
                         {
                             // Pawn diagonals are added even though the board is empty, because
                             // those are the squares a pawn captures on. Black pawns move towards
                             // higher z and white pawns towards lower z.
-                            if (Pieces.MovePiece(piece, cxx, cyy, true, b, false) || 
-                                (piece.type == Config.PIECE_BPAWN && cz + 1 == cyy && Mathf.Abs(cx - cxx) == 1) ||
-                                (piece.type == Config.PIECE_WPAWN && cz - 1 == cyy && Mathf.Abs(cx - cxx) == 1))
+                            if (Pieces.MovePiece(piece, destX, destZ, true, b, false) || 
+                                (piece.type == Config.PIECE_BPAWN && cz + 1 == destZ && Mathf.Abs(cx - destX) == 1) ||
+                                (piece.type == Config.PIECE_WPAWN && cz - 1 == destZ && Mathf.Abs(cx - destX) == 1))
                             {
                                 if (newMovesArray.length != 0) pMoves += ", ";
-                                pMoves += cxx + "," + cyy;
-                                newMovesArray.Add(cxx);
-                                newMovesArray.Add(cyy);
+                                pMoves += destX + "," + destZ;
+                                newMovesArray.Add(destX);
+                                newMovesArray.Add(destZ);
                             }
                         }
                     }
@@ -1667,11 +1667,11 @@ public class Board
         "<OPPONENT_RATING></OPPONENT_RATING>\n";
 
         historyOfMoves.Clear ();
-        int moves = PlayerPrefs.GetInt(saveName + "_moves", 0);
-        networkedLoadGameXML += "<NUMBEROFMOVES>" + moves + "</NUMBEROFMOVES>\n" + 
+        int moveCount = PlayerPrefs.GetInt(saveName + "_moves", 0);
+        networkedLoadGameXML += "<NUMBEROFMOVES>" + moveCount + "</NUMBEROFMOVES>\n" + 
         "<MOVES>\n";
         i = 0;
-        for (; i < moves; i++)
+        for (; i < moveCount; i++)
         {
             Move mv = new Move();
             mv.type = PlayerPrefs.GetInt(saveName + "_move" + i + "_type");
@@ -1911,10 +1911,10 @@ public class Board
         {
             for (int i = 0; i < 10; i++)
             {
-                GameObject go2 = GameObject.Find("SoundMove(Clone)");
-                if (go2 == null) break;
+                GameObject copy = GameObject.Find("SoundMove(Clone)");
+                if (copy == null) break;
                 // Destroy takes effect at the frame's end: the copy is renamed so that Find moves on.
-                if (!go2.audio.isPlaying) { go2.name = string.Empty; GameObject.Destroy(go2); }
+                if (!copy.audio.isPlaying) { copy.name = string.Empty; GameObject.Destroy(copy); }
             }
             if (sound == Config.SOUND_MOVE && go.audio.isPlaying) go = Pieces.CopyObject(go);
             go.audio.Play();
