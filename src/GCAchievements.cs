@@ -30,8 +30,8 @@ public class GCAchievements : MonoBehaviour {
         // A win needs more than 3 plies before a mating piece is checked. This keeps faster games
         // out, since those are covered above.
         if (weWon && Board.BoardMain.historyOfMoves.length > 3) {
-          Move m = (Move)Board.BoardMain.historyOfMoves[Board.BoardMain.historyOfMoves.length - 1];
-          if (m != null) {
+          Move lastMove = (Move)Board.BoardMain.historyOfMoves[Board.BoardMain.historyOfMoves.length - 1];
+          if (lastMove != null) {
             // Fills the static Pieces.InCheck* flags that the lines below read, so it must run
             // first. No queen achievement is queued.
             Pieces.InCheck();

@@ -112,8 +112,8 @@ public partial class GameCenter : MonoBehaviour
 				// Only the first key of the Hashtable is taken, so one achievement is in flight at
 				// a time. Hashtable order is unspecified, so the send order is not the queue
 				// order.
-				foreach(DictionaryEntry p in QueuedAchievements) {
-					SendingAchievementKey = p.Key.ToString();
+				foreach(DictionaryEntry entry in QueuedAchievements) {
+					SendingAchievementKey = entry.Key.ToString();
 					break;
 				}
 				
@@ -366,19 +366,19 @@ public partial class GameCenter : MonoBehaviour
 			return;
 		if(!string.IsNullOrEmpty(msg)) {
 			Board.Log("receiveMessageHandshake: me="+Config.GameCenterLastPlayerId+", msg="+msg);
-			string[] array = msg.Split("|"[0]);
-			if(array.Length == 2) {
-				Config.GameCenterOpponentPlayerId = array[0];
-				int othernr = Misc.GetIntFromString(array[1]);
+			string[] parts = msg.Split("|"[0]);
+			if(parts.Length == 2) {
+				Config.GameCenterOpponentPlayerId = parts[0];
+				int opponentNumber = Misc.GetIntFromString(parts[1]);
 				GameCreator = false;
 				// Both sides draw a number in 0..98 and exchange it; the lower number creates the
 				// game. For example, 12 against 40 makes this side the creator. On a tie, the
 				// player whose Game Center id sorts lower by string.Compare creates. Each side
 				// evaluates the mirror case, so exactly one becomes creator as long as the ids
 				// differ.
-				if(MyRandomCreateGameNumber == othernr)
+				if(MyRandomCreateGameNumber == opponentNumber)
 					GameCreator = !(string.Compare(Config.GameCenterLastPlayerId,Config.GameCenterOpponentPlayerId) >= 0);
-				else if(MyRandomCreateGameNumber < othernr)
+				else if(MyRandomCreateGameNumber < opponentNumber)
 					GameCreator = true;
 				Board.Log("Creator: " + GameCreator);
 				GameStatus = GameState.WaitingForPlayersToLogin;
@@ -409,13 +409,13 @@ public partial class GameCenter : MonoBehaviour
 		if(GameStatus == GameState.None)
 			return;
 		Board.Log("Creating game after receiving the opponent's EG Player ID: " + msg);
-		int othernr = Misc.GetIntFromString(msg);
+		int opponentEGNumber = Misc.GetIntFromString(msg);
 		// An id that parses to 0 is treated as a failed opponent login, and no game is created.
-		if(othernr != 0) {
+		if(opponentEGNumber != 0) {
 			OpponentEGPlayerID = msg;
 			GameStatus = GameState.CreatingGame;
 			Menu.ShowDialog(true,MSG_CREATE_GAME,false,false,true,"GameCenterStartGameCancelled");
-			Networking.CreateGame(othernr);
+			Networking.CreateGame(opponentEGNumber);
 		}
 		else {
 			Board.Log("Opponent's EG playerid was not valid!");
