@@ -895,13 +895,13 @@ public class Board
                         attackDotIndex++;
                         // HIGHLIGHT_ARRAY shifts each highlight inside its square. Rank y sets
                         // world x and file x sets world z, matching SetPiece.
-                        float xx = Config.HIGHLIGHT_ARRAY[x - 1] * Config.HIGHLIGHT_SQUARE_OFFSET;
-                        float yy = Config.HIGHLIGHT_ARRAY[y - 1] * Config.HIGHLIGHT_SQUARE_OFFSET;
-                        float xpos = Config.BOARD_X_OFFSET - yy - ((y - 1) * Config.MOVE_DISTANCE);
+                        float zShift = Config.HIGHLIGHT_ARRAY[x - 1] * Config.HIGHLIGHT_SQUARE_OFFSET;
+                        float xShift = Config.HIGHLIGHT_ARRAY[y - 1] * Config.HIGHLIGHT_SQUARE_OFFSET;
+                        float xpos = Config.BOARD_X_OFFSET - xShift - ((y - 1) * Config.MOVE_DISTANCE);
                         Vector3 v = go.transform.position;
                         v.x = xpos;
                         go.transform.position = v;
-                        float zpos = Config.BOARD_X_OFFSET - xx - ((x - 1) * Config.MOVE_DISTANCE);
+                        float zpos = Config.BOARD_X_OFFSET - zShift - ((x - 1) * Config.MOVE_DISTANCE);
                         v = go.transform.position;
                         v.z = zpos;
                         go.transform.position = v;
@@ -1062,13 +1062,13 @@ public class Board
                 GameObject go = (GameObject)GOLookup["lastmove_square" + i];
                 if (go != null)
                 {
-                    float xx = Config.HIGHLIGHT_ARRAY[z - 1] * Config.HIGHLIGHT_SQUARE_OFFSET;
-                    float zz = Config.HIGHLIGHT_ARRAY[x - 1] * Config.HIGHLIGHT_SQUARE_OFFSET;
-                    float xpos = Config.BOARD_X_OFFSET - xx - ((z - 1) * Config.MOVE_DISTANCE);
+                    float xShift = Config.HIGHLIGHT_ARRAY[z - 1] * Config.HIGHLIGHT_SQUARE_OFFSET;
+                    float zShift = Config.HIGHLIGHT_ARRAY[x - 1] * Config.HIGHLIGHT_SQUARE_OFFSET;
+                    float xpos = Config.BOARD_X_OFFSET - xShift - ((z - 1) * Config.MOVE_DISTANCE);
                     Vector3 v = go.transform.position;
                     v.x = xpos;
                     go.transform.position = v;
-                    float zpos = Config.BOARD_X_OFFSET - zz - ((x - 1) * Config.MOVE_DISTANCE);
+                    float zpos = Config.BOARD_X_OFFSET - zShift - ((x - 1) * Config.MOVE_DISTANCE);
                     v = go.transform.position;
                     v.z = zpos;
                     go.transform.position = v;
@@ -1126,13 +1126,13 @@ public class Board
         GameObject go = (GameObject)GOLookup["SelectedAttack"];
         if (go != null)
         {
-            float xx = Config.HIGHLIGHT_ARRAY[x - 1] * Config.HIGHLIGHT_SQUARE_OFFSET;
-            float zz = Config.HIGHLIGHT_ARRAY[z - 1] * Config.HIGHLIGHT_SQUARE_OFFSET;
-            float xpos = Config.BOARD_X_OFFSET + zz - ((z - 1) * Config.MOVE_DISTANCE);
+            float zShift = Config.HIGHLIGHT_ARRAY[x - 1] * Config.HIGHLIGHT_SQUARE_OFFSET;
+            float xShift = Config.HIGHLIGHT_ARRAY[z - 1] * Config.HIGHLIGHT_SQUARE_OFFSET;
+            float xpos = Config.BOARD_X_OFFSET + xShift - ((z - 1) * Config.MOVE_DISTANCE);
             Vector3 v = go.transform.position;
             v.x = xpos;
             go.transform.position = v;
-            float zpos = Config.BOARD_X_OFFSET + xx - ((x - 1) * Config.MOVE_DISTANCE);
+            float zpos = Config.BOARD_X_OFFSET + zShift - ((x - 1) * Config.MOVE_DISTANCE);
             v = go.transform.position;
             v.z = zpos;
             go.transform.position = v;
