@@ -1317,20 +1317,20 @@ public class Board
     public static void GeneratePreProcessedGameMoves ()
     {
         Hashtable lookups = new Hashtable();
-        Board b = new Board();
+        Board emptyBoard = new Board();
         String pMoves = "static var PreProcessedMoveLocations : Hashtable = new Hashtable();\n";
-        b.collisionWidth = 10;
-        b.collisionLength = 10;
-        b.collisionGrid = new int[(b.collisionWidth * b.collisionLength)];
-        b.pieces = new Piece[Config.TOTAL_PIECES];
+        emptyBoard.collisionWidth = 10;
+        emptyBoard.collisionLength = 10;
+        emptyBoard.collisionGrid = new int[(emptyBoard.collisionWidth * emptyBoard.collisionLength)];
+        emptyBoard.pieces = new Piece[Config.TOTAL_PIECES];
         int i = 0;
         int hash = 0;
-        for (; i < b.pieces.Length; i++) {
-            b.pieces[i] = new Piece();
-            b.pieces[i].type = BoardMain.pieces[i].type;
-            b.pieces[i].isEnabled = BoardMain.pieces[i].isEnabled;
-            b.pieces[i].id = BoardMain.pieces[i].id;
-            Piece piece = b.pieces[i];
+        for (; i < emptyBoard.pieces.Length; i++) {
+            emptyBoard.pieces[i] = new Piece();
+            emptyBoard.pieces[i].type = BoardMain.pieces[i].type;
+            emptyBoard.pieces[i].isEnabled = BoardMain.pieces[i].isEnabled;
+            emptyBoard.pieces[i].id = BoardMain.pieces[i].id;
+            Piece piece = emptyBoard.pieces[i];
             
             int neutral = Misc.NEUTRAL(piece.type);
             for (int cz = 1; cz <= BoardMain.boardLength; cz++) {
@@ -1350,7 +1350,7 @@ public class Board
                             // Pawn diagonals are added even though the board is empty, because
                             // those are the squares a pawn captures on. Black pawns move towards
                             // higher z and white pawns towards lower z.
-                            if (Pieces.MovePiece(piece, destX, destZ, true, b, false) || 
+                            if (Pieces.MovePiece(piece, destX, destZ, true, emptyBoard, false) || 
                                 (piece.type == Config.PIECE_BPAWN && cz + 1 == destZ && Mathf.Abs(cx - destX) == 1) ||
                                 (piece.type == Config.PIECE_WPAWN && cz - 1 == destZ && Mathf.Abs(cx - destX) == 1))
                             {
