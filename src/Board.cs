@@ -448,7 +448,6 @@ public class Board
     public virtual void SetPiece (int id, int destX, int destZ, bool init)
     {
         int destIndex = destZ * BoardMain.collisionWidth + destX;
-        int fromIndex = BoardMain.pieces[id].cz * BoardMain.collisionWidth + BoardMain.pieces[id].cx;
         // The grid stores colour only (PIECE_BTYPE or PIECE_WTYPE), not the piece kind.
         BoardMain.collisionGrid[destIndex] = Pieces.IsWhite(id) == 0 ? Config.PIECE_BTYPE : Config.PIECE_WTYPE;
         float worldX = Config.BOARD_X_OFFSET - ((destZ - 1) * Config.MOVE_DISTANCE);
@@ -1532,7 +1531,7 @@ public class Board
         is2PlayerLocal = !networked && !computer;
         isBluetooth = false;
         // A saved game with a result is marked as loaded to completion.
-        gameLoadedToCompletion = !(game == 0);
+        gameLoadedToCompletion = game != 0;
         checkedAchievementsAfterGame = false;
         Pieces.LastMoveFromCX = PlayerPrefs.GetInt(saveName + "_lastMoveFromCX");
         Pieces.LastMoveFromCZ = PlayerPrefs.GetInt(saveName + "_lastMoveFromCZ");

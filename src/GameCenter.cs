@@ -377,7 +377,7 @@ public partial class GameCenter : MonoBehaviour
 				// evaluates the mirror case, so exactly one becomes creator as long as the ids
 				// differ.
 				if(MyRandomCreateGameNumber == opponentNumber)
-					GameCreator = !(string.Compare(Config.GameCenterLastPlayerId,Config.GameCenterOpponentPlayerId) >= 0);
+					GameCreator = string.Compare(Config.GameCenterLastPlayerId,Config.GameCenterOpponentPlayerId) < 0;
 				else if(MyRandomCreateGameNumber < opponentNumber)
 					GameCreator = true;
 				Board.Log("Creator: " + GameCreator);
