@@ -89,7 +89,7 @@ public class Pieces : MonoBehaviour
         }
         else
         {
-            Board.Log(RuntimeServices.op_Addition("CBOP: selectedgo=", ((UnityEngine.Object)selectedGO).name));
+            Board.Log("CBOP: selectedgo=" + ((UnityEngine.Object)selectedGO).name);
             if (((UnityEngine.Object)selectedGO).name.IndexOf("Square") != -1)
             {
                 // The square name is "Square" followed by a file letter and a rank digit. The
@@ -108,7 +108,7 @@ public class Pieces : MonoBehaviour
                     {
                         return 0;
                     }
-                    Board.Log(RuntimeServices.op_Addition(RuntimeServices.op_Addition("CBOP: no piece selected and clicked square below a piece (", (object)piece), ")."));
+                    Board.Log("CBOP: no piece selected and clicked square below a piece (" + piece + ").");
                     return Pieces.ClickedBoardOrPiece(Board.BoardMain.pieces[piece].go, null);
                 }
                 Piece pieceHandle = Board.BoardMain.GetPiece(((UnityEngine.Object)selectedPiece).name);
@@ -121,10 +121,10 @@ public class Pieces : MonoBehaviour
                 // MovePiece, where a zero-length move is refused.
                 if (piece != -1 && pieceHandle.id != piece && Misc.ISWHITE(pieceHandle.type) == Misc.ISWHITE(Board.BoardMain.pieces[piece].type))
                 {
-                    Board.Log(RuntimeServices.op_Addition(RuntimeServices.op_Addition("CBOP: clicked square with a friendly piece.  Switching to this new piece (", (object)piece), ")."));
+                    Board.Log("CBOP: clicked square with a friendly piece.  Switching to this new piece (" + piece + ").");
                     return Pieces.ClickedBoardOrPiece(Board.BoardMain.pieces[piece].go, null);
                 }
-                Board.Log(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("Move piece from ", (object)pieceHandle.cx), ","), (object)pieceHandle.cz), " to "), (object)num), ","), (object)num2), "\n"));
+                Board.Log("Move piece from " + pieceHandle.cx + "," + pieceHandle.cz + " to " + num + "," + num2 + "\n");
                 if (!Pieces.MovePiece(pieceHandle, num, num2, false, null, true))
                 {
                     return 0;
@@ -137,7 +137,7 @@ public class Pieces : MonoBehaviour
                 {
                     return 0;
                 }
-                Board.Log(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("Piece object ", pieceHandle2.id.ToString()), " found at "), pieceHandle2.cx.ToString()), ","), pieceHandle2.cz.ToString()));
+                Board.Log("Piece object " + pieceHandle2.id.ToString() + " found at " + pieceHandle2.cx.ToString() + "," + pieceHandle2.cz.ToString());
                 // Clicking a piece of the side not to move is treated as clicking the square under
                 // it, so it becomes a capture target for the selected piece. With nothing selected
                 // it is ignored.
@@ -146,8 +146,8 @@ public class Pieces : MonoBehaviour
                     // This is the inverse of the square-name parsing: cx 3, cz 6 on an 8-long
                     // board gives "SquareC3".
                     char c = Misc.CHR(pieceHandle2.cx - 1 + 65);
-                    GameObject gameObject = (GameObject)(object)RuntimeServices.Coerce(Board.GOLookup[(object)RuntimeServices.op_Addition(RuntimeServices.op_Addition("Square", (object)c), (object)(Board.BoardMain.boardLength + 1 - pieceHandle2.cz))], typeof(GameObject));
-                    Board.Log(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("attack! ", "Square"), (object)c), (object)(Board.BoardMain.boardLength + 1 - pieceHandle2.cz)));
+                    GameObject gameObject = (GameObject)(object)RuntimeServices.Coerce(Board.GOLookup["Square" + c + (Board.BoardMain.boardLength + 1 - pieceHandle2.cz)], typeof(GameObject));
+                    Board.Log("attack! " + "Square" + c + (Board.BoardMain.boardLength + 1 - pieceHandle2.cz));
                     if (!((UnityEngine.Object)selectedPiece))
                     {
                         return 0;
@@ -169,7 +169,7 @@ public class Pieces : MonoBehaviour
                     {
                         return 0;
                     }
-                    Board.Log(RuntimeServices.op_Addition("flag is...", pieceHandle2.flags.ToString()));
+                    Board.Log("flag is..." + pieceHandle2.flags.ToString());
                     // Re-clicking the selected piece returns 1 without sound or redrawing the move
                     // dots.
                     if ((pieceHandle2.flags & GenericObject.FLAG_SELECTED) != 0)
@@ -1628,7 +1628,7 @@ public class Pieces : MonoBehaviour
         int result;
         if (p.dir == GenericObject.DIR_DYING)
         {
-            Board.Log(RuntimeServices.op_Addition(RuntimeServices.op_Addition("consequence_of_move: piece (", p.pname), ") is dying...killing it."));
+            Board.Log("consequence_of_move: piece (" + p.pname + ") is dying...killing it.");
             p.flags |= GenericObject.FLAG_DEAD;
             Board.BoardMain.RemovePiece(p.id);
             int i;
@@ -1706,7 +1706,7 @@ public class Pieces : MonoBehaviour
                     if (((p.type & Config.PIECE_WTYPE) != 0 && p.cz == 1) || ((p.type & Config.PIECE_BTYPE) != 0 && p.cz == 8))
                     {
                         Board.BoardMain.promotionPiece = p.id;
-                        Board.Log(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("Promoting piece 0: n=", (object)Board.BoardMain.networked), ", t="), (object)Board.BoardMain.turn), ", c="), (object)Board.BoardMain.colour), ", cmp="), (object)Board.BoardMain.computer));
+                        Board.Log("Promoting piece 0: n=" + Board.BoardMain.networked + ", t=" + Board.BoardMain.turn + ", c=" + Board.BoardMain.colour + ", cmp=" + Board.BoardMain.computer);
                         // MovePiece has already changed the turn, so the turn now belongs to the
                         // side that did not promote. The prompt is shown when that side is the
                         // opponent of Board.BoardMain.colour, which means the local player
@@ -1799,7 +1799,7 @@ public class Pieces : MonoBehaviour
     public static void PromotePiece(Piece p, int type)
     {
         type = Misc.NEUTRAL(type);
-        Board.Log(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("PromotePiece: id=", (object)p.id), ", p.type="), (object)p.type), ", promotetype="), (object)type));
+        Board.Log("PromotePiece: id=" + p.id + ", p.type=" + p.type + ", promotetype=" + type);
         p.typeBeforePromotion = p.type;
         // The piece kind is replaced while the colour bits are kept.
         p.type = (type | (p.type & (Config.PIECE_WTYPE | Config.PIECE_BTYPE)));
@@ -1864,7 +1864,7 @@ public class Pieces : MonoBehaviour
             move = (Move)RuntimeServices.Coerce(Board.BoardMain.historyOfMoves[Board.BoardMain.historyOfMoves.length - 1], typeof(Move));
             move.promote = type;
         }
-        Board.Log(RuntimeServices.op_Addition("PromotePiece: ", (object)Board.BoardMain.promotionPending));
+        Board.Log("PromotePiece: " + Board.BoardMain.promotionPending);
         // The local choice replaces the queen move given to faile.manual_move: undo one move, then
         // replay it with move.promote. Only after that is the turn changed and the turn ended.
         if (Board.BoardMain.promotionPending)
@@ -1947,7 +1947,7 @@ public class Pieces : MonoBehaviour
         {
             if ((Board.BoardMain.pieces[i].flags & GenericObject.FLAG_CYCLING) != 0 && Board.BoardMain.pieces[i].dir != GenericObject.DIR_CUSTOM)
             {
-                Board.Log(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("**** Piece ", Board.BoardMain.pieces[i].id.ToString()), " is the culprit. "), Board.BoardMain.pieces[i].flags.ToString()));
+                Board.Log("**** Piece " + Board.BoardMain.pieces[i].id.ToString() + " is the culprit. " + Board.BoardMain.pieces[i].flags.ToString());
                 break;
             }
             i++;
@@ -1966,7 +1966,7 @@ public class Pieces : MonoBehaviour
                 Pieces.EndTurn();
             }
         }
-        Board.Log(RuntimeServices.op_Addition("******* p.flags=", p.flags.ToString()));
+        Board.Log("******* p.flags=" + p.flags.ToString());
         return returnVal;
     }
 
@@ -2158,7 +2158,7 @@ public class Pieces : MonoBehaviour
                 text = string.Empty;
             }
             // The effect's colour follows the victim. With no victim it is black.
-            text = RuntimeServices.op_Addition(text, (p == null || !Misc.ISWHITE(p.type)) ? "Black" : "White");
+            text = text + ((p == null || !Misc.ISWHITE(p.type)) ? "Black" : "White");
             GameObject gameObject = (GameObject)RuntimeServices.Coerce(Board.GOLookup[text], typeof(GameObject));
             GameObject gameObject2 = (GameObject)UnityEngine.Object.Instantiate(gameObject, gameObject.transform.position, gameObject.transform.rotation);
             IEnumerator enumerator = UnityRuntimeServices.GetEnumerator(gameObject2.GetComponentsInChildren(typeof(ParticleEmitter)));
