@@ -112,7 +112,7 @@ public class Pieces : MonoBehaviour
                     return Pieces.ClickedBoardOrPiece(Board.BoardMain.pieces[piece].go, null);
                 }
                 Piece pieceHandle = Board.BoardMain.GetPiece(((UnityEngine.Object)selectedPiece).name);
-                if (RuntimeServices.EqualityOperator(pieceHandle, null))
+                if (pieceHandle == null)
                 {
                     return 0;
                 }
@@ -133,7 +133,7 @@ public class Pieces : MonoBehaviour
             else
             {
                 Piece pieceHandle2 = Board.BoardMain.GetPiece(((UnityEngine.Object)selectedGO).name);
-                if (RuntimeServices.EqualityOperator(pieceHandle2, null))
+                if (pieceHandle2 == null)
                 {
                     return 0;
                 }
@@ -2118,7 +2118,7 @@ public class Pieces : MonoBehaviour
     public static int GetCollisionGridValue(int destx, int destz, Board testWithThisBoard)
     {
         int result;
-        if (!RuntimeServices.EqualityOperator(testWithThisBoard, null))
+        if (testWithThisBoard != null)
         {
             result = testWithThisBoard.GetCollisionGridValue(destx, destz);
         }
@@ -2132,7 +2132,7 @@ public class Pieces : MonoBehaviour
     public static int FindPiece(int destx, int destz, Board testWithThisBoard)
     {
         int result;
-        if (!RuntimeServices.EqualityOperator(testWithThisBoard, null))
+        if (testWithThisBoard != null)
         {
             result = testWithThisBoard.FindPiece(destx, destz);
         }
