@@ -1,4 +1,3 @@
-using Boo.Lang.Runtime;
 using System;
 using System.Collections;
 using UnityEngine;
@@ -146,7 +145,7 @@ public class Pieces : MonoBehaviour
                     // This is the inverse of the square-name parsing: cx 3, cz 6 on an 8-long
                     // board gives "SquareC3".
                     char c = Misc.CHR(pieceHandle2.cx - 1 + 65);
-                    GameObject gameObject = (GameObject)(object)RuntimeServices.Coerce(Board.GOLookup["Square" + c + (Board.BoardMain.boardLength + 1 - pieceHandle2.cz)], typeof(GameObject));
+                    GameObject gameObject = (GameObject)Board.GOLookup["Square" + c + (Board.BoardMain.boardLength + 1 - pieceHandle2.cz)];
                     Board.Log("attack! " + "Square" + c + (Board.BoardMain.boardLength + 1 - pieceHandle2.cz));
                     if (!((UnityEngine.Object)selectedPiece))
                     {
@@ -1861,7 +1860,7 @@ public class Pieces : MonoBehaviour
         // promote 0. GetLastMoveString sends this value.
         if (Board.BoardMain.historyOfMoves.length > 0)
         {
-            move = (Move)RuntimeServices.Coerce(Board.BoardMain.historyOfMoves[Board.BoardMain.historyOfMoves.length - 1], typeof(Move));
+            move = (Move)Board.BoardMain.historyOfMoves[Board.BoardMain.historyOfMoves.length - 1];
             move.promote = type;
         }
         Board.Log("PromotePiece: " + Board.BoardMain.promotionPending);
@@ -1997,7 +1996,7 @@ public class Pieces : MonoBehaviour
     public static string GetLastMoveString()
     {
         // This needs at least one move in historyOfMoves.
-        Move move = (Move)RuntimeServices.Coerce(Board.BoardMain.historyOfMoves[Board.BoardMain.historyOfMoves.length - 1], typeof(Move));
+        Move move = (Move)Board.BoardMain.historyOfMoves[Board.BoardMain.historyOfMoves.length - 1];
         return faile.convert_move_coord_to_string(move.fromX, move.fromZ, move.toX, move.toZ, move.promote, true);
     }
 
@@ -2159,13 +2158,13 @@ public class Pieces : MonoBehaviour
             }
             // The effect's colour follows the victim. With no victim it is black.
             text = text + ((p == null || !Misc.ISWHITE(p.type)) ? "Black" : "White");
-            GameObject gameObject = (GameObject)RuntimeServices.Coerce(Board.GOLookup[text], typeof(GameObject));
+            GameObject gameObject = (GameObject)Board.GOLookup[text];
             GameObject gameObject2 = (GameObject)UnityEngine.Object.Instantiate(gameObject, gameObject.transform.position, gameObject.transform.rotation);
             IEnumerator enumerator = UnityRuntimeServices.GetEnumerator(gameObject2.GetComponentsInChildren(typeof(ParticleEmitter)));
             // Only the last ParticleEmitter found among the children is switched on.
             while (enumerator.MoveNext())
             {
-                Component component = (Component)RuntimeServices.Coerce(enumerator.Current, typeof(Component));
+                Component component = (Component)enumerator.Current;
                 particleEmitter = (ParticleEmitter)component;
                 UnityRuntimeServices.Update(enumerator, component);
             }
