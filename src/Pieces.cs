@@ -88,20 +88,20 @@ public class Pieces : MonoBehaviour
         }
         else
         {
-            Board.Log("CBOP: selectedgo=" + ((UnityEngine.Object)selectedGO).name);
-            if (((UnityEngine.Object)selectedGO).name.IndexOf("Square") != -1)
+            Board.Log("CBOP: selectedgo=" + selectedGO.name);
+            if (selectedGO.name.IndexOf("Square") != -1)
             {
                 // The square name is "Square" followed by a file letter and a rank digit. The
                 // digit is flipped so rank 8 maps to cz 1. Example with boardLength 8: "SquareC3"
                 // gives cx 3 and cz 6.
-                int num = Misc.ORD(((UnityEngine.Object)selectedGO).name[6]) - 65;
-                int num2 = Misc.ORD(((UnityEngine.Object)selectedGO).name[7]) - 48;
+                int num = Misc.ORD(selectedGO.name[6]) - 65;
+                int num2 = Misc.ORD(selectedGO.name[7]) - 48;
                 num = num + 1;
                 num2 = Board.BoardMain.boardLength - num2 + 1;
                 int piece = Board.BoardMain.FindPiece(num, num2);
                 // Uses Unity's object truth test, so a destroyed object also counts as no
                 // selection.
-                if (!((UnityEngine.Object)selectedPiece))
+                if (!selectedPiece)
                 {
                     if (piece == -1)
                     {
@@ -110,7 +110,7 @@ public class Pieces : MonoBehaviour
                     Board.Log("CBOP: no piece selected and clicked square below a piece (" + piece + ").");
                     return Pieces.ClickedBoardOrPiece(Board.BoardMain.pieces[piece].go, null);
                 }
-                Piece pieceHandle = Board.BoardMain.GetPiece(((UnityEngine.Object)selectedPiece).name);
+                Piece pieceHandle = Board.BoardMain.GetPiece(selectedPiece.name);
                 if (pieceHandle == null)
                 {
                     return 0;
@@ -131,7 +131,7 @@ public class Pieces : MonoBehaviour
             }
             else
             {
-                Piece pieceHandle2 = Board.BoardMain.GetPiece(((UnityEngine.Object)selectedGO).name);
+                Piece pieceHandle2 = Board.BoardMain.GetPiece(selectedGO.name);
                 if (pieceHandle2 == null)
                 {
                     return 0;
@@ -147,7 +147,7 @@ public class Pieces : MonoBehaviour
                     char c = Misc.CHR(pieceHandle2.cx - 1 + 65);
                     GameObject gameObject = (GameObject)Board.GOLookup["Square" + c + (Board.BoardMain.boardLength + 1 - pieceHandle2.cz)];
                     Board.Log("attack! " + "Square" + c + (Board.BoardMain.boardLength + 1 - pieceHandle2.cz));
-                    if (!((UnityEngine.Object)selectedPiece))
+                    if (!selectedPiece)
                     {
                         return 0;
                     }
@@ -1853,7 +1853,7 @@ public class Pieces : MonoBehaviour
         localScale = p.go.transform.localScale;
         localScale.z = num2;
         p.go.transform.localScale = localScale;
-        ((UnityEngine.Object)p.go).name = ((UnityEngine.Object)p.goBeforePromotion).name;
+        p.go.name = p.goBeforePromotion.name;
         Board.BoardMain.SetPieceColour(p.go, p.type);
         Move move = null;
         // The chosen kind is written into the last history entry, which MovePiece recorded with
@@ -1878,7 +1878,7 @@ public class Pieces : MonoBehaviour
             Board.BoardMain.promotionPiece = -1;
             Menu.SetUndoButton((Board.BoardMain.historyOfMoves.length != 0) ? true : false);
             Board.BoardMain.ChangeTurn();
-            ((Behaviour)Menu.instance.MenuInGameCheck).enabled = Pieces.InCheck();
+            Menu.instance.MenuInGameCheck.enabled = Pieces.InCheck();
             faile.SearchRootStart = (faile.SearchRootOn = true);
             Pieces.EndTurn();
         }
