@@ -215,7 +215,7 @@ public class Pieces : MonoBehaviour
         // TempCollisionGrid holds (100) are saved, so collisionGrid must be at least that long.
         if (!testMoveOnly && aiCheck)
         {
-            for (i = 0; i < Extensions.get_length(TempCollisionGrid); i++)
+            for (i = 0; i < TempCollisionGrid.Length; i++)
             {
                 TempCollisionGrid[i] = Board.BoardMain.collisionGrid[i];
             }
@@ -274,7 +274,7 @@ public class Pieces : MonoBehaviour
                 // the grid, so the snapshot is written back before returning false.
                 if (!flag2 && !testMoveOnly)
                 {
-                    for (i = 0; i < Extensions.get_length(TempCollisionGrid); i++)
+                    for (i = 0; i < TempCollisionGrid.Length; i++)
                     {
                         Board.BoardMain.collisionGrid[i] = TempCollisionGrid[i];
                     }
@@ -711,19 +711,19 @@ public class Pieces : MonoBehaviour
         {
             if (num == GenericObject.DIR_HORIZONTAL_WRAP_W || num == GenericObject.DIR_HORIZONTAL_WRAP_E)
             {
-                num2 = Extensions.get_length(array9);
+                num2 = array9.Length;
                 array10 = array9;
             }
             else
             {
                 if (p.movesTotal == 1)
                 {
-                    num2 = Extensions.get_length(array5);
+                    num2 = array5.Length;
                     array10 = array5;
                 }
                 else
                 {
-                    num2 = Extensions.get_length(array6);
+                    num2 = array6.Length;
                     array10 = array6;
                 }
             }
@@ -734,7 +734,7 @@ public class Pieces : MonoBehaviour
         {
             if (num == GenericObject.DIR_HORIZONTAL_WRAP_W || num == GenericObject.DIR_HORIZONTAL_WRAP_E)
             {
-                num2 = Extensions.get_length(array9);
+                num2 = array9.Length;
                 array10 = array9;
             }
             else
@@ -743,12 +743,12 @@ public class Pieces : MonoBehaviour
                 {
                     if (Pieces.PieceWasKilledInOneMove)
                     {
-                        num2 = Extensions.get_length(array8);
+                        num2 = array8.Length;
                         array10 = array8;
                     }
                     else
                     {
-                        num2 = Extensions.get_length(array7);
+                        num2 = array7.Length;
                         array10 = array7;
                     }
                 }
@@ -759,26 +759,26 @@ public class Pieces : MonoBehaviour
                     // speed.
                     if (p.movesTotal == 1)
                     {
-                        num2 = Extensions.get_length(array);
+                        num2 = array.Length;
                         array10 = array;
                     }
                     else
                     {
                         if (p.movesTotal > 1 && p.nmoves == p.movesTotal)
                         {
-                            num2 = Extensions.get_length(array2);
+                            num2 = array2.Length;
                             array10 = array2;
                         }
                         else
                         {
                             if (p.movesTotal > 1 && p.nmoves == 1)
                             {
-                                num2 = Extensions.get_length(array3);
+                                num2 = array3.Length;
                                 array10 = array3;
                             }
                             else
                             {
-                                num2 = Extensions.get_length(array4);
+                                num2 = array4.Length;
                                 array10 = array4;
                             }
                         }
@@ -1543,7 +1543,7 @@ public class Pieces : MonoBehaviour
         int i = 0;
         // This finds the king of the side whose turn it is (turn 0 is white). With no such king
         // the loop runs to the end and InCheck returns false.
-        while (i < Extensions.get_length(Board.BoardMain.pieces))
+        while (i < Board.BoardMain.pieces.Length)
         {
             piece = Board.BoardMain.pieces[i];
             if ((Board.BoardMain.turn == 0 || !Misc.ISWHITE(piece.type)) && (Board.BoardMain.turn != 0 || Misc.ISWHITE(piece.type)))
@@ -1555,10 +1555,10 @@ public class Pieces : MonoBehaviour
             }
             i++;
         }
-        if (i != Extensions.get_length(Board.BoardMain.pieces))
+        if (i != Board.BoardMain.pieces.Length)
         {
             Piece piece2 = piece;
-            for (i = 0; i < Extensions.get_length(Board.BoardMain.pieces); i++)
+            for (i = 0; i < Board.BoardMain.pieces.Length; i++)
             {
                 piece = Board.BoardMain.pieces[i];
                 if (Misc.ISWHITE(piece2.type) != Misc.ISWHITE(piece.type))
@@ -1633,7 +1633,7 @@ public class Pieces : MonoBehaviour
             int i;
             // This loop searches for a piece of the dying piece's own side that is enabled, not
             // dead and not PIECE_SAFE. Running off the end means none is left.
-            for (i = 0; i < Extensions.get_length(Board.BoardMain.pieces); i++)
+            for (i = 0; i < Board.BoardMain.pieces.Length; i++)
             {
                 if (Board.BoardMain.pieces[i].isEnabled)
                 {
@@ -1649,7 +1649,7 @@ public class Pieces : MonoBehaviour
                     }
                 }
             }
-            if (Board.BoardMain.game == 0 && i == Extensions.get_length(Board.BoardMain.pieces))
+            if (Board.BoardMain.game == 0 && i == Board.BoardMain.pieces.Length)
             {
                 // The game field is set only while it is still 0, so the first game-over result
                 // stays. It becomes 1 when the last counted white piece died and 2 for black.
@@ -1664,7 +1664,7 @@ public class Pieces : MonoBehaviour
             // This searches every square for any opposing piece that can move, with aiCheck false,
             // so only piece rules count. The cost is up to pieces × width × length test moves,
             // stopping at the first hit. If no move is found, the game field becomes 10.
-            for (int i = 0; i < Extensions.get_length(Board.BoardMain.pieces); i++)
+            for (int i = 0; i < Board.BoardMain.pieces.Length; i++)
             {
                 if (Board.BoardMain.pieces[i].isEnabled)
                 {
@@ -1726,7 +1726,7 @@ public class Pieces : MonoBehaviour
                                 // For a remote promotion, the fifth character of the received move
                                 // string picks N, B or R. Any other character, or a string of four
                                 // characters or fewer, gives a queen.
-                                if (Extensions.get_length(Networking.GetLatestMoveValue) > 4)
+                                if (Networking.GetLatestMoveValue.Length > 4)
                                 {
                                     char c = Networking.GetLatestMoveValue[4];
                                     if (c == "N"[0])
@@ -1942,7 +1942,7 @@ public class Pieces : MonoBehaviour
     public static int ClearCyclingFlag(Piece p, int returnVal)
     {
         int i = 0;
-        while (i < Extensions.get_length(Board.BoardMain.pieces))
+        while (i < Board.BoardMain.pieces.Length)
         {
             if ((Board.BoardMain.pieces[i].flags & GenericObject.FLAG_CYCLING) != 0 && Board.BoardMain.pieces[i].dir != GenericObject.DIR_CUSTOM)
             {
@@ -1951,7 +1951,7 @@ public class Pieces : MonoBehaviour
             }
             i++;
         }
-        if (i == Extensions.get_length(Board.BoardMain.pieces))
+        if (i == Board.BoardMain.pieces.Length)
         {
             Board.Log("****** Unsetting the flag_cycling flag.");
             if ((Board.BoardMain.cycling & GenericObject.FLAG_CYCLING) != 0)
