@@ -294,7 +294,7 @@ public class Pieces : MonoBehaviour
         }
         else
         {
-            if (flag && flag2 != false)
+            if (flag && flag2)
             {
                 if (Config.GAME_DEBUG != 0)
                 {
@@ -1876,7 +1876,7 @@ public class Pieces : MonoBehaviour
             Menu.ShowPromotion(false);
             Board.BoardMain.promotionPending = false;
             Board.BoardMain.promotionPiece = -1;
-            Menu.SetUndoButton((Board.BoardMain.historyOfMoves.length != 0) ? true : false);
+            Menu.SetUndoButton(Board.BoardMain.historyOfMoves.length != 0);
             Board.BoardMain.ChangeTurn();
             Menu.instance.MenuInGameCheck.enabled = Pieces.InCheck();
             faile.SearchRootStart = (faile.SearchRootOn = true);
