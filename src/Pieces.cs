@@ -79,7 +79,7 @@ public class Pieces : MonoBehaviour
     {
     }
 
-    public static int ClickedBoardOrPiece(GameObject selectedGO, GameObject selectedPiece)
+    public static int ClickedBoardOrPiece(GameObject clickedGO, GameObject selectedPiece)
     {
         // Clicks are ignored while a promotion choice is open.
         if (Board.BoardMain.promotionPending)
@@ -88,70 +88,70 @@ public class Pieces : MonoBehaviour
         }
         else
         {
-            Board.Log("CBOP: selectedgo=" + selectedGO.name);
-            if (selectedGO.name.IndexOf("Square") != -1)
+            Board.Log("CBOP: selectedgo=" + clickedGO.name);
+            if (clickedGO.name.IndexOf("Square") != -1)
             {
                 // The square name is "Square" followed by a file letter and a rank digit. The
                 // digit is flipped so rank 8 maps to cz 1. Example with boardLength 8: "SquareC3"
                 // gives cx 3 and cz 6.
-                int num = Misc.ORD(selectedGO.name[6]) - 65;
-                int num2 = Misc.ORD(selectedGO.name[7]) - 48;
-                num = num + 1;
-                num2 = Board.BoardMain.boardLength - num2 + 1;
-                int piece = Board.BoardMain.FindPiece(num, num2);
+                int cx = Misc.ORD(clickedGO.name[6]) - 65;
+                int cz = Misc.ORD(clickedGO.name[7]) - 48;
+                cx = cx + 1;
+                cz = Board.BoardMain.boardLength - cz + 1;
+                int squarePieceId = Board.BoardMain.FindPiece(cx, cz);
                 // Uses Unity's object truth test, so a destroyed object also counts as no
                 // selection.
                 if (!selectedPiece)
                 {
-                    if (piece == -1)
+                    if (squarePieceId == -1)
                     {
                         return 0;
                     }
-                    Board.Log("CBOP: no piece selected and clicked square below a piece (" + piece + ").");
-                    return Pieces.ClickedBoardOrPiece(Board.BoardMain.pieces[piece].go, null);
+                    Board.Log("CBOP: no piece selected and clicked square below a piece (" + squarePieceId + ").");
+                    return Pieces.ClickedBoardOrPiece(Board.BoardMain.pieces[squarePieceId].go, null);
                 }
-                Piece pieceHandle = Board.BoardMain.GetPiece(selectedPiece.name);
-                if (pieceHandle == null)
+                Piece selected = Board.BoardMain.GetPiece(selectedPiece.name);
+                if (selected == null)
                 {
                     return 0;
                 }
                 // A friendly piece on the clicked square moves the selection to that piece instead
                 // of trying a move. Clicking the selected piece's own square falls through to
                 // MovePiece, where a zero-length move is refused.
-                if (piece != -1 && pieceHandle.id != piece && Misc.ISWHITE(pieceHandle.type) == Misc.ISWHITE(Board.BoardMain.pieces[piece].type))
+                if (squarePieceId != -1 && selected.id != squarePieceId && Misc.ISWHITE(selected.type) == Misc.ISWHITE(Board.BoardMain.pieces[squarePieceId].type))
                 {
-                    Board.Log("CBOP: clicked square with a friendly piece.  Switching to this new piece (" + piece + ").");
-                    return Pieces.ClickedBoardOrPiece(Board.BoardMain.pieces[piece].go, null);
+                    Board.Log("CBOP: clicked square with a friendly piece.  Switching to this new piece (" + squarePieceId + ").");
+                    return Pieces.ClickedBoardOrPiece(Board.BoardMain.pieces[squarePieceId].go, null);
                 }
-                Board.Log("Move piece from " + pieceHandle.cx + "," + pieceHandle.cz + " to " + num + "," + num2 + "\n");
-                if (!Pieces.MovePiece(pieceHandle, num, num2, false, null, true))
+                Board.Log("Move piece from " + selected.cx + "," + selected.cz + " to " + cx + "," + cz + "\n");
+                if (!Pieces.MovePiece(selected, cx, cz, false, null, true))
                 {
                     return 0;
                 }
             }
             else
             {
-                Piece pieceHandle2 = Board.BoardMain.GetPiece(selectedGO.name);
-                if (pieceHandle2 == null)
+                Piece clicked = Board.BoardMain.GetPiece(clickedGO.name);
+                if (clicked == null)
                 {
                     return 0;
                 }
-                Board.Log("Piece object " + pieceHandle2.id.ToString() + " found at " + pieceHandle2.cx.ToString() + "," + pieceHandle2.cz.ToString());
+                Board.Log("Piece object " + clicked.id.ToString() + " found at " + clicked.cx.ToString() + "," + clicked.cz.ToString());
                 // Clicking a piece of the side not to move is treated as clicking the square under
                 // it, so it becomes a capture target for the selected piece. With nothing selected
                 // it is ignored.
-                if ((Board.BoardMain.turn == 0 && (pieceHandle2.type & Config.PIECE_BTYPE) != 0) || (Board.BoardMain.turn != 0 && (pieceHandle2.type & Config.PIECE_WTYPE) != 0))
+                if ((Board.BoardMain.turn == 0 && (clicked.type & Config.PIECE_BTYPE) != 0) || (Board.BoardMain.turn != 0 && (clicked.type & Config.PIECE_WTYPE) != 0))
                 {
                     // This is the inverse of the square-name parsing: cx 3, cz 6 on an 8-long
                     // board gives "SquareC3".
-                    char c = Misc.CHR(pieceHandle2.cx - 1 + 65);
-                    GameObject gameObject = (GameObject)Board.GOLookup["Square" + c + (Board.BoardMain.boardLength + 1 - pieceHandle2.cz)];
-                    Board.Log("attack! " + "Square" + c + (Board.BoardMain.boardLength + 1 - pieceHandle2.cz));
+                    char c = Misc.CHR(clicked.cx - 1 + 65);
+                    GameObject square = (GameObject)Board.GOLookup["Square" + c + (Board.BoardMain.boardLength + 1 - clicked.cz)];
+                    Board.Log("attack! " + "Square" + c + (Board.BoardMain.boardLength + 1 - clicked.cz));
                     if (!selectedPiece)
                     {
                         return 0;
                     }
-                    return Pieces.ClickedBoardOrPiece(gameObject, selectedPiece);
+                    return Pieces.ClickedBoardOrPiece(square, selectedPiece);
                 }
                 else
                 {
@@ -159,36 +159,36 @@ public class Pieces : MonoBehaviour
                     // Board.BoardMain.colour can be selected.
                     if (Board.BoardMain.computer || Board.BoardMain.networked || Board.BoardMain.isBluetooth)
                     {
-                        if ((pieceHandle2.type & Board.BoardMain.colour) == 0)
+                        if ((clicked.type & Board.BoardMain.colour) == 0)
                         {
                             return 0;
                         }
                     }
-                    if ((pieceHandle2.flags & Config.PIECE_FROZEN) != 0)
+                    if ((clicked.flags & Config.PIECE_FROZEN) != 0)
                     {
                         return 0;
                     }
-                    Board.Log("flag is..." + pieceHandle2.flags.ToString());
+                    Board.Log("flag is..." + clicked.flags.ToString());
                     // Re-clicking the selected piece returns 1 without sound or redrawing the move
                     // dots.
-                    if ((pieceHandle2.flags & GenericObject.FLAG_SELECTED) != 0)
+                    if ((clicked.flags & GenericObject.FLAG_SELECTED) != 0)
                     {
                         Board.Log("flag is selected.");
                         return 1;
                     }
                     Board.BoardMain.WriteTurn();
-                    bool flag = PieceSelector.Select(selectedGO);
+                    bool found = PieceSelector.Select(clickedGO);
                     Board.ClearMoveDots(false);
-                    if (flag)
+                    if (found)
                     {
                         // The select sound plays only when the selection changes.
-                        if (MainLoop.selectedPiece != selectedGO)
+                        if (MainLoop.selectedPiece != clickedGO)
                         {
-                            pieceHandle2.PlaySound(Config.SOUND_SELECT);
+                            clicked.PlaySound(Config.SOUND_SELECT);
                         }
-                        MainLoop.selectedPiece = selectedGO;
-                        Board.ShowMoveDots(selectedGO);
-                        Menu.ShowSelectedPiece(pieceHandle2);
+                        MainLoop.selectedPiece = clickedGO;
+                        Board.ShowMoveDots(clickedGO);
+                        Menu.ShowSelectedPiece(clicked);
                     }
                     return 2;
                 }
