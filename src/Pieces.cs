@@ -202,8 +202,8 @@ public class Pieces : MonoBehaviour
 
     public static bool MovePiece(Piece p, int destx, int destz, bool testMoveOnly, Board testWithThisBoard, bool aiCheck)
     {
-        bool flag = false;
-        int num = Misc.NEUTRAL(p.type);
+        bool pieceRulesAllow = false;
+        int kind = Misc.NEUTRAL(p.type);
         int i = 0;
         // These statics are outputs of this one call: the Legal* methods set the capture target
         // and MoveKing sets the castling rook. Resetting them first stops a value from an earlier
@@ -220,59 +220,59 @@ public class Pieces : MonoBehaviour
                 TempCollisionGrid[i] = Board.BoardMain.collisionGrid[i];
             }
         }
-        // A type matching none of these leaves flag false, so the move is refused.
-        if (num == Config.PIECE_PAWN)
+        // A type matching none of these leaves pieceRulesAllow false, so the move is refused.
+        if (kind == Config.PIECE_PAWN)
         {
-            flag = Pieces.MovePawn(p, destx, destz, testMoveOnly, testWithThisBoard);
+            pieceRulesAllow = Pieces.MovePawn(p, destx, destz, testMoveOnly, testWithThisBoard);
         }
         else
         {
-            if (num == Config.PIECE_KNIGHT)
+            if (kind == Config.PIECE_KNIGHT)
             {
-                flag = Pieces.MoveKnight(p, destx, destz, testMoveOnly, testWithThisBoard);
+                pieceRulesAllow = Pieces.MoveKnight(p, destx, destz, testMoveOnly, testWithThisBoard);
             }
             else
             {
-                if (num == Config.PIECE_QUEEN)
+                if (kind == Config.PIECE_QUEEN)
                 {
-                    flag = Pieces.MoveQueen(p, destx, destz, testMoveOnly, testWithThisBoard);
+                    pieceRulesAllow = Pieces.MoveQueen(p, destx, destz, testMoveOnly, testWithThisBoard);
                 }
                 else
                 {
-                    if (num == Config.PIECE_BISHOP)
+                    if (kind == Config.PIECE_BISHOP)
                     {
-                        flag = Pieces.MoveBishop(p, destx, destz, testMoveOnly, testWithThisBoard);
+                        pieceRulesAllow = Pieces.MoveBishop(p, destx, destz, testMoveOnly, testWithThisBoard);
                     }
                     else
                     {
-                        if (num == Config.PIECE_KING)
+                        if (kind == Config.PIECE_KING)
                         {
-                            flag = Pieces.MoveKing(p, destx, destz, testMoveOnly, testWithThisBoard);
+                            pieceRulesAllow = Pieces.MoveKing(p, destx, destz, testMoveOnly, testWithThisBoard);
                         }
                         else
                         {
-                            if (num == Config.PIECE_ROOK)
+                            if (kind == Config.PIECE_ROOK)
                             {
-                                flag = Pieces.MoveRook(p, destx, destz, testMoveOnly, testWithThisBoard);
+                                pieceRulesAllow = Pieces.MoveRook(p, destx, destz, testMoveOnly, testWithThisBoard);
                             }
                         }
                     }
                 }
             }
         }
-        bool flag2 = true;
-        if (flag)
+        bool faileAgrees = true;
+        if (pieceRulesAllow)
         {
             if (aiCheck)
             {
                 // A pawn reaching cz 1 or 8 is always reported to faile.manual_move as a queen
                 // promotion. The piece the player actually picks is written into the history later
                 // by PromotePiece, which then undoes this move and replays it with that piece.
-                int num2 = ((num == Config.PIECE_PAWN && (destz == 1 || destz == 8)) ? Config.PIECE_QUEEN : 0);
-                flag2 = faile.manual_move(p.cx, p.cz, destx, destz, num2, testMoveOnly, num2 != 0);
+                int promote = ((kind == Config.PIECE_PAWN && (destz == 1 || destz == 8)) ? Config.PIECE_QUEEN : 0);
+                faileAgrees = faile.manual_move(p.cx, p.cz, destx, destz, promote, testMoveOnly, promote != 0);
                 // A move the piece rules allowed but faile.manual_move refused has already changed
                 // the grid, so the snapshot is written back before returning false.
-                if (!flag2 && !testMoveOnly)
+                if (!faileAgrees && !testMoveOnly)
                 {
                     for (i = 0; i < TempCollisionGrid.Length; i++)
                     {
@@ -285,23 +285,23 @@ public class Pieces : MonoBehaviour
         // also agrees. No grid or piece state is changed in this mode.
         if (testMoveOnly)
         {
-            bool testResult = flag;
-            if (flag)
+            bool testResult = pieceRulesAllow;
+            if (pieceRulesAllow)
             {
-                testResult = flag2;
+                testResult = faileAgrees;
             }
             return testResult;
         }
         else
         {
-            if (flag && flag2)
+            if (pieceRulesAllow && faileAgrees)
             {
                 if (Config.GAME_DEBUG != 0)
                 {
                     Board.BoardMain.PrintCollisionGrid(false);
                 }
                 DirMagnitude directionAndMagnitude = Pieces.GetDirectionAndMagnitude(p, destx, destz);
-                if (num == Config.PIECE_PAWN && Mathf.Abs(destz - p.cz) == 2)
+                if (kind == Config.PIECE_PAWN && Mathf.Abs(destz - p.cz) == 2)
                 {
                     Pieces.EnPassant = true;
                     Pieces.EnPassantCX = destx;
@@ -313,7 +313,7 @@ public class Pieces : MonoBehaviour
                 }
                 // Any rook not named RookA8, RookH8 or RookA1 sets the H1 flag, and any king not
                 // named KingE8 sets the E1 flag.
-                if (num == Config.PIECE_ROOK)
+                if (kind == Config.PIECE_ROOK)
                 {
                     if (p.pname == "RookA8")
                     {
@@ -340,7 +340,7 @@ public class Pieces : MonoBehaviour
                 }
                 else
                 {
-                    if (num == Config.PIECE_KING)
+                    if (kind == Config.PIECE_KING)
                     {
                         if (p.pname == "KingE8")
                         {
