@@ -483,9 +483,9 @@ public class Pieces : MonoBehaviour
         // Each travelling profile sums to 10: each ramp sums to 2.0 and the flat middle adds 1 per
         // entry. That makes every step cover 10 × velocity / cyclesPerMove whichever profile is
         // chosen. Keep that sum when changing a profile, or pieces will stop short of or overshoot
-        // their squares. array7 and array8 also sum to 10 after their leading zeros, which only
-        // delay the dying piece.
-        float[] array = new float[]
+        // their squares. dyingShortDelay and dyingLongDelay also sum to 10 after their leading
+        // zeros, which only delay the dying piece.
+        float[] easeInOut = new float[]
         {
             0.005f,
             0.005f,
@@ -520,7 +520,7 @@ public class Pieces : MonoBehaviour
             0.005f,
             0.005f
         };
-        float[] array2 = new float[]
+        float[] easeIn = new float[]
         {
             0.005f,
             0.005f,
@@ -544,7 +544,7 @@ public class Pieces : MonoBehaviour
             1f,
             1f
         };
-        float[] array3 = new float[]
+        float[] easeOut = new float[]
         {
             1f,
             1f,
@@ -568,7 +568,7 @@ public class Pieces : MonoBehaviour
             0.005f,
             0.005f
         };
-        float[] array4 = new float[]
+        float[] constantSpeed = new float[]
         {
             1f,
             1f,
@@ -581,7 +581,7 @@ public class Pieces : MonoBehaviour
             1f,
             1f
         };
-        float[] array5 = new float[]
+        float[] killerEaseInOut = new float[]
         {
             0.005f,
             0.005f,
@@ -616,7 +616,7 @@ public class Pieces : MonoBehaviour
             0.005f,
             0.005f
         };
-        float[] array6 = new float[]
+        float[] killerEaseOut = new float[]
         {
             1f,
             1f,
@@ -640,7 +640,7 @@ public class Pieces : MonoBehaviour
             0.005f,
             0.005f
         };
-        float[] array7 = new float[]
+        float[] dyingShortDelay = new float[]
         {
             0f,
             0f,
@@ -656,7 +656,7 @@ public class Pieces : MonoBehaviour
             1f,
             1f
         };
-        float[] array8 = new float[]
+        float[] dyingLongDelay = new float[]
         {
             0f,
             0f,
@@ -687,7 +687,7 @@ public class Pieces : MonoBehaviour
             1f,
             1f
         };
-        float[] array9 = new float[]
+        float[] wrap = new float[]
         {
             1f,
             2f,
@@ -701,30 +701,30 @@ public class Pieces : MonoBehaviour
             2f,
             1f
         };
-        int num = p.moves[p.nmoves - 1] & '\uffff';
-        int num2;
-        float[] array10;
+        int stepDir = p.moves[p.nmoves - 1] & '\uffff';
+        int profileLength;
+        float[] profile;
         // The killer's final step (nmoves == 1) is the moment its victim starts dying.
         // PieceWasKilledInOneMove tells the victim's own animation, started just below, to wait 18
         // cycles rather than 3.
         if (p.nmoves == 1 && p.isKillingOnFinalMove)
         {
-            if (num == GenericObject.DIR_HORIZONTAL_WRAP_W || num == GenericObject.DIR_HORIZONTAL_WRAP_E)
+            if (stepDir == GenericObject.DIR_HORIZONTAL_WRAP_W || stepDir == GenericObject.DIR_HORIZONTAL_WRAP_E)
             {
-                num2 = array9.Length;
-                array10 = array9;
+                profileLength = wrap.Length;
+                profile = wrap;
             }
             else
             {
                 if (p.movesTotal == 1)
                 {
-                    num2 = array5.Length;
-                    array10 = array5;
+                    profileLength = killerEaseInOut.Length;
+                    profile = killerEaseInOut;
                 }
                 else
                 {
-                    num2 = array6.Length;
-                    array10 = array6;
+                    profileLength = killerEaseOut.Length;
+                    profile = killerEaseOut;
                 }
             }
             Pieces.PieceWasKilledInOneMove = (p.movesTotal == 1);
@@ -732,10 +732,10 @@ public class Pieces : MonoBehaviour
         }
         else
         {
-            if (num == GenericObject.DIR_HORIZONTAL_WRAP_W || num == GenericObject.DIR_HORIZONTAL_WRAP_E)
+            if (stepDir == GenericObject.DIR_HORIZONTAL_WRAP_W || stepDir == GenericObject.DIR_HORIZONTAL_WRAP_E)
             {
-                num2 = array9.Length;
-                array10 = array9;
+                profileLength = wrap.Length;
+                profile = wrap;
             }
             else
             {
@@ -743,13 +743,13 @@ public class Pieces : MonoBehaviour
                 {
                     if (Pieces.PieceWasKilledInOneMove)
                     {
-                        num2 = array8.Length;
-                        array10 = array8;
+                        profileLength = dyingLongDelay.Length;
+                        profile = dyingLongDelay;
                     }
                     else
                     {
-                        num2 = array7.Length;
-                        array10 = array7;
+                        profileLength = dyingShortDelay.Length;
+                        profile = dyingShortDelay;
                     }
                 }
                 else
@@ -759,45 +759,46 @@ public class Pieces : MonoBehaviour
                     // speed.
                     if (p.movesTotal == 1)
                     {
-                        num2 = array.Length;
-                        array10 = array;
+                        profileLength = easeInOut.Length;
+                        profile = easeInOut;
                     }
                     else
                     {
                         if (p.movesTotal > 1 && p.nmoves == p.movesTotal)
                         {
-                            num2 = array2.Length;
-                            array10 = array2;
+                            profileLength = easeIn.Length;
+                            profile = easeIn;
                         }
                         else
                         {
                             if (p.movesTotal > 1 && p.nmoves == 1)
                             {
-                                num2 = array3.Length;
-                                array10 = array3;
+                                profileLength = easeOut.Length;
+                                profile = easeOut;
                             }
                             else
                             {
-                                num2 = array4.Length;
-                                array10 = array4;
+                                profileLength = constantSpeed.Length;
+                                profile = constantSpeed;
                             }
                         }
                     }
                 }
             }
         }
-        float[] array11 = new float[num2];
-        float[] array12 = new float[num2];
-        float[] array13 = new float[num2];
-        for (int i = 0; i < num2; i++)
+        float[] dx = new float[profileLength];
+        float[] dy = new float[profileLength];
+        float[] dz = new float[profileLength];
+        for (int i = 0; i < profileLength; i++)
         {
-            array11[i] = array10[i] * p.velocityX;
-            array12[i] = array10[i] * p.velocityY;
-            array13[i] = array10[i] * p.velocityZ;
+            dx[i] = profile[i] * p.velocityX;
+            dy[i] = profile[i] * p.velocityY;
+            dz[i] = profile[i] * p.velocityZ;
         }
-        // Operator precedence makes the last argument ANIMCB_ATCUSTOM | (num2 * p.nmoves - 1).
-        // Example: a 21-entry profile with 3 steps left gives 62.
-        p.anim.play(p, GenericAnimation.ANIM_ONECYCLE_NOANIM, array11, array12, array13, true, GenericObject.ANIMCB_ATCUSTOM | num2 * p.nmoves - 1);
+        // Operator precedence makes the last argument
+        // ANIMCB_ATCUSTOM | (profileLength * p.nmoves - 1). Example: a 21-entry profile with 3
+        // steps left gives 62.
+        p.anim.play(p, GenericAnimation.ANIM_ONECYCLE_NOANIM, dx, dy, dz, true, GenericObject.ANIMCB_ATCUSTOM | profileLength * p.nmoves - 1);
         Board.Log("***************play move sound");
         p.PlaySound(Config.SOUND_MOVE);
     }
