@@ -1021,28 +1021,28 @@ public class Pieces : MonoBehaviour
                 }
                 else
                 {
-                    int num = 0;
+                    int gridValue = 0;
                     for (int i = 1; i < directionAndMagnitude.mag; i++)
                     {
                         // Only the squares strictly between origin and destination are scanned.
                         // The destination is judged separately so that it can be captured.
-                        num = Pieces.GetCollisionGridValue(p.cx + directionAndMagnitude.deltaXNormalized * i, p.cz + directionAndMagnitude.deltaZNormalized * i, testWithThisBoard);
-                        if (num != 0)
+                        gridValue = Pieces.GetCollisionGridValue(p.cx + directionAndMagnitude.deltaXNormalized * i, p.cz + directionAndMagnitude.deltaZNormalized * i, testWithThisBoard);
+                        if (gridValue != 0)
                         {
                             result = directionAndMagnitude;
                             return result;
                         }
                     }
-                    num = Pieces.GetCollisionGridValue(destx, destz, testWithThisBoard);
-                    if (num != 0)
+                    gridValue = Pieces.GetCollisionGridValue(destx, destz, testWithThisBoard);
+                    if (gridValue != 0)
                     {
-                        if (num == Config.PIECE_BORDER || Misc.COLOUR(num) == Misc.COLOUR(p.type))
+                        if (gridValue == Config.PIECE_BORDER || Misc.COLOUR(gridValue) == Misc.COLOUR(p.type))
                         {
                             result = directionAndMagnitude;
                             return result;
                         }
                     }
-                    if (num != 0)
+                    if (gridValue != 0)
                     {
                         Pieces.WillEncounterEnemyPieceOnMove = Pieces.FindPiece(destx, destz, testWithThisBoard);
                     }
@@ -1203,64 +1203,64 @@ public class Pieces : MonoBehaviour
                         // The rook is looked up on the live board (null board) four squares left
                         // or three squares right of the king. If no piece is there, the king still
                         // moves two squares and no rook follows.
-                        int num = Pieces.FindPiece((directionMagnitude.deltaX <= 0) ? (p.cx - 4) : (p.cx + 3), p.cz, null);
-                        if (num != -1)
+                        int rookId = Pieces.FindPiece((directionMagnitude.deltaX <= 0) ? (p.cx - 4) : (p.cx + 3), p.cz, null);
+                        if (rookId != -1)
                         {
-                            Piece piece = Board.BoardMain.pieces[num];
+                            Piece rook = Board.BoardMain.pieces[rookId];
                             // The rook cannot pass through the king, so it leaves its rank on a
                             // diagonal, moves sideways, and comes back on a diagonal. Queenside
                             // this is 3 steps (NE/SE or SW/NW pairs plus one sideways step, net
                             // +3). Kingside it is 2 diagonal steps (net -2). The first diagonal
                             // always heads toward the board's middle: north from cz 8, south from
                             // cz 1.
-                            piece.nmoves = (piece.movesTotal = ((directionMagnitude.deltaX <= 0) ? 3 : 2));
-                            piece.moves = new int[piece.nmoves];
-                            for (int i = 0; i < piece.nmoves; i++)
+                            rook.nmoves = (rook.movesTotal = ((directionMagnitude.deltaX <= 0) ? 3 : 2));
+                            rook.moves = new int[rook.nmoves];
+                            for (int i = 0; i < rook.nmoves; i++)
                             {
                                 if (i == 0 && destz == 8)
                                 {
-                                    piece.moves[i] = ((directionMagnitude.deltaX <= 0) ? GenericObject.DIR_NE : GenericObject.DIR_NW);
+                                    rook.moves[i] = ((directionMagnitude.deltaX <= 0) ? GenericObject.DIR_NE : GenericObject.DIR_NW);
                                 }
                                 else
                                 {
                                     if (i == 0 && destz == 1)
                                     {
-                                        piece.moves[i] = ((directionMagnitude.deltaX <= 0) ? GenericObject.DIR_SE : GenericObject.DIR_SW);
+                                        rook.moves[i] = ((directionMagnitude.deltaX <= 0) ? GenericObject.DIR_SE : GenericObject.DIR_SW);
                                     }
                                     else
                                     {
-                                        if (i + 1 == piece.nmoves && destz == 8)
+                                        if (i + 1 == rook.nmoves && destz == 8)
                                         {
-                                            piece.moves[i] = ((directionMagnitude.deltaX <= 0) ? GenericObject.DIR_SE : GenericObject.DIR_SW);
+                                            rook.moves[i] = ((directionMagnitude.deltaX <= 0) ? GenericObject.DIR_SE : GenericObject.DIR_SW);
                                         }
                                         else
                                         {
-                                            if (i + 1 == piece.nmoves && destz == 1)
+                                            if (i + 1 == rook.nmoves && destz == 1)
                                             {
-                                                piece.moves[i] = ((directionMagnitude.deltaX <= 0) ? GenericObject.DIR_NE : GenericObject.DIR_NW);
+                                                rook.moves[i] = ((directionMagnitude.deltaX <= 0) ? GenericObject.DIR_NE : GenericObject.DIR_NW);
                                             }
                                             else
                                             {
-                                                piece.moves[i] = ((directionMagnitude.deltaX <= 0) ? GenericObject.DIR_RT : GenericObject.DIR_LT);
+                                                rook.moves[i] = ((directionMagnitude.deltaX <= 0) ? GenericObject.DIR_RT : GenericObject.DIR_LT);
                                             }
                                         }
                                     }
                                 }
                             }
-                            piece.dir = directionMagnitude.dir;
+                            rook.dir = directionMagnitude.dir;
                             // The rook's grid entry moves now, before the king's. Its cx is
                             // changed later in MovePiece when animating, or straight away with
                             // SetPiece while a networked game is being loaded, since no animation
                             // runs then.
-                            Pieces.MoveFinish(piece, piece.cx + ((directionMagnitude.deltaX <= 0) ? 3 : -2), piece.cz);
+                            Pieces.MoveFinish(rook, rook.cx + ((directionMagnitude.deltaX <= 0) ? 3 : -2), rook.cz);
                             if (!Board.BoardMain.networkedLoadingGame)
                             {
-                                Pieces.CastlingRookId = piece.id;
+                                Pieces.CastlingRookId = rook.id;
                             }
                             else
                             {
-                                piece.cx += ((directionMagnitude.deltaX <= 0) ? 3 : -2);
-                                Board.BoardMain.SetPiece(piece.id, piece.cx, piece.cz, false);
+                                rook.cx += ((directionMagnitude.deltaX <= 0) ? 3 : -2);
+                                Board.BoardMain.SetPiece(rook.id, rook.cx, rook.cz, false);
                             }
                         }
                     }
@@ -1297,33 +1297,33 @@ public class Pieces : MonoBehaviour
                 result = directionAndMagnitude;
                 return result;
             }
-            int num = 0;
+            int gridValue = 0;
             for (int i = 1; i < directionAndMagnitude.mag; i++)
             {
-                num = Pieces.GetCollisionGridValue(p.cx + directionAndMagnitude.deltaXNormalized * i, p.cz + directionAndMagnitude.deltaZNormalized * i, testWithThisBoard);
-                if (num != 0)
+                gridValue = Pieces.GetCollisionGridValue(p.cx + directionAndMagnitude.deltaXNormalized * i, p.cz + directionAndMagnitude.deltaZNormalized * i, testWithThisBoard);
+                if (gridValue != 0)
                 {
                     result = directionAndMagnitude;
                     return result;
                 }
             }
-            num = Pieces.GetCollisionGridValue(destx, destz, testWithThisBoard);
-            if (num != 0)
+            gridValue = Pieces.GetCollisionGridValue(destx, destz, testWithThisBoard);
+            if (gridValue != 0)
             {
-                if (num == Config.PIECE_BORDER || Misc.COLOUR(num) == Misc.COLOUR(p.type))
+                if (gridValue == Config.PIECE_BORDER || Misc.COLOUR(gridValue) == Misc.COLOUR(p.type))
                 {
                     result = directionAndMagnitude;
                     return result;
                 }
             }
             // A two-square king move must land on an empty square, so it never captures.
-            if (directionAndMagnitude.mag == 2 && num != 0)
+            if (directionAndMagnitude.mag == 2 && gridValue != 0)
             {
                 result = directionAndMagnitude;
             }
             else
             {
-                if (num != 0)
+                if (gridValue != 0)
                 {
                     Pieces.WillEncounterEnemyPieceOnMove = Pieces.FindPiece(destx, destz, testWithThisBoard);
                 }
@@ -1392,26 +1392,26 @@ public class Pieces : MonoBehaviour
             }
             else
             {
-                int num = 0;
+                int gridValue = 0;
                 for (int i = 1; i < directionAndMagnitude.mag; i++)
                 {
-                    num = Pieces.GetCollisionGridValue(p.cx + directionAndMagnitude.deltaXNormalized * i, p.cz + directionAndMagnitude.deltaZNormalized * i, testWithThisBoard);
-                    if (num != 0)
+                    gridValue = Pieces.GetCollisionGridValue(p.cx + directionAndMagnitude.deltaXNormalized * i, p.cz + directionAndMagnitude.deltaZNormalized * i, testWithThisBoard);
+                    if (gridValue != 0)
                     {
                         result = directionAndMagnitude;
                         return result;
                     }
                 }
-                num = Pieces.GetCollisionGridValue(destx, destz, testWithThisBoard);
-                if (num != 0)
+                gridValue = Pieces.GetCollisionGridValue(destx, destz, testWithThisBoard);
+                if (gridValue != 0)
                 {
-                    if (num == Config.PIECE_BORDER || Misc.COLOUR(num) == Misc.COLOUR(p.type))
+                    if (gridValue == Config.PIECE_BORDER || Misc.COLOUR(gridValue) == Misc.COLOUR(p.type))
                     {
                         result = directionAndMagnitude;
                         return result;
                     }
                 }
-                if (num != 0)
+                if (gridValue != 0)
                 {
                     Pieces.WillEncounterEnemyPieceOnMove = Pieces.FindPiece(destx, destz, testWithThisBoard);
                 }
@@ -1484,26 +1484,26 @@ public class Pieces : MonoBehaviour
             }
             else
             {
-                int num = 0;
+                int gridValue = 0;
                 for (int i = 1; i < directionAndMagnitude.mag; i++)
                 {
-                    num = Pieces.GetCollisionGridValue(p.cx + directionAndMagnitude.deltaXNormalized * i, p.cz + directionAndMagnitude.deltaZNormalized * i, testWithThisBoard);
-                    if (num != 0)
+                    gridValue = Pieces.GetCollisionGridValue(p.cx + directionAndMagnitude.deltaXNormalized * i, p.cz + directionAndMagnitude.deltaZNormalized * i, testWithThisBoard);
+                    if (gridValue != 0)
                     {
                         result = directionAndMagnitude;
                         return result;
                     }
                 }
-                num = Pieces.GetCollisionGridValue(destx, destz, testWithThisBoard);
-                if (num != 0)
+                gridValue = Pieces.GetCollisionGridValue(destx, destz, testWithThisBoard);
+                if (gridValue != 0)
                 {
-                    if (num == Config.PIECE_BORDER || Misc.COLOUR(num) == Misc.COLOUR(p.type))
+                    if (gridValue == Config.PIECE_BORDER || Misc.COLOUR(gridValue) == Misc.COLOUR(p.type))
                     {
                         result = directionAndMagnitude;
                         return result;
                     }
                 }
-                if (num != 0)
+                if (gridValue != 0)
                 {
                     Pieces.WillEncounterEnemyPieceOnMove = Pieces.FindPiece(destx, destz, testWithThisBoard);
                 }
