@@ -411,15 +411,15 @@ public class Pieces : MonoBehaviour
                     Pieces.MoveAnimPlay(p);
                     if (Pieces.CastlingRookId != -1)
                     {
-                        Piece piece = Board.BoardMain.pieces[Pieces.CastlingRookId];
+                        Piece rook = Board.BoardMain.pieces[Pieces.CastlingRookId];
                         // The castling rook's coordinates are only updated here, after its move
                         // animation was set up in MoveKing, because MoveFinish changed the
                         // collision grid but not the rook's cx. Queenside (deltaX <= 0) adds 3,
                         // kingside subtracts 2. Example with the king on cx 5: the rook on cx 1
                         // ends on cx 4 and the king on cx 3, or the rook on cx 8 ends on cx 6 and
                         // the king on cx 7.
-                        piece.cx += ((directionAndMagnitude.deltaX <= 0) ? 3 : -2);
-                        Pieces.MoveAnimPlay(piece);
+                        rook.cx += ((directionAndMagnitude.deltaX <= 0) ? 3 : -2);
+                        Pieces.MoveAnimPlay(rook);
                     }
                 }
                 Menu.ShowSelectedPiece(null);
@@ -1558,11 +1558,11 @@ public class Pieces : MonoBehaviour
         }
         if (i != Board.BoardMain.pieces.Length)
         {
-            Piece piece2 = piece;
+            Piece king = piece;
             for (i = 0; i < Board.BoardMain.pieces.Length; i++)
             {
                 piece = Board.BoardMain.pieces[i];
-                if (Misc.ISWHITE(piece2.type) != Misc.ISWHITE(piece.type))
+                if (Misc.ISWHITE(king.type) != Misc.ISWHITE(piece.type))
                 {
                     if (piece.isEnabled)
                     {
@@ -1573,35 +1573,35 @@ public class Pieces : MonoBehaviour
                             // statics, so InCheck must not run between a move check and the use of
                             // those values. A king giving check makes the result true but sets no
                             // InCheck flag.
-                            if (Pieces.MovePiece(piece, piece2.cx, piece2.cz, true, null, false))
+                            if (Pieces.MovePiece(piece, king.cx, king.cz, true, null, false))
                             {
                                 result = true;
-                                int num = Misc.NEUTRAL(piece.type);
-                                if (num == Config.PIECE_BISHOP)
+                                int kind = Misc.NEUTRAL(piece.type);
+                                if (kind == Config.PIECE_BISHOP)
                                 {
                                     Pieces.InCheckBishop = true;
                                 }
                                 else
                                 {
-                                    if (num == Config.PIECE_KNIGHT)
+                                    if (kind == Config.PIECE_KNIGHT)
                                     {
                                         Pieces.InCheckKnight = true;
                                     }
                                     else
                                     {
-                                        if (num == Config.PIECE_PAWN)
+                                        if (kind == Config.PIECE_PAWN)
                                         {
                                             Pieces.InCheckPawn = true;
                                         }
                                         else
                                         {
-                                            if (num == Config.PIECE_QUEEN)
+                                            if (kind == Config.PIECE_QUEEN)
                                             {
                                                 Pieces.InCheckQueen = true;
                                             }
                                             else
                                             {
-                                                if (num == Config.PIECE_ROOK)
+                                                if (kind == Config.PIECE_ROOK)
                                                 {
                                                     Pieces.InCheckRook = true;
                                                 }
