@@ -1620,9 +1620,9 @@ public class Pieces : MonoBehaviour
 
     public static int ConsequenceOfMove(Piece p)
     {
-        int num;
-        // num is the opposite colour's mask. Example: for a white piece it is PIECE_BTYPE.
-        num = ((p.type & Config.PIECE_WTYPE) == 0) ? Config.PIECE_WTYPE : Config.PIECE_BTYPE;
+        int enemyMask;
+        // enemyMask is the opposite colour's mask. Example: for a white piece it is PIECE_BTYPE.
+        enemyMask = ((p.type & Config.PIECE_WTYPE) == 0) ? Config.PIECE_WTYPE : Config.PIECE_BTYPE;
         p.anim.stop(p);
         p.isKillingOnFinalMove = false;
         int result;
@@ -1638,7 +1638,7 @@ public class Pieces : MonoBehaviour
             {
                 if (Board.BoardMain.pieces[i].isEnabled)
                 {
-                    if ((Board.BoardMain.pieces[i].type & num) == 0)
+                    if ((Board.BoardMain.pieces[i].type & enemyMask) == 0)
                     {
                         if ((Board.BoardMain.pieces[i].flags & GenericObject.FLAG_DEAD) == 0)
                         {
@@ -1661,7 +1661,7 @@ public class Pieces : MonoBehaviour
         }
         else
         {
-            bool flag2 = false;
+            bool moveFound = false;
             // This searches every square for any opposing piece that can move, with aiCheck false,
             // so only piece rules count. The cost is up to pieces × width × length test moves,
             // stopping at the first hit. If no move is found, the game field becomes 10.
@@ -1677,23 +1677,23 @@ public class Pieces : MonoBehaviour
                             {
                                 if (Pieces.MovePiece(Board.BoardMain.pieces[i], k, j, true, null, false))
                                 {
-                                    flag2 = true;
+                                    moveFound = true;
                                     break;
                                 }
                             }
-                            if (flag2)
+                            if (moveFound)
                             {
                                 break;
                             }
                         }
-                        if (flag2)
+                        if (moveFound)
                         {
                             break;
                         }
                     }
                 }
             }
-            if (Board.BoardMain.game == 0 && !flag2)
+            if (Board.BoardMain.game == 0 && !moveFound)
             {
                 Board.Log("GAME OVER: triggered by no moves.\n");
                 Board.BoardMain.game = 10;
