@@ -1516,11 +1516,11 @@ public class Pieces : MonoBehaviour
 
     public static bool MoveFinish(Piece p, int destx, int destz)
     {
-        int num;
+        int blocker;
         // The grid stores colours, not piece ids. Captures look up ids with FindPiece. p.cx and
         // p.cz are left unchanged here, and MovePiece updates them after recording the history.
-        num = Board.BoardMain.SetAndClearCollisionGridValue(Misc.COLOUR(p.type), destx, destz, p.cx, p.cz);
-        if (num != 0)
+        blocker = Board.BoardMain.SetAndClearCollisionGridValue(Misc.COLOUR(p.type), destx, destz, p.cx, p.cz);
+        if (blocker != 0)
         {
             Board.BoardMain.SetCollisionGridValue(Config.PIECE_EMPTY, p.cx, p.cz);
             Board.BoardMain.SetCollisionGridValue(Misc.COLOUR(p.type), destx, destz);
@@ -2010,47 +2010,47 @@ public class Pieces : MonoBehaviour
     {
         DirMagnitude dirMagnitude = new DirMagnitude();
         dirMagnitude.dir = GenericObject.DIR_CUSTOM;
-        int num = destx - p.cx;
-        int num2 = destz - p.cz;
-        dirMagnitude.deltaX = num;
-        dirMagnitude.deltaZ = num2;
+        int dx = destx - p.cx;
+        int dz = destz - p.cz;
+        dirMagnitude.deltaX = dx;
+        dirMagnitude.deltaZ = dz;
         dirMagnitude.deltaXNormalized = 0;
         dirMagnitude.deltaZNormalized = 0;
-        if (num > 0)
+        if (dx > 0)
         {
             dirMagnitude.deltaXNormalized = 1;
         }
         else
         {
-            if (num < 0)
+            if (dx < 0)
             {
                 dirMagnitude.deltaXNormalized = -1;
             }
         }
-        if (num2 > 0)
+        if (dz > 0)
         {
             dirMagnitude.deltaZNormalized = 1;
         }
         else
         {
-            if (num2 < 0)
+            if (dz < 0)
             {
                 dirMagnitude.deltaZNormalized = -1;
             }
         }
-        dirMagnitude.deltaXAbs = Mathf.Abs(num);
-        dirMagnitude.deltaZAbs = Mathf.Abs(num2);
+        dirMagnitude.deltaXAbs = Mathf.Abs(dx);
+        dirMagnitude.deltaZAbs = Mathf.Abs(dz);
         dirMagnitude.mag = ((dirMagnitude.deltaXAbs <= dirMagnitude.deltaZAbs) ? dirMagnitude.deltaZAbs : dirMagnitude.deltaXAbs);
         DirMagnitude result;
-        if (num2 < 0)
+        if (dz < 0)
         {
-            if (num < 0)
+            if (dx < 0)
             {
                 dirMagnitude.dir = GenericObject.DIR_NW;
             }
             else
             {
-                if (num > 0)
+                if (dx > 0)
                 {
                     dirMagnitude.dir = GenericObject.DIR_NE;
                 }
@@ -2062,15 +2062,15 @@ public class Pieces : MonoBehaviour
         }
         else
         {
-            if (num2 > 0)
+            if (dz > 0)
             {
-                if (num < 0)
+                if (dx < 0)
                 {
                     dirMagnitude.dir = GenericObject.DIR_SW;
                 }
                 else
                 {
-                    if (num > 0)
+                    if (dx > 0)
                     {
                         dirMagnitude.dir = GenericObject.DIR_SE;
                     }
@@ -2082,13 +2082,13 @@ public class Pieces : MonoBehaviour
             }
             else
             {
-                if (num < 0)
+                if (dx < 0)
                 {
                     dirMagnitude.dir = GenericObject.DIR_LT;
                 }
                 else
                 {
-                    if (num > 0)
+                    if (dx > 0)
                     {
                         dirMagnitude.dir = GenericObject.DIR_RT;
                     }
