@@ -1804,55 +1804,50 @@ public class Pieces : MonoBehaviour
         // The piece kind is replaced while the colour bits are kept.
         p.type = (type | (p.type & (Config.PIECE_WTYPE | Config.PIECE_BTYPE)));
         p.goBeforePromotion = p.go;
-        string text;
+        string cloneName;
         if (type == Config.PIECE_ROOK)
         {
-            text = Board.ROOK_CLONE_NAME;
+            cloneName = Board.ROOK_CLONE_NAME;
         }
         else
         {
             if (type == Config.PIECE_KNIGHT)
             {
-                text = Board.KNIGHT_CLONE_NAME;
+                cloneName = Board.KNIGHT_CLONE_NAME;
             }
             else
             {
                 if (type == Config.PIECE_BISHOP)
                 {
-                    text = Board.BISHOP_CLONE_NAME;
+                    cloneName = Board.BISHOP_CLONE_NAME;
                 }
                 else
                 {
-                    text = Board.QUEEN_CLONE_NAME;
+                    cloneName = Board.QUEEN_CLONE_NAME;
                 }
             }
         }
         // A fresh model is cloned from the template object of the chosen kind and set down at
         // height 0. The pawn's model is sunk out of sight, hidden, and kept in goBeforePromotion.
-        p.go = (GameObject)UnityEngine.Object.Instantiate(GameObject.Find(text), p.go.transform.position, p.go.transform.rotation);
+        p.go = (GameObject)UnityEngine.Object.Instantiate(GameObject.Find(cloneName), p.go.transform.position, p.go.transform.rotation);
         Vector3 position = p.go.transform.position;
-        float num = 0;
-        position.y = num;
+        position.y = 0;
         p.go.transform.position = position;
         Board.BoardMain.EnableMeshRenderer(p.go, true);
-        float six_FEET_UNDER = Config.SIX_FEET_UNDER;
-        Vector3 position2 = p.goBeforePromotion.transform.position;
-        position2.y = six_FEET_UNDER;
-        p.goBeforePromotion.transform.position = position2;
+        Vector3 pawnPosition = p.goBeforePromotion.transform.position;
+        pawnPosition.y = Config.SIX_FEET_UNDER;
+        p.goBeforePromotion.transform.position = pawnPosition;
         Board.BoardMain.EnableMeshRenderer(p.goBeforePromotion, false);
         int id = Board.BoardMain.FindPiece(p.type, true);
         p.go.transform.rotation = Board.OrigPieceRotation[id];
-        float num2 = 1f;
         Vector3 localScale = p.go.transform.localScale;
-        localScale.x = num2;
+        localScale.x = 1f;
         p.go.transform.localScale = localScale;
-        num2 = 1f;
         localScale = p.go.transform.localScale;
-        localScale.y = num2;
+        localScale.y = 1f;
         p.go.transform.localScale = localScale;
-        num2 = 1f;
         localScale = p.go.transform.localScale;
-        localScale.z = num2;
+        localScale.z = 1f;
         p.go.transform.localScale = localScale;
         p.go.name = p.goBeforePromotion.name;
         Board.BoardMain.SetPieceColour(p.go, p.type);
