@@ -2143,20 +2143,20 @@ public class Pieces : MonoBehaviour
         ParticleEmitter particleEmitter = null;
         for (int i = 1; i <= 1; i++)
         {
-            string text;
+            string effectName;
             if (i == 1)
             {
-                text = "ParticleChunkExplode";
+                effectName = "ParticleChunkExplode";
             }
             else
             {
-                text = string.Empty;
+                effectName = string.Empty;
             }
             // The effect's colour follows the victim. With no victim it is black.
-            text = text + ((p == null || !Misc.ISWHITE(p.type)) ? "Black" : "White");
-            GameObject gameObject = (GameObject)Board.GOLookup[text];
-            GameObject gameObject2 = (GameObject)UnityEngine.Object.Instantiate(gameObject, gameObject.transform.position, gameObject.transform.rotation);
-            IEnumerator enumerator = UnityRuntimeServices.GetEnumerator(gameObject2.GetComponentsInChildren(typeof(ParticleEmitter)));
+            effectName = effectName + ((p == null || !Misc.ISWHITE(p.type)) ? "Black" : "White");
+            GameObject template = (GameObject)Board.GOLookup[effectName];
+            GameObject effect = (GameObject)UnityEngine.Object.Instantiate(template, template.transform.position, template.transform.rotation);
+            IEnumerator enumerator = UnityRuntimeServices.GetEnumerator(effect.GetComponentsInChildren(typeof(ParticleEmitter)));
             // Only the last ParticleEmitter found among the children is switched on.
             while (enumerator.MoveNext())
             {
@@ -2169,26 +2169,20 @@ public class Pieces : MonoBehaviour
                 if (p != null)
                 {
                     // Only x and z come from the victim, so the effect keeps its template height.
-                    float x = p.go.transform.position.x;
-                    Vector3 position = gameObject2.transform.position;
-                    float num = x;
-                    position.x = num;
-                    gameObject2.transform.position = position;
-                    x = p.go.transform.position.z;
-                    position = gameObject2.transform.position;
-                    num = x;
-                    position.z = num;
-                    gameObject2.transform.position = position;
+                    Vector3 position = effect.transform.position;
+                    position.x = p.go.transform.position.x;
+                    effect.transform.position = position;
+                    position = effect.transform.position;
+                    position.z = p.go.transform.position.z;
+                    effect.transform.position = position;
                 }
                 else
                 {
                     // With no victim the effect is only moved down to y -5, not placed on the
                     // board.
-                    float x = -5f;
-                    Vector3 position = gameObject2.transform.position;
-                    float num = x;
-                    position.y = num;
-                    gameObject2.transform.position = position;
+                    Vector3 position = effect.transform.position;
+                    position.y = -5f;
+                    effect.transform.position = position;
                 }
                 particleEmitter.emit = true;
             }
