@@ -67,7 +67,7 @@ public class Pieces : MonoBehaviour
     /// <summary>
     /// Holds a copy of collisionGrid taken before a move is checked with faile.manual_move.
     /// </summary>
-    private static int[] TempCollisionGrid = new int[100];
+    private static int[] CollisionGridBeforeMove = new int[100];
 
     /// <summary>
     /// Set by MoveKing when a real castling move sets up the rook's animation, and read by
@@ -212,12 +212,13 @@ public class Pieces : MonoBehaviour
         CastlingRookId = -1;
         // MoveFinish writes the collision grid before faile.manual_move has judged the move. This
         // snapshot lets a move that faile rejects be undone. Only as many entries as
-        // TempCollisionGrid holds (100) are saved, so collisionGrid must be at least that long.
+        // CollisionGridBeforeMove holds (100) are saved, so collisionGrid must be at least that
+        // long.
         if (!testMoveOnly && aiCheck)
         {
-            for (i = 0; i < TempCollisionGrid.Length; i++)
+            for (i = 0; i < CollisionGridBeforeMove.Length; i++)
             {
-                TempCollisionGrid[i] = Board.BoardMain.collisionGrid[i];
+                CollisionGridBeforeMove[i] = Board.BoardMain.collisionGrid[i];
             }
         }
         // A type matching none of these leaves pieceRulesAllow false, so the move is refused.
@@ -274,9 +275,9 @@ public class Pieces : MonoBehaviour
                 // the grid, so the snapshot is written back before returning false.
                 if (!faileAgrees && !testMoveOnly)
                 {
-                    for (i = 0; i < TempCollisionGrid.Length; i++)
+                    for (i = 0; i < CollisionGridBeforeMove.Length; i++)
                     {
-                        Board.BoardMain.collisionGrid[i] = TempCollisionGrid[i];
+                        Board.BoardMain.collisionGrid[i] = CollisionGridBeforeMove[i];
                     }
                 }
             }
