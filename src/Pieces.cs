@@ -702,7 +702,7 @@ public class Pieces : MonoBehaviour
             2f,
             1f
         };
-        int stepDir = p.moves[p.nmoves - 1] & '\uffff';
+        int stepDir = p.moves[p.nmoves - 1] & 0xffff;
         int profileLength;
         float[] profile;
         // The killer's final step (nmoves == 1) is the moment its victim starts dying.
