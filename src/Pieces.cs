@@ -144,9 +144,9 @@ public class Pieces : MonoBehaviour
                 {
                     // This is the inverse of the square-name parsing: cx 3, cz 6 on an 8-long
                     // board gives "SquareC3".
-                    char c = Misc.CHR(clicked.cx - 1 + 65);
-                    GameObject square = (GameObject)Board.GOLookup["Square" + c + (Board.BoardMain.boardLength + 1 - clicked.cz)];
-                    Board.Log("attack! " + "Square" + c + (Board.BoardMain.boardLength + 1 - clicked.cz));
+                    char fileLetter = Misc.CHR(clicked.cx - 1 + 65);
+                    GameObject square = (GameObject)Board.GOLookup["Square" + fileLetter + (Board.BoardMain.boardLength + 1 - clicked.cz)];
+                    Board.Log("attack! " + "Square" + fileLetter + (Board.BoardMain.boardLength + 1 - clicked.cz));
                     if (!selectedPiece)
                     {
                         return 0;
