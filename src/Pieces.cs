@@ -1730,20 +1730,20 @@ public class Pieces : MonoBehaviour
                                 // characters or fewer, gives a queen.
                                 if (Networking.GetLatestMoveValue.Length > 4)
                                 {
-                                    char c = Networking.GetLatestMoveValue[4];
-                                    if (c == "N"[0])
+                                    char promoteLetter = Networking.GetLatestMoveValue[4];
+                                    if (promoteLetter == 'N')
                                     {
                                         Pieces.PromotePiece(p, Config.PIECE_KNIGHT);
                                     }
                                     else
                                     {
-                                        if (c == "B"[0])
+                                        if (promoteLetter == 'B')
                                         {
                                             Pieces.PromotePiece(p, Config.PIECE_BISHOP);
                                         }
                                         else
                                         {
-                                            if (c == "R"[0])
+                                            if (promoteLetter == 'R')
                                             {
                                                 Pieces.PromotePiece(p, Config.PIECE_ROOK);
                                             }
