@@ -174,7 +174,7 @@ public class Networking : MonoBehaviour
 		instance = this;
 		PlayerName = PlayerPrefs.GetString(PLAYER_NETWORK_NAME);
 		PlayerPass = PlayerPrefs.GetString(PLAYER_NETWORK_PASS);
-		Config.NetworkRating = PlayerPrefs.GetInt(RuntimeServices.op_Addition(RuntimeServices.op_Addition(Config.GAME_SAVE_NAME, "_"), PLAYER_NETWORK_RATING), 1200);
+		Config.NetworkRating = PlayerPrefs.GetInt(Config.GAME_SAVE_NAME + "_" + PLAYER_NETWORK_RATING, 1200);
 		if (Config.LOG_ME_IN_AUTOMATICALLY != 0)
 		{
 			PlayerName = Config.NetworkLoginUN;
@@ -280,12 +280,12 @@ public class Networking : MonoBehaviour
 
 	public virtual string ServerUrl()
 	{
-		return RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(SERVER_URL, "sid="), SID), "&");
+		return SERVER_URL + "sid=" + SID + "&";
 	}
 
 	public virtual void HandleNetworkError(int task, string error)
 	{
-		Board.Log(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("HandleNetworkError: type=", task), ", error="), error));
+		Board.Log("HandleNetworkError: type=" + task + ", error=" + error);
 		if (error == ERROR_SERVER_LOGIN || error == ERROR_CUSTOM_LOGIN)
 		{
 			// A request with no task (-1, the poll) leaves a queued one in place.
@@ -348,7 +348,7 @@ public class Networking : MonoBehaviour
 				LoggingIn = true;
 				Board.Log("GetLogin started.");
 				NetworkStatusText = "Logging in...";
-				string text = RuntimeServices.op_Addition(string.Empty, Application.platform);
+				string text = Application.platform.ToString();
 				RuntimePlatform platform = Application.platform;
 				if (platform == RuntimePlatform.WindowsPlayer)
 				{
@@ -370,7 +370,7 @@ public class Networking : MonoBehaviour
 				{
 					PlayerName = Config.GameCenterLastPlayerAlias;
 				}
-				WWWXML _wwwXml = new WWWXML(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(ServerUrl(), "action=login&user="), WWW.EscapeURL(PlayerName)), "&pass="), WWW.EscapeURL(PlayerPass)), "&agcid="), WWW.EscapeURL(Misc.Base64Encode(Config.GameCenterLastPlayerId))), "&agcname="), WWW.EscapeURL(Config.GameCenterLastPlayerAlias)), "&src="), WWW.EscapeURL(text)));
+				WWWXML _wwwXml = new WWWXML(ServerUrl() + "action=login&user=" + WWW.EscapeURL(PlayerName) + "&pass=" + WWW.EscapeURL(PlayerPass) + "&agcid=" + WWW.EscapeURL(Misc.Base64Encode(Config.GameCenterLastPlayerId)) + "&agcname=" + WWW.EscapeURL(Config.GameCenterLastPlayerAlias) + "&src=" + WWW.EscapeURL(text));
 				yield return StartCoroutine_Auto(ReadData(_wwwXml));
 				if (string.IsNullOrEmpty(_wwwXml.error))
 				{
@@ -388,7 +388,7 @@ public class Networking : MonoBehaviour
 							PlayerID = array[1];
 						}
 					}
-					Board.Log(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("PlayerID=", PlayerID), ", task="), QueuedTask));
+					Board.Log("PlayerID=" + PlayerID + ", task=" + QueuedTask);
 					if (PlayerID != string.Empty)
 					{
 						LoginAttempts = 0;
@@ -438,7 +438,7 @@ public class Networking : MonoBehaviour
 	{
 		if (SID != string.Empty)
 		{
-			WWWXML _wwwXml = new WWWXML(RuntimeServices.op_Addition(instance.ServerUrl(), "action=logout"));
+			WWWXML _wwwXml = new WWWXML(instance.ServerUrl() + "action=logout");
 		}
 	}
 
@@ -450,13 +450,13 @@ public class Networking : MonoBehaviour
 	public virtual IEnumerator RegisterActual()
 	{
 		CallRegister = false;
-		Board.Log(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("Register: ", Menu.registerUN), ", "), Menu.registerEM));
-		WWWXML _wwwXml = new WWWXML(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(ServerUrl(), "action=register&userid="), WWW.EscapeURL(Menu.registerUN)), "&email="), WWW.EscapeURL(Menu.registerEM)));
+		Board.Log("Register: " + Menu.registerUN + ", " + Menu.registerEM);
+		WWWXML _wwwXml = new WWWXML(ServerUrl() + "action=register&userid=" + WWW.EscapeURL(Menu.registerUN) + "&email=" + WWW.EscapeURL(Menu.registerEM));
 		yield return StartCoroutine_Auto(ReadData(_wwwXml));
 		if (string.IsNullOrEmpty(_wwwXml.error))
 		{
 			string xmlValue = GetXmlValue(_wwwXml.xmlNode, "SERVER>0>RESPONSE>0>REGISTER>0>_text");
-			Board.Log(RuntimeServices.op_Addition("Register return status: ", xmlValue));
+			Board.Log("Register return status: " + xmlValue);
 			if (xmlValue.IndexOf("Your account has been created.") != -1)
 			{
 				Menu.networkOptionsRegisterMsgSuccess = xmlValue;
@@ -517,7 +517,7 @@ public class Networking : MonoBehaviour
 				text = "gamelistcompleted";
 			}
 			int start = checked((Menu.lobbyPage[Menu.lobbyToolbarInt] - 1) * Config.LOBBY_PAGE_ROWS);
-			WWWXML _wwwXml = new WWWXML(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(ServerUrl(), "&action="), text), "&start="), start));
+			WWWXML _wwwXml = new WWWXML(ServerUrl() + "&action=" + text + "&start=" + start);
 			yield return StartCoroutine_Auto(ReadData(_wwwXml));
 			if (LoadingLobbyCollision)
 			{
@@ -533,7 +533,7 @@ public class Networking : MonoBehaviour
 				bool foundGameNotification = false;
 				if (LobbyGames != null && LobbyGames.length > 0)
 				{
-					text2 = RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("Game list retrieved (showing ", checked(start + 1)), " - "), checked(start + LobbyGames.length)), " of "), LobbyListCount), ").");
+					text2 = "Game list retrieved (showing " + checked(start + 1) + " - " + checked(start + LobbyGames.length) + " of " + LobbyListCount + ").";
 				}
 				XMLNodeList nodeList = _wwwXml.xmlNode.GetNodeList("SERVER>0>RESPONSE>0>NOTIFICATIONS>0>NOTIFICATION");
 				if (nodeList != null && nodeList.length > 0)
@@ -566,7 +566,7 @@ public class Networking : MonoBehaviour
 					}
 					else if (text3 != string.Empty)
 					{
-						text2 = RuntimeServices.op_Addition(RuntimeServices.op_Addition("Game ", text3), " was joined.");
+						text2 = "Game " + text3 + " was joined.";
 					}
 					else if (text4 == "s")
 					{
@@ -574,13 +574,13 @@ public class Networking : MonoBehaviour
 					}
 					else if (text4 != string.Empty)
 					{
-						text2 = RuntimeServices.op_Addition(RuntimeServices.op_Addition("A move was made in game ", text4), ".");
+						text2 = "A move was made in game " + text4 + ".";
 					}
 					if (text2 != string.Empty)
 					{
 						if (text != "gamelist")
 						{
-							text2 = RuntimeServices.op_Addition(text2, "  Go to 'My Active Games' to see.");
+							text2 += "  Go to 'My Active Games' to see.";
 						}
 						Board.PlaySound(Config.SOUND_TADA);
 						foundGameNotification = true;
@@ -634,7 +634,7 @@ public class Networking : MonoBehaviour
 			Board.Log("GetTopPlayersActual started.");
 			NetworkStatusText = "Getting player list...";
 			int start = checked((Menu.lobbyPage[Menu.lobbyToolbarInt] - 1) * Config.LOBBY_PAGE_ROWS);
-			WWWXML _wwwXml = new WWWXML(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(ServerUrl(), "&action=topplayerlist"), "&start="), start));
+			WWWXML _wwwXml = new WWWXML(ServerUrl() + "&action=topplayerlist" + "&start=" + start);
 			yield return StartCoroutine_Auto(ReadData(_wwwXml));
 			if (string.IsNullOrEmpty(_wwwXml.error))
 			{
@@ -644,9 +644,9 @@ public class Networking : MonoBehaviour
 				string text = string.Empty;
 				if (TopPlayers != null && TopPlayers.length > 0)
 				{
-					text = RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(" (showing ", checked(start + 1)), " - "), checked(start + TopPlayers.length)), " of "), LobbyListCount), ")");
+					text = " (showing " + checked(start + 1) + " - " + checked(start + TopPlayers.length) + " of " + LobbyListCount + ")";
 				}
-				SetNetworkStatusText(RuntimeServices.op_Addition(RuntimeServices.op_Addition("Player list retrieved", text), "."));
+				SetNetworkStatusText("Player list retrieved" + text + ".");
 			}
 			LoadingLobby = false;
 			if (!string.IsNullOrEmpty(_wwwXml.error))
@@ -671,8 +671,8 @@ public class Networking : MonoBehaviour
 	public virtual IEnumerator CreateGameActual(int opponentPlayerID)
 	{
 		CallCreateGame = false;
-		Board.Log(RuntimeServices.op_Addition("CreateGameActual: ", opponentPlayerID));
-		WWWXML _wwwXml = new WWWXML(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(ServerUrl(), "action=creategame&oplayerid="), opponentPlayerID), "&"), "mypiececolor=w&fen=&move1=&time1=&move2=&time2=&brtGame=1&precreate=0&"), "brealtimeposs=0&ratingtype=grated&gametime=RT-Slow"));
+		Board.Log("CreateGameActual: " + opponentPlayerID);
+		WWWXML _wwwXml = new WWWXML(ServerUrl() + "action=creategame&oplayerid=" + opponentPlayerID + "&" + "mypiececolor=w&fen=&move1=&time1=&move2=&time2=&brtGame=1&precreate=0&" + "brealtimeposs=0&ratingtype=grated&gametime=RT-Slow");
 		yield return StartCoroutine_Auto(ReadData(_wwwXml));
 		if (string.IsNullOrEmpty(_wwwXml.error))
 		{
@@ -695,7 +695,7 @@ public class Networking : MonoBehaviour
 			}
 			else
 			{
-				SetNetworkStatusText(RuntimeServices.op_Addition("Game ", "created."));
+				SetNetworkStatusText("Game " + "created.");
 				if (opponentPlayerID == 0)
 				{
 					RequestLobbyList(forceLoad: true, Menu.lobbyToolbarInt);
@@ -726,15 +726,15 @@ public class Networking : MonoBehaviour
 	public virtual IEnumerator RevokeGameActual(string gameID)
 	{
 		CallRevokeGame = false;
-		Board.Log(RuntimeServices.op_Addition("RevokeGame: ", gameID));
-		WWWXML _wwwXml = new WWWXML(RuntimeServices.op_Addition(RuntimeServices.op_Addition(ServerUrl(), "action=revokegame&gameid="), gameID));
+		Board.Log("RevokeGame: " + gameID);
+		WWWXML _wwwXml = new WWWXML(ServerUrl() + "action=revokegame&gameid=" + gameID);
 		yield return StartCoroutine_Auto(ReadData(_wwwXml));
 		if (string.IsNullOrEmpty(_wwwXml.error))
 		{
 			string xmlValue = GetXmlValue(_wwwXml.xmlNode, "SERVER>0>RESPONSE>0>REVOKEGAME>0>_text");
 			if (xmlValue == "true")
 			{
-				SetNetworkStatusText(RuntimeServices.op_Addition("Game ", "was abandoned."));
+				SetNetworkStatusText("Game " + "was abandoned.");
 			}
 			else
 			{
@@ -758,20 +758,20 @@ public class Networking : MonoBehaviour
 	public virtual IEnumerator JoinGameActual(string gameID, bool openChallenge)
 	{
 		CallJoinGame = false;
-		Board.Log(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("AcceptGame: ", gameID), ", openChallenge="), openChallenge));
+		Board.Log("AcceptGame: " + gameID + ", openChallenge=" + openChallenge);
 		string action = "acceptgame";
 		if (openChallenge)
 		{
 			action = "acceptopenchallenge";
 		}
-		WWWXML _wwwXml = new WWWXML(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(ServerUrl(), "action="), action), "&gameid="), gameID));
+		WWWXML _wwwXml = new WWWXML(ServerUrl() + "action=" + action + "&gameid=" + gameID);
 		yield return StartCoroutine_Auto(ReadData(_wwwXml));
 		if (string.IsNullOrEmpty(_wwwXml.error))
 		{
 			string xmlValue = GetXmlValue(_wwwXml.xmlNode, "SERVER>0>RESPONSE>0>ACCEPTGAME>0>_text");
 			if (xmlValue == "true")
 			{
-				SetNetworkStatusText(RuntimeServices.op_Addition("Game ", "was accepted."));
+				SetNetworkStatusText("Game " + "was accepted.");
 				LoadGame(gameID);
 			}
 			else
@@ -798,9 +798,9 @@ public class Networking : MonoBehaviour
 		if (!LoadingGame)
 		{
 			LoadingGame = true;
-			Board.Log(RuntimeServices.op_Addition("LoadGame: ", gameID));
+			Board.Log("LoadGame: " + gameID);
 			NetworkStatusText = "Loading game...";
-			WWWXML _wwwXml = new WWWXML(RuntimeServices.op_Addition(RuntimeServices.op_Addition(ServerUrl(), "action=getallmoves&gameid="), gameID));
+			WWWXML _wwwXml = new WWWXML(ServerUrl() + "action=getallmoves&gameid=" + gameID);
 			yield return StartCoroutine_Auto(ReadData(_wwwXml));
 			if (string.IsNullOrEmpty(_wwwXml.error))
 			{
@@ -837,7 +837,7 @@ public class Networking : MonoBehaviour
 			int intFromString = Misc.GetIntFromString(xmlValue5);
 			XMLNodeList nodeList = wwwXml.xmlNode.GetNodeList("SERVER>0>RESPONSE>0>MOVES>0>MOVE");
 			LastChatID = string.Empty;
-			Board.Log(RuntimeServices.op_Addition("numberOfMoves=", intFromString));
+			Board.Log("numberOfMoves=" + intFromString);
 			if (!string.IsNullOrEmpty(xmlValue5))
 			{
 				Board.LoadGame(0, 0);
@@ -862,7 +862,7 @@ public class Networking : MonoBehaviour
 				Board.BoardMain.gameLoadedToCompletion = ((Board.BoardMain.game != 0) ? true : false);
 				if (nodeList != null && nodeList.length > 0)
 				{
-					Board.Log(RuntimeServices.op_Addition("moves=", nodeList.length));
+					Board.Log("moves=" + nodeList.length);
 					Board.BoardMain.networkedLoadingGame = true;
 					num = 0;
 					while (num < nodeList.length)
@@ -931,14 +931,14 @@ public class Networking : MonoBehaviour
 	public virtual IEnumerator MakeMoveActual(string move)
 	{
 		CallMakeMove = false;
-		Board.Log(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("MakeMove: ", move), ", "), GetLatestMoveValue));
+		Board.Log("MakeMove: " + move + ", " + GetLatestMoveValue);
 		if (!string.IsNullOrEmpty(GetLatestMoveValue) && ((Extensions.get_length(GetLatestMoveValue) > 3 && Extensions.get_length(move) > 3 && GetLatestMoveValue.IndexOf(move, 0, 4) != -1) || (Extensions.get_length(GetLatestMoveValue) > 4 && Extensions.get_length(move) > 4 && GetLatestMoveValue.IndexOf(move, 0, 5) != -1)))
 		{
 			yield break;
 		}
 		else
 		{
-			Board.Log(RuntimeServices.op_Addition("MakeMove: is through: ", move));
+			Board.Log("MakeMove: is through: " + move);
 			int num = checked(MakeMoveAttempts++);
 			if (num > 2)
 			{
@@ -949,13 +949,13 @@ public class Networking : MonoBehaviour
 			else
 			{
 				bool movedOkay = false;
-				WWWXML _wwwXml = new WWWXML(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(ServerUrl(), "action=move&gameid="), Board.BoardMain.networkedGameId), "&from="), move.Substring(0, 2)), "&to="), move.Substring(2, checked(Extensions.get_length(move) - 2))));
+				WWWXML _wwwXml = new WWWXML(ServerUrl() + "action=move&gameid=" + Board.BoardMain.networkedGameId + "&from=" + move.Substring(0, 2) + "&to=" + move.Substring(2, checked(Extensions.get_length(move) - 2)));
 				yield return StartCoroutine_Auto(ReadData(_wwwXml));
 				if (string.IsNullOrEmpty(_wwwXml.error))
 				{
 					string xmlValue = GetXmlValue(_wwwXml.xmlNode, "SERVER>0>RESPONSE>0>MOVE>0>_text");
 					string xmlValue2 = GetXmlValue(_wwwXml.xmlNode, "SERVER>0>RESPONSE>0>GAMESTATUS>0>_text");
-					Board.Log(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("MakeMove return status: ", xmlValue), ", "), xmlValue2));
+					Board.Log("MakeMove return status: " + xmlValue + ", " + xmlValue2);
 					HandleGameStatus(xmlValue2, string.Empty);
 					if (xmlValue == "true")
 					{
@@ -992,7 +992,7 @@ public class Networking : MonoBehaviour
 		{
 			CallGetLatestMove = false;
 			LatestMoveIntervalTime = checked((int)Time.time);
-			Board.DLog(RuntimeServices.op_Addition("GetLatestMove: ", Board.BoardMain.networkedGameId));
+			Board.DLog("GetLatestMove: " + Board.BoardMain.networkedGameId);
 			int num = checked(GetLatestMoveAttempts++);
 			if (num > 5)
 			{
@@ -1001,14 +1001,14 @@ public class Networking : MonoBehaviour
 			}
 			else
 			{
-				WWWXML _wwwXml = new WWWXML(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(ServerUrl(), "action=getnewmove&gameid="), Board.BoardMain.networkedGameId), "&lastchatid="), WWW.EscapeURL(LastChatID)));
+				WWWXML _wwwXml = new WWWXML(ServerUrl() + "action=getnewmove&gameid=" + Board.BoardMain.networkedGameId + "&lastchatid=" + WWW.EscapeURL(LastChatID));
 				yield return StartCoroutine_Auto(ReadData(_wwwXml));
 				if (string.IsNullOrEmpty(_wwwXml.error))
 				{
 					string xmlValue = GetXmlValue(_wwwXml.xmlNode, "SERVER>0>RESPONSE>0>NEWMOVE>0>MOVENOCOMMA>0>_text");
 					string xmlValue2 = GetXmlValue(_wwwXml.xmlNode, "SERVER>0>RESPONSE>0>GAMESTATUS>0>_text");
 					string xmlValue3 = GetXmlValue(_wwwXml.xmlNode, "SERVER>0>RESPONSE>0>DRAWCODE>0>_text");
-					Board.Log(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("GetLatestMove return status: ", xmlValue), ", "), xmlValue2), ", "), xmlValue3));
+					Board.Log("GetLatestMove return status: " + xmlValue + ", " + xmlValue2 + ", " + xmlValue3);
 					string xmlValue4 = GetXmlValue(_wwwXml.xmlNode, "SERVER>0>RESPONSE>0>RESIGNED>0>_text");
 					Board.BoardMain.networkedGameResigned = xmlValue4 == "true";
 					HandleGameStatus(xmlValue2, xmlValue3);
@@ -1055,12 +1055,12 @@ public class Networking : MonoBehaviour
 	{
 		CallResign = false;
 		Board.Log("Resign Game: ");
-		WWWXML _wwwXml = new WWWXML(RuntimeServices.op_Addition(RuntimeServices.op_Addition(ServerUrl(), "action=resigngame&gameid="), Board.BoardMain.networkedGameId));
+		WWWXML _wwwXml = new WWWXML(ServerUrl() + "action=resigngame&gameid=" + Board.BoardMain.networkedGameId);
 		yield return StartCoroutine_Auto(ReadData(_wwwXml));
 		if (string.IsNullOrEmpty(_wwwXml.error))
 		{
 			string xmlValue = GetXmlValue(_wwwXml.xmlNode, "SERVER>0>RESPONSE>0>RESIGN>0>_text");
-			Board.Log(RuntimeServices.op_Addition("Resign return status: ", xmlValue));
+			Board.Log("Resign return status: " + xmlValue);
 			if (!string.IsNullOrEmpty(xmlValue) && xmlValue == "true")
 			{
 				GameCenter.UpdateScore(Misc.GetIntFromString(GetXmlValue(_wwwXml.xmlNode, "SERVER>0>RESPONSE>0>RATING>0>_text")));
@@ -1090,12 +1090,12 @@ public class Networking : MonoBehaviour
 	{
 		CallDraw = false;
 		Board.Log("Offer Draw: ");
-		WWWXML _wwwXml = new WWWXML(RuntimeServices.op_Addition(RuntimeServices.op_Addition(ServerUrl(), "action=drawgame&gameid="), Board.BoardMain.networkedGameId));
+		WWWXML _wwwXml = new WWWXML(ServerUrl() + "action=drawgame&gameid=" + Board.BoardMain.networkedGameId);
 		yield return StartCoroutine_Auto(ReadData(_wwwXml));
 		if (string.IsNullOrEmpty(_wwwXml.error))
 		{
 			string xmlValue = GetXmlValue(_wwwXml.xmlNode, "SERVER>0>RESPONSE>0>DRAW>0>_text");
-			Board.Log(RuntimeServices.op_Addition("Offer Draw return status: ", xmlValue));
+			Board.Log("Offer Draw return status: " + xmlValue);
 			if (!string.IsNullOrEmpty(xmlValue) && xmlValue == "true")
 			{
 				GameCenter.UpdateScore(Misc.GetIntFromString(GetXmlValue(_wwwXml.xmlNode, "SERVER>0>RESPONSE>0>RATING>0>_text")));
@@ -1125,12 +1125,12 @@ public class Networking : MonoBehaviour
 	{
 		CallDeclineDraw = false;
 		Board.Log("Decline Draw: ");
-		WWWXML _wwwXml = new WWWXML(RuntimeServices.op_Addition(RuntimeServices.op_Addition(ServerUrl(), "action=revokedrawgame&gameid="), Board.BoardMain.networkedGameId));
+		WWWXML _wwwXml = new WWWXML(ServerUrl() + "action=revokedrawgame&gameid=" + Board.BoardMain.networkedGameId);
 		yield return StartCoroutine_Auto(ReadData(_wwwXml));
 		if (string.IsNullOrEmpty(_wwwXml.error))
 		{
 			string xmlValue = GetXmlValue(_wwwXml.xmlNode, "SERVER>0>RESPONSE>0>DRAWCODE>0>_text");
-			Board.Log(RuntimeServices.op_Addition("Decline Draw return status: ", xmlValue));
+			Board.Log("Decline Draw return status: " + xmlValue);
 			if (!string.IsNullOrEmpty(xmlValue) && xmlValue == "true")
 			{
 				yield break;
@@ -1150,23 +1150,23 @@ public class Networking : MonoBehaviour
 	public virtual IEnumerator SendChatMessageActual(string msg)
 	{
 		CallSendChatMessage = false;
-		Board.Log(RuntimeServices.op_Addition("SendChatMessageActual: ", msg));
+		Board.Log("SendChatMessageActual: " + msg);
 		bool sent = false;
-		WWWXML _wwwXml = new WWWXML(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(ServerUrl(), "action=sendgamechat&gameid="), Board.BoardMain.networkedGameId), "&msg="), WWW.EscapeURL(msg)));
+		WWWXML _wwwXml = new WWWXML(ServerUrl() + "action=sendgamechat&gameid=" + Board.BoardMain.networkedGameId + "&msg=" + WWW.EscapeURL(msg));
 		yield return StartCoroutine_Auto(ReadData(_wwwXml));
 		if (string.IsNullOrEmpty(_wwwXml.error))
 		{
 			string xmlValue = GetXmlValue(_wwwXml.xmlNode, "SERVER>0>RESPONSE>0>SENTMSG>0>_text");
-			Board.Log(RuntimeServices.op_Addition("SendChatMessage return status: ", xmlValue));
+			Board.Log("SendChatMessage return status: " + xmlValue);
 			if (xmlValue == "true")
 			{
 				sent = true;
 				int intFromString = Misc.GetIntFromString(GetXmlValue(_wwwXml.xmlNode, "SERVER>0>RESPONSE>0>CHATID>0>_text"));
 				if (intFromString != 0)
 				{
-					LastChatID = RuntimeServices.op_Addition(intFromString, string.Empty);
+					LastChatID = intFromString.ToString();
 				}
-				Menu.SetKeyboardText(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("<", PlayerName), "> "), msg));
+				Menu.SetKeyboardText("<" + PlayerName + "> " + msg);
 			}
 		}
 		if (!sent)
@@ -1223,7 +1223,7 @@ public class Networking : MonoBehaviour
 		}
 		if (!string.IsNullOrEmpty(wwwXml.error))
 		{
-			Board.DLog(RuntimeServices.op_Addition("Error downloading or parsing: ", wwwXml.error));
+			Board.DLog("Error downloading or parsing: " + wwwXml.error);
 		}
 		else
 		{
@@ -1238,7 +1238,7 @@ public class Networking : MonoBehaviour
 		int num3 = faile.ConvertChessNotationToCoordinateX(move, sourceSquare: false);
 		int num4 = faile.ConvertChessNotationToCoordinateZ(move, sourceSquare: false);
 		int id = Board.BoardMain.FindPiece(num, num2);
-		Board.Log(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("id=", id), ", move="), move), ", cx="), num), ", cz="), num2), ", dcx="), num3), ", dcz="), num4));
+		Board.Log("id=" + id + ", move=" + move + ", cx=" + num + ", cz=" + num2 + ", dcx=" + num3 + ", dcz=" + num4);
 		if (id != -1)
 		{
 			Piece piece = Board.BoardMain.pieces[id];
@@ -1337,15 +1337,15 @@ public class Networking : MonoBehaviour
 						continue;
 					}
 					string text2 = array[num].Substring(0, num2);
-					Board.Log(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("Processingchatmsg: ", text2), ", lastchatid="), LastChatID));
+					Board.Log("Processingchatmsg: " + text2 + ", lastchatid=" + LastChatID);
 					if (!(LastChatID == text2))
 					{
 						LastChatID = text2;
 						if (text != string.Empty)
 						{
-							text = RuntimeServices.op_Addition(text, "\n");
+							text += "\n";
 						}
-						text = RuntimeServices.op_Addition(text, array[num].Substring(checked(num2 + 1)));
+						text += array[num].Substring(checked(num2 + 1));
 					}
 				}
 			}
@@ -1377,34 +1377,34 @@ public class Networking : MonoBehaviour
 		string text = string.Empty;
 		for (int i = 0; i < d; i = checked(i + 1))
 		{
-			text = RuntimeServices.op_Addition(text, " ");
+			text += " ";
 		}
 		if (val is string)
 		{
-			text = RuntimeServices.op_Addition(text, " '");
-			text = RuntimeServices.op_Addition(RuntimeServices.op_Addition(text, val), "'");
+			text += " '";
+			text += val + "'";
 		}
 		else if (val is Hashtable)
 		{
-			text = RuntimeServices.op_Addition(text, "{\n");
+			text += "{\n";
 			IEnumerator enumerator = UnityRuntimeServices.GetEnumerator(val);
 			while (enumerator.MoveNext())
 			{
 				DictionaryEntry dictionaryEntry = (DictionaryEntry)enumerator.Current;
-				text = RuntimeServices.op_Addition(text, RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(dictionaryEntry.Key, " => "), print_r(dictionaryEntry.Value, checked(d + 1))), ", "));
+				text += dictionaryEntry.Key + " => " + print_r(dictionaryEntry.Value, checked(d + 1)) + ", ";
 			}
-			text = RuntimeServices.op_Addition(text, " }");
+			text += " }";
 		}
 		else if (val is UnityScript.Lang.Array)
 		{
-			text = RuntimeServices.op_Addition(text, "[\n");
+			text += "[\n";
 			IEnumerator enumerator2 = UnityRuntimeServices.GetEnumerator(val);
 			while (enumerator2.MoveNext())
 			{
 				object current = enumerator2.Current;
-				text = RuntimeServices.op_Addition(text, RuntimeServices.op_Addition(print_r(current, checked(d + 1)), ", "));
+				text += print_r(current, checked(d + 1)) + ", ";
 			}
-			text = RuntimeServices.op_Addition(text, " ]");
+			text += " ]";
 		}
 		return text;
 	}

@@ -1,5 +1,4 @@
 using System;
-using Boo.Lang.Runtime;
 using UnityEngine;
 using UnityScript.Lang;
 
@@ -25,7 +24,7 @@ public class WWWXML
 			dl = (true);
 		}
 		
-		Board.Log(RuntimeServices.op_Addition(("WWWXML: "), url));
+		Board.Log("WWWXML: " + url);
 		// The request is started here; xmlNode and error are not filled by this constructor.
 		www = (new WWW(url));
 	}
