@@ -1,4 +1,3 @@
-using Boo.Lang.Runtime;
 using System;
 using System.Collections;
 using System.Text;
@@ -194,7 +193,7 @@ public class Networking : MonoBehaviour
 
 	public virtual IEnumerator NetworkingLoop()
 	{
-		LobbyListTime = checked((int)(Time.time - (float)LobbyListDelay - 1f));
+		LobbyListTime = (int)(Time.time - LobbyListDelay - 1f);
 		while (true)
 		{
 			if (GetLogin)
@@ -210,7 +209,7 @@ public class Networking : MonoBehaviour
 				GetLobbyInfo = false;
 				if (!((Time.time - (float)LobbyListTime <= (float)LobbyListDelay)))
 				{
-					LobbyListTime = checked((int)Time.time);
+					LobbyListTime = (int)Time.time;
 					StartCoroutine_Auto(GetLobbyList(GetLobbyInfoParam));
 				}
 			}
@@ -243,7 +242,7 @@ public class Networking : MonoBehaviour
 				CallTopPlayers = false;
 				if (!((Time.time - (float)LobbyListTime <= (float)LobbyListDelay)))
 				{
-					LobbyListTime = checked((int)Time.time);
+					LobbyListTime = (int)Time.time;
 					StartCoroutine_Auto(GetTopPlayersActual());
 				}
 			}
@@ -336,8 +335,7 @@ public class Networking : MonoBehaviour
 		GetLogin = false;
 		if (!LoggingIn)
 		{
-			int num = checked(LoginAttempts++);
-			if (num > 5)
+			if (LoginAttempts++ > 5)
 			{
 				NetworkStatusText = "Login max attempts reached.";
 				Board.Log(NetworkStatusText);
@@ -383,7 +381,7 @@ public class Networking : MonoBehaviour
 						{
 							"|"[0]
 						});
-						if (Extensions.get_length(array) > 1)
+						if (array.Length > 1)
 						{
 							PlayerID = array[1];
 						}
@@ -516,7 +514,7 @@ public class Networking : MonoBehaviour
 			{
 				text = "gamelistcompleted";
 			}
-			int start = checked((Menu.lobbyPage[Menu.lobbyToolbarInt] - 1) * Config.LOBBY_PAGE_ROWS);
+			int start = (Menu.lobbyPage[Menu.lobbyToolbarInt] - 1) * Config.LOBBY_PAGE_ROWS;
 			WWWXML _wwwXml = new WWWXML(ServerUrl() + "&action=" + text + "&start=" + start);
 			yield return StartCoroutine_Auto(ReadData(_wwwXml));
 			if (LoadingLobbyCollision)
@@ -533,7 +531,7 @@ public class Networking : MonoBehaviour
 				bool foundGameNotification = false;
 				if (LobbyGames != null && LobbyGames.length > 0)
 				{
-					text2 = "Game list retrieved (showing " + checked(start + 1) + " - " + checked(start + LobbyGames.length) + " of " + LobbyListCount + ").";
+					text2 = "Game list retrieved (showing " + (start + 1) + " - " + (start + LobbyGames.length) + " of " + LobbyListCount + ").";
 				}
 				XMLNodeList nodeList = _wwwXml.xmlNode.GetNodeList("SERVER>0>RESPONSE>0>NOTIFICATIONS>0>NOTIFICATION");
 				if (nodeList != null && nodeList.length > 0)
@@ -543,22 +541,22 @@ public class Networking : MonoBehaviour
 					int num = 0;
 					while (num < nodeList.length)
 					{
-						XMLNode xMLNode = (XMLNode)RuntimeServices.Coerce(nodeList[num], typeof(XMLNode));
+						XMLNode xMLNode = (XMLNode)nodeList[num];
 						string xmlValue = GetXmlValue(xMLNode, "TYPE>0>_text");
 						string text5 = GetXmlValue(xMLNode, "GAME>0>_text");
-						if (Extensions.get_length(text5) > 6)
+						if (text5.Length > 6)
 						{
 							text5 = text5.Substring(0, 6);
 						}
 						if (xmlValue == "ACCEPT")
 						{
-							text3 = (string)((!(text3 == string.Empty)) ? ((object)"s") : ((object)text5));
+							text3 = text3 != string.Empty ? "s" : text5;
 						}
 						else if (xmlValue == "MOVE")
 						{
-							text4 = (string)((!(text4 == string.Empty)) ? ((object)"s") : ((object)text5));
+							text4 = text4 != string.Empty ? "s" : text5;
 						}
-						num = checked(num + 1);
+						num++;
 					}
 					if (text3 == "s")
 					{
@@ -633,7 +631,7 @@ public class Networking : MonoBehaviour
 			LoadingLobby = true;
 			Board.Log("GetTopPlayersActual started.");
 			NetworkStatusText = "Getting player list...";
-			int start = checked((Menu.lobbyPage[Menu.lobbyToolbarInt] - 1) * Config.LOBBY_PAGE_ROWS);
+			int start = (Menu.lobbyPage[Menu.lobbyToolbarInt] - 1) * Config.LOBBY_PAGE_ROWS;
 			WWWXML _wwwXml = new WWWXML(ServerUrl() + "&action=topplayerlist" + "&start=" + start);
 			yield return StartCoroutine_Auto(ReadData(_wwwXml));
 			if (string.IsNullOrEmpty(_wwwXml.error))
@@ -644,7 +642,7 @@ public class Networking : MonoBehaviour
 				string text = string.Empty;
 				if (TopPlayers != null && TopPlayers.length > 0)
 				{
-					text = " (showing " + checked(start + 1) + " - " + checked(start + TopPlayers.length) + " of " + LobbyListCount + ")";
+					text = " (showing " + (start + 1) + " - " + (start + TopPlayers.length) + " of " + LobbyListCount + ")";
 				}
 				SetNetworkStatusText("Player list retrieved" + text + ".");
 			}
@@ -703,7 +701,7 @@ public class Networking : MonoBehaviour
 				else
 				{
 					string text = xmlValue;
-					if (Extensions.get_length(text) > 32)
+					if (text.Length > 32)
 					{
 						text = text.Substring(0, 32);
 					}
@@ -847,7 +845,7 @@ public class Networking : MonoBehaviour
 				Board.BoardMain.networkedGameId = gameID;
 				Board.BoardMain.networkedOpponentName = xmlValue2;
 				Board.BoardMain.networkedOpponentNameShort = xmlValue2;
-				if (!string.IsNullOrEmpty(xmlValue2) && Extensions.get_length(xmlValue2) > 8)
+				if (!string.IsNullOrEmpty(xmlValue2) && xmlValue2.Length > 8)
 				{
 					Board.BoardMain.networkedOpponentNameShort = xmlValue2.Substring(0, 8);
 				}
@@ -859,7 +857,7 @@ public class Networking : MonoBehaviour
 				Board.BoardMain.colour = ((!(PlayerID == xmlValue)) ? Config.PIECE_BTYPE : Config.PIECE_WTYPE);
 				Board.BoardMain.is2PlayerLocal = false;
 				Board.BoardMain.isBluetooth = false;
-				Board.BoardMain.gameLoadedToCompletion = ((Board.BoardMain.game != 0) ? true : false);
+				Board.BoardMain.gameLoadedToCompletion = Board.BoardMain.game != 0;
 				if (nodeList != null && nodeList.length > 0)
 				{
 					Board.Log("moves=" + nodeList.length);
@@ -867,7 +865,7 @@ public class Networking : MonoBehaviour
 					num = 0;
 					while (num < nodeList.length)
 					{
-						XMLNode xMLNode = (XMLNode)RuntimeServices.Coerce(nodeList[num], typeof(XMLNode));
+						XMLNode xMLNode = (XMLNode)nodeList[num];
 						string xmlValue6 = GetXmlValue(xMLNode, "MOVENOCOMMA>0>_text");
 						if (!string.IsNullOrEmpty(xmlValue6))
 						{
@@ -875,7 +873,7 @@ public class Networking : MonoBehaviour
 							{
 								throw new Exception("Unable to move.  Load game aborted.");
 							}
-							num = checked(num + 1);
+							num++;
 							continue;
 						}
 						throw new Exception("Invalid move.  Load game aborted.");
@@ -932,15 +930,14 @@ public class Networking : MonoBehaviour
 	{
 		CallMakeMove = false;
 		Board.Log("MakeMove: " + move + ", " + GetLatestMoveValue);
-		if (!string.IsNullOrEmpty(GetLatestMoveValue) && ((Extensions.get_length(GetLatestMoveValue) > 3 && Extensions.get_length(move) > 3 && GetLatestMoveValue.IndexOf(move, 0, 4) != -1) || (Extensions.get_length(GetLatestMoveValue) > 4 && Extensions.get_length(move) > 4 && GetLatestMoveValue.IndexOf(move, 0, 5) != -1)))
+		if (!string.IsNullOrEmpty(GetLatestMoveValue) && ((GetLatestMoveValue.Length > 3 && move.Length > 3 && GetLatestMoveValue.IndexOf(move, 0, 4) != -1) || (GetLatestMoveValue.Length > 4 && move.Length > 4 && GetLatestMoveValue.IndexOf(move, 0, 5) != -1)))
 		{
 			yield break;
 		}
 		else
 		{
 			Board.Log("MakeMove: is through: " + move);
-			int num = checked(MakeMoveAttempts++);
-			if (num > 2)
+			if (MakeMoveAttempts++ > 2)
 			{
 				Menu.DialogOnTop(top: true);
 				Menu.ShowDialog(show: true, ERROR_STR_MAKE_MOVE, yes: false, no: false, ok: true, "QuitGame", null);
@@ -949,7 +946,7 @@ public class Networking : MonoBehaviour
 			else
 			{
 				bool movedOkay = false;
-				WWWXML _wwwXml = new WWWXML(ServerUrl() + "action=move&gameid=" + Board.BoardMain.networkedGameId + "&from=" + move.Substring(0, 2) + "&to=" + move.Substring(2, checked(Extensions.get_length(move) - 2)));
+				WWWXML _wwwXml = new WWWXML(ServerUrl() + "action=move&gameid=" + Board.BoardMain.networkedGameId + "&from=" + move.Substring(0, 2) + "&to=" + move.Substring(2, move.Length - 2));
 				yield return StartCoroutine_Auto(ReadData(_wwwXml));
 				if (string.IsNullOrEmpty(_wwwXml.error))
 				{
@@ -981,7 +978,7 @@ public class Networking : MonoBehaviour
 	{
 		if (force)
 		{
-			LatestMoveIntervalTime = checked((int)(Time.time - (float)GET_LATEST_MOVE_INTERVAL - 1f));
+			LatestMoveIntervalTime = (int)(Time.time - GET_LATEST_MOVE_INTERVAL - 1f);
 		}
 		CallGetLatestMove = true;
 	}
@@ -991,10 +988,9 @@ public class Networking : MonoBehaviour
 		if (Board.BoardMain != null && Board.BoardMain.networked && Time.time - (float)LatestMoveIntervalTime >= (float)GET_LATEST_MOVE_INTERVAL)
 		{
 			CallGetLatestMove = false;
-			LatestMoveIntervalTime = checked((int)Time.time);
+			LatestMoveIntervalTime = (int)Time.time;
 			Board.DLog("GetLatestMove: " + Board.BoardMain.networkedGameId);
-			int num = checked(GetLatestMoveAttempts++);
-			if (num > 5)
+			if (GetLatestMoveAttempts++ > 5)
 			{
 				Menu.ShowDialog(show: true, ERROR_STR_GET_LATEST_MOVE, yes: false, no: false, ok: true, "QuitGame", null);
 				GetLatestMoveAttempts = 0;
@@ -1023,7 +1019,7 @@ public class Networking : MonoBehaviour
 					{
 						GetLatestMoveAttempts = 0;
 					}
-					else if (!string.IsNullOrEmpty(xmlValue) && Extensions.get_length(xmlValue) >= 4 && !Board.BoardMain.promotionPending)
+					else if (!string.IsNullOrEmpty(xmlValue) && xmlValue.Length >= 4 && !Board.BoardMain.promotionPending)
 					{
 						GetLatestMoveAttempts = 0;
 						GetLatestMoveValue = xmlValue;
@@ -1254,7 +1250,7 @@ public class Networking : MonoBehaviour
 							Board.BoardMain.RemovePiece(piece.isKillingPieceID);
 						}
 						Board.BoardMain.SetPiece(piece.id, num3, num4, init: false);
-						if (Extensions.get_length(move) == 5)
+						if (move.Length == 5)
 						{
 							int makeType = 0;
 							switch (move[4])
@@ -1316,10 +1312,10 @@ public class Networking : MonoBehaviour
 		if (!string.IsNullOrEmpty(text))
 		{
 			num = 0;
-			while (num < Extensions.get_length((System.Array)DecodedChars))
+			while (num < DecodedChars.Length)
 			{
 				text = text.Replace(EncodedChars[num], DecodedChars[num]);
-				num = checked(num + 1);
+				num++;
 			}
 			text = text.Replace("&#x10;&#x10;", "\n");
 			string[] array = text.Split(new char[1]
@@ -1329,7 +1325,7 @@ public class Networking : MonoBehaviour
 			if (array != null)
 			{
 				text = string.Empty;
-				for (num = 0; num < Extensions.get_length((System.Array)array); num = checked(num + 1))
+				for (num = 0; num < array.Length; num++)
 				{
 					int num2 = array[num].IndexOf(" ");
 					if (num2 == -1)
@@ -1345,11 +1341,11 @@ public class Networking : MonoBehaviour
 						{
 							text += "\n";
 						}
-						text += array[num].Substring(checked(num2 + 1));
+						text += array[num].Substring(num2 + 1);
 					}
 				}
 			}
-			if (Extensions.get_length(text) > 0)
+			if (text.Length > 0)
 			{
 				Menu.SetKeyboardText(text);
 			}
@@ -1375,7 +1371,7 @@ public class Networking : MonoBehaviour
 	public static string print_r(object val, int d)
 	{
 		string text = string.Empty;
-		for (int i = 0; i < d; i = checked(i + 1))
+		for (int i = 0; i < d; i++)
 		{
 			text += " ";
 		}
@@ -1391,7 +1387,7 @@ public class Networking : MonoBehaviour
 			while (enumerator.MoveNext())
 			{
 				DictionaryEntry dictionaryEntry = (DictionaryEntry)enumerator.Current;
-				text += dictionaryEntry.Key + " => " + print_r(dictionaryEntry.Value, checked(d + 1)) + ", ";
+				text += dictionaryEntry.Key + " => " + print_r(dictionaryEntry.Value, d + 1) + ", ";
 			}
 			text += " }";
 		}
@@ -1402,7 +1398,7 @@ public class Networking : MonoBehaviour
 			while (enumerator2.MoveNext())
 			{
 				object current = enumerator2.Current;
-				text += print_r(current, checked(d + 1)) + ", ";
+				text += print_r(current, d + 1) + ", ";
 			}
 			text += " ]";
 		}
