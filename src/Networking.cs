@@ -1229,18 +1229,18 @@ public class Networking : MonoBehaviour
 
 	public virtual bool MoveFromNetwork(string move, bool moveMustBeValid)
 	{
-		int num = faile.ConvertChessNotationToCoordinateX(move, sourceSquare: true);
-		int num2 = faile.ConvertChessNotationToCoordinateZ(move, sourceSquare: true);
-		int num3 = faile.ConvertChessNotationToCoordinateX(move, sourceSquare: false);
-		int num4 = faile.ConvertChessNotationToCoordinateZ(move, sourceSquare: false);
-		int id = Board.BoardMain.FindPiece(num, num2);
-		Board.Log("id=" + id + ", move=" + move + ", cx=" + num + ", cz=" + num2 + ", dcx=" + num3 + ", dcz=" + num4);
+		int cx = faile.ConvertChessNotationToCoordinateX(move, sourceSquare: true);
+		int cz = faile.ConvertChessNotationToCoordinateZ(move, sourceSquare: true);
+		int dcx = faile.ConvertChessNotationToCoordinateX(move, sourceSquare: false);
+		int dcz = faile.ConvertChessNotationToCoordinateZ(move, sourceSquare: false);
+		int id = Board.BoardMain.FindPiece(cx, cz);
+		Board.Log("id=" + id + ", move=" + move + ", cx=" + cx + ", cz=" + cz + ", dcx=" + dcx + ", dcz=" + dcz);
 		if (id != -1)
 		{
 			Piece piece = Board.BoardMain.pieces[id];
 			if ((Board.BoardMain.turn != 0 && !Misc.ISWHITE(piece.type)) || (Board.BoardMain.turn == 0 && Misc.ISWHITE(piece.type)))
 			{
-				if (Pieces.MovePiece(piece, num3, num4, testMoveOnly: false, null, aiCheck: true))
+				if (Pieces.MovePiece(piece, dcx, dcz, testMoveOnly: false, null, aiCheck: true))
 				{
 					if (Board.BoardMain.networkedLoadingGame)
 					{
@@ -1249,7 +1249,7 @@ public class Networking : MonoBehaviour
 							Pieces.StartPieceDestruction(Board.BoardMain.pieces[piece.isKillingPieceID], piece);
 							Board.BoardMain.RemovePiece(piece.isKillingPieceID);
 						}
-						Board.BoardMain.SetPiece(piece.id, num3, num4, init: false);
+						Board.BoardMain.SetPiece(piece.id, dcx, dcz, init: false);
 						if (move.Length == 5)
 						{
 							int makeType = 0;
