@@ -824,37 +824,37 @@ public class Networking : MonoBehaviour
 
 	public virtual void LoadNetworkGame(WWWXML wwwXml, string gameID)
 	{
-		int num = 0;
+		int moveIndex = 0;
 		try
 		{
-			string xmlValue = GetXmlValue(wwwXml.xmlNode, "SERVER>0>RESPONSE>0>WHITE>0>_text");
-			string xmlValue2 = GetXmlValue(wwwXml.xmlNode, "SERVER>0>RESPONSE>0>OPPONENT_NAME>0>_text");
-			string xmlValue3 = GetXmlValue(wwwXml.xmlNode, "SERVER>0>RESPONSE>0>OPPONENT_ONLINE>0>_text");
-			string xmlValue4 = GetXmlValue(wwwXml.xmlNode, "SERVER>0>RESPONSE>0>OPPONENT_RATING>0>_text");
-			string xmlValue5 = GetXmlValue(wwwXml.xmlNode, "SERVER>0>RESPONSE>0>NUMBEROFMOVES>0>_text");
-			int intFromString = Misc.GetIntFromString(xmlValue5);
+			string whitePlayerId = GetXmlValue(wwwXml.xmlNode, "SERVER>0>RESPONSE>0>WHITE>0>_text");
+			string opponentName = GetXmlValue(wwwXml.xmlNode, "SERVER>0>RESPONSE>0>OPPONENT_NAME>0>_text");
+			string opponentOnline = GetXmlValue(wwwXml.xmlNode, "SERVER>0>RESPONSE>0>OPPONENT_ONLINE>0>_text");
+			string opponentRating = GetXmlValue(wwwXml.xmlNode, "SERVER>0>RESPONSE>0>OPPONENT_RATING>0>_text");
+			string numberOfMovesText = GetXmlValue(wwwXml.xmlNode, "SERVER>0>RESPONSE>0>NUMBEROFMOVES>0>_text");
+			int numberOfMoves = Misc.GetIntFromString(numberOfMovesText);
 			XMLNodeList nodeList = wwwXml.xmlNode.GetNodeList("SERVER>0>RESPONSE>0>MOVES>0>MOVE");
 			LastChatID = string.Empty;
-			Board.Log("numberOfMoves=" + intFromString);
-			if (!string.IsNullOrEmpty(xmlValue5))
+			Board.Log("numberOfMoves=" + numberOfMoves);
+			if (!string.IsNullOrEmpty(numberOfMovesText))
 			{
 				Board.LoadGame(0, 0);
 				GetLatestMoveValue = string.Empty;
 				Board.BoardMain.game = 0;
 				Board.BoardMain.networked = true;
 				Board.BoardMain.networkedGameId = gameID;
-				Board.BoardMain.networkedOpponentName = xmlValue2;
-				Board.BoardMain.networkedOpponentNameShort = xmlValue2;
-				if (!string.IsNullOrEmpty(xmlValue2) && xmlValue2.Length > 8)
+				Board.BoardMain.networkedOpponentName = opponentName;
+				Board.BoardMain.networkedOpponentNameShort = opponentName;
+				if (!string.IsNullOrEmpty(opponentName) && opponentName.Length > 8)
 				{
-					Board.BoardMain.networkedOpponentNameShort = xmlValue2.Substring(0, 8);
+					Board.BoardMain.networkedOpponentNameShort = opponentName.Substring(0, 8);
 				}
-				Board.BoardMain.networkedOpponentRating = xmlValue4;
-				Board.BoardMain.networkedOpponentOnline = xmlValue3 == "Online";
+				Board.BoardMain.networkedOpponentRating = opponentRating;
+				Board.BoardMain.networkedOpponentOnline = opponentOnline == "Online";
 				Board.BoardMain.computer = true;
 				Board.BoardMain.comptype = 0;
 				Board.BoardMain.computerLevel = 0;
-				Board.BoardMain.colour = ((!(PlayerID == xmlValue)) ? Config.PIECE_BTYPE : Config.PIECE_WTYPE);
+				Board.BoardMain.colour = PlayerID != whitePlayerId ? Config.PIECE_BTYPE : Config.PIECE_WTYPE;
 				Board.BoardMain.is2PlayerLocal = false;
 				Board.BoardMain.isBluetooth = false;
 				Board.BoardMain.gameLoadedToCompletion = Board.BoardMain.game != 0;
@@ -862,18 +862,18 @@ public class Networking : MonoBehaviour
 				{
 					Board.Log("moves=" + nodeList.length);
 					Board.BoardMain.networkedLoadingGame = true;
-					num = 0;
-					while (num < nodeList.length)
+					moveIndex = 0;
+					while (moveIndex < nodeList.length)
 					{
-						XMLNode xMLNode = (XMLNode)nodeList[num];
-						string xmlValue6 = GetXmlValue(xMLNode, "MOVENOCOMMA>0>_text");
-						if (!string.IsNullOrEmpty(xmlValue6))
+						XMLNode moveNode = (XMLNode)nodeList[moveIndex];
+						string move = GetXmlValue(moveNode, "MOVENOCOMMA>0>_text");
+						if (!string.IsNullOrEmpty(move))
 						{
-							if (!MoveFromNetwork(xmlValue6, moveMustBeValid: true))
+							if (!MoveFromNetwork(move, moveMustBeValid: true))
 							{
 								throw new Exception("Unable to move.  Load game aborted.");
 							}
-							num++;
+							moveIndex++;
 							continue;
 						}
 						throw new Exception("Invalid move.  Load game aborted.");
