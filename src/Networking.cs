@@ -505,17 +505,17 @@ public class Networking : MonoBehaviour
 			LoadingLobbyCollision = false;
 			Board.Log("GetLobbyList started.");
 			NetworkStatusText = "Getting game list...";
-			string text = "gamelist";
+			string action = "gamelist";
 			if (lobbyType == 1)
 			{
-				text = "openchallenges";
+				action = "openchallenges";
 			}
 			else if (lobbyType == 2)
 			{
-				text = "gamelistcompleted";
+				action = "gamelistcompleted";
 			}
 			int start = (Menu.lobbyPage[Menu.lobbyToolbarInt] - 1) * Config.LOBBY_PAGE_ROWS;
-			WWWXML _wwwXml = new WWWXML(ServerUrl() + "&action=" + text + "&start=" + start);
+			WWWXML _wwwXml = new WWWXML(ServerUrl() + "&action=" + action + "&start=" + start);
 			yield return StartCoroutine_Auto(ReadData(_wwwXml));
 			if (LoadingLobbyCollision)
 			{
@@ -527,58 +527,58 @@ public class Networking : MonoBehaviour
 				NetworkServerMessage = GetXmlValue(_wwwXml.xmlNode, "SERVER>0>RESPONSE>0>SERVERMSG>0>MESSAGE>0>_text");
 				LobbyGames = _wwwXml.xmlNode.GetNodeList("SERVER>0>RESPONSE>0>GAMES");
 				LobbyListCount = Misc.GetIntFromString(GetXmlValue(_wwwXml.xmlNode, "SERVER>0>RESPONSE>0>GAME_CNT>0>_text"));
-				string text2 = string.Empty;
+				string statusText = string.Empty;
 				bool foundGameNotification = false;
 				if (LobbyGames != null && LobbyGames.length > 0)
 				{
-					text2 = "Game list retrieved (showing " + (start + 1) + " - " + (start + LobbyGames.length) + " of " + LobbyListCount + ").";
+					statusText = "Game list retrieved (showing " + (start + 1) + " - " + (start + LobbyGames.length) + " of " + LobbyListCount + ").";
 				}
-				XMLNodeList nodeList = _wwwXml.xmlNode.GetNodeList("SERVER>0>RESPONSE>0>NOTIFICATIONS>0>NOTIFICATION");
-				if (nodeList != null && nodeList.length > 0)
+				XMLNodeList notifications = _wwwXml.xmlNode.GetNodeList("SERVER>0>RESPONSE>0>NOTIFICATIONS>0>NOTIFICATION");
+				if (notifications != null && notifications.length > 0)
 				{
-					string text3 = string.Empty;
-					string text4 = string.Empty;
-					int num = 0;
-					while (num < nodeList.length)
+					string joinedGame = string.Empty;
+					string movedGame = string.Empty;
+					int i = 0;
+					while (i < notifications.length)
 					{
-						XMLNode xMLNode = (XMLNode)nodeList[num];
-						string xmlValue = GetXmlValue(xMLNode, "TYPE>0>_text");
-						string text5 = GetXmlValue(xMLNode, "GAME>0>_text");
-						if (text5.Length > 6)
+						XMLNode notification = (XMLNode)notifications[i];
+						string notificationType = GetXmlValue(notification, "TYPE>0>_text");
+						string gameId = GetXmlValue(notification, "GAME>0>_text");
+						if (gameId.Length > 6)
 						{
-							text5 = text5.Substring(0, 6);
+							gameId = gameId.Substring(0, 6);
 						}
-						if (xmlValue == "ACCEPT")
+						if (notificationType == "ACCEPT")
 						{
-							text3 = text3 != string.Empty ? "s" : text5;
+							joinedGame = joinedGame != string.Empty ? "s" : gameId;
 						}
-						else if (xmlValue == "MOVE")
+						else if (notificationType == "MOVE")
 						{
-							text4 = text4 != string.Empty ? "s" : text5;
+							movedGame = movedGame != string.Empty ? "s" : gameId;
 						}
-						num++;
+						i++;
 					}
-					if (text3 == "s")
+					if (joinedGame == "s")
 					{
-						text2 = "Your games were joined.";
+						statusText = "Your games were joined.";
 					}
-					else if (text3 != string.Empty)
+					else if (joinedGame != string.Empty)
 					{
-						text2 = "Game " + text3 + " was joined.";
+						statusText = "Game " + joinedGame + " was joined.";
 					}
-					else if (text4 == "s")
+					else if (movedGame == "s")
 					{
-						text2 = "Moves were made in your games.";
+						statusText = "Moves were made in your games.";
 					}
-					else if (text4 != string.Empty)
+					else if (movedGame != string.Empty)
 					{
-						text2 = "A move was made in game " + text4 + ".";
+						statusText = "A move was made in game " + movedGame + ".";
 					}
-					if (text2 != string.Empty)
+					if (statusText != string.Empty)
 					{
-						if (text != "gamelist")
+						if (action != "gamelist")
 						{
-							text2 += "  Go to 'My Active Games' to see.";
+							statusText += "  Go to 'My Active Games' to see.";
 						}
 						Board.PlaySound(Config.SOUND_TADA);
 						foundGameNotification = true;
@@ -586,11 +586,11 @@ public class Networking : MonoBehaviour
 				}
 				if (foundGameNotification)
 				{
-					SetNetworkStatusText(text2, EXPIRE_NOTIFICATION_MSG_DURATION);
+					SetNetworkStatusText(statusText, EXPIRE_NOTIFICATION_MSG_DURATION);
 				}
 				else
 				{
-					SetNetworkStatusText(text2);
+					SetNetworkStatusText(statusText);
 				}
 			}
 			LoadingLobby = false;
