@@ -950,11 +950,11 @@ public class Networking : MonoBehaviour
 				yield return StartCoroutine_Auto(ReadData(_wwwXml));
 				if (string.IsNullOrEmpty(_wwwXml.error))
 				{
-					string xmlValue = GetXmlValue(_wwwXml.xmlNode, "SERVER>0>RESPONSE>0>MOVE>0>_text");
-					string xmlValue2 = GetXmlValue(_wwwXml.xmlNode, "SERVER>0>RESPONSE>0>GAMESTATUS>0>_text");
-					Board.Log("MakeMove return status: " + xmlValue + ", " + xmlValue2);
-					HandleGameStatus(xmlValue2, string.Empty);
-					if (xmlValue == "true")
+					string moveResult = GetXmlValue(_wwwXml.xmlNode, "SERVER>0>RESPONSE>0>MOVE>0>_text");
+					string gameStatus = GetXmlValue(_wwwXml.xmlNode, "SERVER>0>RESPONSE>0>GAMESTATUS>0>_text");
+					Board.Log("MakeMove return status: " + moveResult + ", " + gameStatus);
+					HandleGameStatus(gameStatus, string.Empty);
+					if (moveResult == "true")
 					{
 						movedOkay = true;
 						MakeMoveAttempts = 0;
@@ -1001,35 +1001,35 @@ public class Networking : MonoBehaviour
 				yield return StartCoroutine_Auto(ReadData(_wwwXml));
 				if (string.IsNullOrEmpty(_wwwXml.error))
 				{
-					string xmlValue = GetXmlValue(_wwwXml.xmlNode, "SERVER>0>RESPONSE>0>NEWMOVE>0>MOVENOCOMMA>0>_text");
-					string xmlValue2 = GetXmlValue(_wwwXml.xmlNode, "SERVER>0>RESPONSE>0>GAMESTATUS>0>_text");
-					string xmlValue3 = GetXmlValue(_wwwXml.xmlNode, "SERVER>0>RESPONSE>0>DRAWCODE>0>_text");
-					Board.Log("GetLatestMove return status: " + xmlValue + ", " + xmlValue2 + ", " + xmlValue3);
-					string xmlValue4 = GetXmlValue(_wwwXml.xmlNode, "SERVER>0>RESPONSE>0>RESIGNED>0>_text");
-					Board.BoardMain.networkedGameResigned = xmlValue4 == "true";
-					HandleGameStatus(xmlValue2, xmlValue3);
+					string newMove = GetXmlValue(_wwwXml.xmlNode, "SERVER>0>RESPONSE>0>NEWMOVE>0>MOVENOCOMMA>0>_text");
+					string gameStatus = GetXmlValue(_wwwXml.xmlNode, "SERVER>0>RESPONSE>0>GAMESTATUS>0>_text");
+					string drawCode = GetXmlValue(_wwwXml.xmlNode, "SERVER>0>RESPONSE>0>DRAWCODE>0>_text");
+					Board.Log("GetLatestMove return status: " + newMove + ", " + gameStatus + ", " + drawCode);
+					string resigned = GetXmlValue(_wwwXml.xmlNode, "SERVER>0>RESPONSE>0>RESIGNED>0>_text");
+					Board.BoardMain.networkedGameResigned = resigned == "true";
+					HandleGameStatus(gameStatus, drawCode);
 					Board.BoardMain.networkedOpponentRating = GetXmlValue(_wwwXml.xmlNode, "SERVER>0>RESPONSE>0>OPPONENT_RATING>0>_text");
-					string xmlValue5 = GetXmlValue(_wwwXml.xmlNode, "SERVER>0>RESPONSE>0>OPPONENT_ONLINE>0>_text");
-					Board.BoardMain.networkedOpponentOnline = xmlValue5 == "Online";
+					string opponentOnline = GetXmlValue(_wwwXml.xmlNode, "SERVER>0>RESPONSE>0>OPPONENT_ONLINE>0>_text");
+					Board.BoardMain.networkedOpponentOnline = opponentOnline == "Online";
 					Menu.ShowOpponentInfo(show: true);
 					GameCenter.UpdateScore(Misc.GetIntFromString(GetXmlValue(_wwwXml.xmlNode, "SERVER>0>RESPONSE>0>RATING>0>_text")));
 					CheckOnlineAchievements(Misc.GetIntFromString(GetXmlValue(_wwwXml.xmlNode, "SERVER>0>RESPONSE>0>WIN>0>_text")));
 					ProcessChatMessages(_wwwXml.xmlNode);
-					if (xmlValue == "*")
+					if (newMove == "*")
 					{
 						GetLatestMoveAttempts = 0;
 					}
-					else if (!string.IsNullOrEmpty(xmlValue) && xmlValue.Length >= 4 && !Board.BoardMain.promotionPending)
+					else if (!string.IsNullOrEmpty(newMove) && newMove.Length >= 4 && !Board.BoardMain.promotionPending)
 					{
 						GetLatestMoveAttempts = 0;
-						GetLatestMoveValue = xmlValue;
-						bool moved = MoveFromNetwork(xmlValue, moveMustBeValid: false);
+						GetLatestMoveValue = newMove;
+						bool moved = MoveFromNetwork(newMove, moveMustBeValid: false);
 						if (!moved)
 						{
 							Menu.ShowDialog(show: true, ERROR_STR_LATEST_MOVE_FAILED, yes: false, no: false, ok: true, "QuitGame", null);
 						}
 					}
-					if (!string.IsNullOrEmpty(xmlValue3) && xmlValue3 == "IDS_DRAW_REQUESTED")
+					if (!string.IsNullOrEmpty(drawCode) && drawCode == "IDS_DRAW_REQUESTED")
 					{
 						Menu.ShowDialog(show: true, MSG_DRAW_OFFERED, yes: true, no: true, ok: false, "AcceptDraw", "DeclineDraw");
 					}
