@@ -1152,15 +1152,15 @@ public class Networking : MonoBehaviour
 		yield return StartCoroutine_Auto(ReadData(_wwwXml));
 		if (string.IsNullOrEmpty(_wwwXml.error))
 		{
-			string xmlValue = GetXmlValue(_wwwXml.xmlNode, "SERVER>0>RESPONSE>0>SENTMSG>0>_text");
-			Board.Log("SendChatMessage return status: " + xmlValue);
-			if (xmlValue == "true")
+			string sentStatus = GetXmlValue(_wwwXml.xmlNode, "SERVER>0>RESPONSE>0>SENTMSG>0>_text");
+			Board.Log("SendChatMessage return status: " + sentStatus);
+			if (sentStatus == "true")
 			{
 				sent = true;
-				int intFromString = Misc.GetIntFromString(GetXmlValue(_wwwXml.xmlNode, "SERVER>0>RESPONSE>0>CHATID>0>_text"));
-				if (intFromString != 0)
+				int chatId = Misc.GetIntFromString(GetXmlValue(_wwwXml.xmlNode, "SERVER>0>RESPONSE>0>CHATID>0>_text"));
+				if (chatId != 0)
 				{
-					LastChatID = intFromString.ToString();
+					LastChatID = chatId.ToString();
 				}
 				Menu.SetKeyboardText("<" + PlayerName + "> " + msg);
 			}
@@ -1308,40 +1308,40 @@ public class Networking : MonoBehaviour
 	public static void ProcessChatMessages(XMLNode node)
 	{
 		string text = GetXmlValue(node, "SERVER>0>RESPONSE>0>MSG>0>_text");
-		int num = 0;
+		int i = 0;
 		if (!string.IsNullOrEmpty(text))
 		{
-			num = 0;
-			while (num < DecodedChars.Length)
+			i = 0;
+			while (i < DecodedChars.Length)
 			{
-				text = text.Replace(EncodedChars[num], DecodedChars[num]);
-				num++;
+				text = text.Replace(EncodedChars[i], DecodedChars[i]);
+				i++;
 			}
 			text = text.Replace("&#x10;&#x10;", "\n");
-			string[] array = text.Split(new char[1]
+			string[] lines = text.Split(new char[1]
 			{
 				"\n"[0]
 			});
-			if (array != null)
+			if (lines != null)
 			{
 				text = string.Empty;
-				for (num = 0; num < array.Length; num++)
+				for (i = 0; i < lines.Length; i++)
 				{
-					int num2 = array[num].IndexOf(" ");
-					if (num2 == -1)
+					int space = lines[i].IndexOf(" ");
+					if (space == -1)
 					{
 						continue;
 					}
-					string text2 = array[num].Substring(0, num2);
-					Board.Log("Processingchatmsg: " + text2 + ", lastchatid=" + LastChatID);
-					if (!(LastChatID == text2))
+					string chatId = lines[i].Substring(0, space);
+					Board.Log("Processingchatmsg: " + chatId + ", lastchatid=" + LastChatID);
+					if (LastChatID != chatId)
 					{
-						LastChatID = text2;
+						LastChatID = chatId;
 						if (text != string.Empty)
 						{
 							text += "\n";
 						}
-						text += array[num].Substring(num2 + 1);
+						text += lines[i].Substring(space + 1);
 					}
 				}
 			}
