@@ -346,29 +346,29 @@ public class Networking : MonoBehaviour
 				LoggingIn = true;
 				Board.Log("GetLogin started.");
 				NetworkStatusText = "Logging in...";
-				string text = Application.platform.ToString();
+				string platformCode = Application.platform.ToString();
 				RuntimePlatform platform = Application.platform;
 				if (platform == RuntimePlatform.WindowsPlayer)
 				{
-					text = "w";
+					platformCode = "w";
 				}
 				else if (platform == RuntimePlatform.OSXPlayer)
 				{
-					text = "m";
+					platformCode = "m";
 				}
 				else if (platform == RuntimePlatform.IPhonePlayer)
 				{
-					text = "i";
+					platformCode = "i";
 				}
 				else if (platform == RuntimePlatform.Android)
 				{
-					text = "a";
+					platformCode = "a";
 				}
 				if (Config.GameCenterLastPlayerId != string.Empty && PlayerName == string.Empty)
 				{
 					PlayerName = Config.GameCenterLastPlayerAlias;
 				}
-				WWWXML _wwwXml = new WWWXML(ServerUrl() + "action=login&user=" + WWW.EscapeURL(PlayerName) + "&pass=" + WWW.EscapeURL(PlayerPass) + "&agcid=" + WWW.EscapeURL(Misc.Base64Encode(Config.GameCenterLastPlayerId)) + "&agcname=" + WWW.EscapeURL(Config.GameCenterLastPlayerAlias) + "&src=" + WWW.EscapeURL(text));
+				WWWXML _wwwXml = new WWWXML(ServerUrl() + "action=login&user=" + WWW.EscapeURL(PlayerName) + "&pass=" + WWW.EscapeURL(PlayerPass) + "&agcid=" + WWW.EscapeURL(Misc.Base64Encode(Config.GameCenterLastPlayerId)) + "&agcname=" + WWW.EscapeURL(Config.GameCenterLastPlayerAlias) + "&src=" + WWW.EscapeURL(platformCode));
 				yield return StartCoroutine_Auto(ReadData(_wwwXml));
 				if (string.IsNullOrEmpty(_wwwXml.error))
 				{
@@ -377,13 +377,13 @@ public class Networking : MonoBehaviour
 					if (!string.IsNullOrEmpty(SID))
 					{
 						string s = Encoding.UTF8.GetString(Convert.FromBase64String(SID));
-						string[] array = s.Split(new char[1]
+						string[] sidParts = s.Split(new char[1]
 						{
 							"|"[0]
 						});
-						if (array.Length > 1)
+						if (sidParts.Length > 1)
 						{
-							PlayerID = array[1];
+							PlayerID = sidParts[1];
 						}
 					}
 					Board.Log("PlayerID=" + PlayerID + ", task=" + QueuedTask);
@@ -639,12 +639,12 @@ public class Networking : MonoBehaviour
 				NetworkServerMessage = GetXmlValue(_wwwXml.xmlNode, "SERVER>0>RESPONSE>0>SERVERMSG>0>MESSAGE>0>_text");
 				TopPlayers = _wwwXml.xmlNode.GetNodeList("SERVER>0>RESPONSE>0>PLAYER");
 				LobbyListCount = Misc.GetIntFromString(GetXmlValue(_wwwXml.xmlNode, "SERVER>0>RESPONSE>0>PLAYER_CNT>0>_text"));
-				string text = string.Empty;
+				string rangeText = string.Empty;
 				if (TopPlayers != null && TopPlayers.length > 0)
 				{
-					text = " (showing " + (start + 1) + " - " + (start + TopPlayers.length) + " of " + LobbyListCount + ")";
+					rangeText = " (showing " + (start + 1) + " - " + (start + TopPlayers.length) + " of " + LobbyListCount + ")";
 				}
-				SetNetworkStatusText("Player list retrieved" + text + ".");
+				SetNetworkStatusText("Player list retrieved" + rangeText + ".");
 			}
 			LoadingLobby = false;
 			if (!string.IsNullOrEmpty(_wwwXml.error))
@@ -674,21 +674,21 @@ public class Networking : MonoBehaviour
 		yield return StartCoroutine_Auto(ReadData(_wwwXml));
 		if (string.IsNullOrEmpty(_wwwXml.error))
 		{
-			string xmlValue = GetXmlValue(_wwwXml.xmlNode, "SERVER>0>RESPONSE>0>CREATEGAMECODE>0>_text");
-			if (xmlValue == string.Empty)
+			string createGameCode = GetXmlValue(_wwwXml.xmlNode, "SERVER>0>RESPONSE>0>CREATEGAMECODE>0>_text");
+			if (createGameCode == string.Empty)
 			{
 				NetworkStatusText = "Could not create the game, please try again.";
 				if (opponentPlayerID != 0)
 				{
-					GameCenter.GameCreated(created: false, xmlValue);
+					GameCenter.GameCreated(created: false, createGameCode);
 				}
 			}
-			else if (xmlValue == "-1")
+			else if (createGameCode == "-1")
 			{
 				NetworkStatusText = "You have reached the maximum number of open games allowed.";
 				if (opponentPlayerID != 0)
 				{
-					GameCenter.GameCreated(created: false, xmlValue);
+					GameCenter.GameCreated(created: false, createGameCode);
 				}
 			}
 			else
@@ -700,12 +700,12 @@ public class Networking : MonoBehaviour
 				}
 				else
 				{
-					string text = xmlValue;
-					if (text.Length > 32)
+					string gameID = createGameCode;
+					if (gameID.Length > 32)
 					{
-						text = text.Substring(0, 32);
+						gameID = gameID.Substring(0, 32);
 					}
-					GameCenter.GameCreated(created: true, text);
+					GameCenter.GameCreated(created: true, gameID);
 				}
 			}
 		}
