@@ -453,17 +453,17 @@ public class Networking : MonoBehaviour
 		yield return StartCoroutine_Auto(ReadData(_wwwXml));
 		if (string.IsNullOrEmpty(_wwwXml.error))
 		{
-			string xmlValue = GetXmlValue(_wwwXml.xmlNode, "SERVER>0>RESPONSE>0>REGISTER>0>_text");
-			Board.Log("Register return status: " + xmlValue);
-			if (xmlValue.IndexOf("Your account has been created.") != -1)
+			string registerMessage = GetXmlValue(_wwwXml.xmlNode, "SERVER>0>RESPONSE>0>REGISTER>0>_text");
+			Board.Log("Register return status: " + registerMessage);
+			if (registerMessage.IndexOf("Your account has been created.") != -1)
 			{
-				Menu.networkOptionsRegisterMsgSuccess = xmlValue;
+				Menu.networkOptionsRegisterMsgSuccess = registerMessage;
 				Menu.registerUN = string.Empty;
 				Menu.registerEM = string.Empty;
 			}
 			else
 			{
-				Menu.networkOptionsRegisterMsg = xmlValue;
+				Menu.networkOptionsRegisterMsg = registerMessage;
 			}
 		}
 		else
@@ -729,8 +729,8 @@ public class Networking : MonoBehaviour
 		yield return StartCoroutine_Auto(ReadData(_wwwXml));
 		if (string.IsNullOrEmpty(_wwwXml.error))
 		{
-			string xmlValue = GetXmlValue(_wwwXml.xmlNode, "SERVER>0>RESPONSE>0>REVOKEGAME>0>_text");
-			if (xmlValue == "true")
+			string revokeStatus = GetXmlValue(_wwwXml.xmlNode, "SERVER>0>RESPONSE>0>REVOKEGAME>0>_text");
+			if (revokeStatus == "true")
 			{
 				SetNetworkStatusText("Game " + "was abandoned.");
 			}
@@ -766,8 +766,8 @@ public class Networking : MonoBehaviour
 		yield return StartCoroutine_Auto(ReadData(_wwwXml));
 		if (string.IsNullOrEmpty(_wwwXml.error))
 		{
-			string xmlValue = GetXmlValue(_wwwXml.xmlNode, "SERVER>0>RESPONSE>0>ACCEPTGAME>0>_text");
-			if (xmlValue == "true")
+			string acceptStatus = GetXmlValue(_wwwXml.xmlNode, "SERVER>0>RESPONSE>0>ACCEPTGAME>0>_text");
+			if (acceptStatus == "true")
 			{
 				SetNetworkStatusText("Game " + "was accepted.");
 				LoadGame(gameID);
@@ -1055,9 +1055,9 @@ public class Networking : MonoBehaviour
 		yield return StartCoroutine_Auto(ReadData(_wwwXml));
 		if (string.IsNullOrEmpty(_wwwXml.error))
 		{
-			string xmlValue = GetXmlValue(_wwwXml.xmlNode, "SERVER>0>RESPONSE>0>RESIGN>0>_text");
-			Board.Log("Resign return status: " + xmlValue);
-			if (!string.IsNullOrEmpty(xmlValue) && xmlValue == "true")
+			string resignStatus = GetXmlValue(_wwwXml.xmlNode, "SERVER>0>RESPONSE>0>RESIGN>0>_text");
+			Board.Log("Resign return status: " + resignStatus);
+			if (!string.IsNullOrEmpty(resignStatus) && resignStatus == "true")
 			{
 				GameCenter.UpdateScore(Misc.GetIntFromString(GetXmlValue(_wwwXml.xmlNode, "SERVER>0>RESPONSE>0>RATING>0>_text")));
 				Menu.networkOptionsRegisterMsgSuccess = "This game has been resigned.";
@@ -1090,9 +1090,9 @@ public class Networking : MonoBehaviour
 		yield return StartCoroutine_Auto(ReadData(_wwwXml));
 		if (string.IsNullOrEmpty(_wwwXml.error))
 		{
-			string xmlValue = GetXmlValue(_wwwXml.xmlNode, "SERVER>0>RESPONSE>0>DRAW>0>_text");
-			Board.Log("Offer Draw return status: " + xmlValue);
-			if (!string.IsNullOrEmpty(xmlValue) && xmlValue == "true")
+			string drawStatus = GetXmlValue(_wwwXml.xmlNode, "SERVER>0>RESPONSE>0>DRAW>0>_text");
+			Board.Log("Offer Draw return status: " + drawStatus);
+			if (!string.IsNullOrEmpty(drawStatus) && drawStatus == "true")
 			{
 				GameCenter.UpdateScore(Misc.GetIntFromString(GetXmlValue(_wwwXml.xmlNode, "SERVER>0>RESPONSE>0>RATING>0>_text")));
 				Menu.networkOptionsRegisterMsgSuccess = "Draw was successfully offered.";
@@ -1125,9 +1125,9 @@ public class Networking : MonoBehaviour
 		yield return StartCoroutine_Auto(ReadData(_wwwXml));
 		if (string.IsNullOrEmpty(_wwwXml.error))
 		{
-			string xmlValue = GetXmlValue(_wwwXml.xmlNode, "SERVER>0>RESPONSE>0>DRAWCODE>0>_text");
-			Board.Log("Decline Draw return status: " + xmlValue);
-			if (!string.IsNullOrEmpty(xmlValue) && xmlValue == "true")
+			string drawCode = GetXmlValue(_wwwXml.xmlNode, "SERVER>0>RESPONSE>0>DRAWCODE>0>_text");
+			Board.Log("Decline Draw return status: " + drawCode);
+			if (!string.IsNullOrEmpty(drawCode) && drawCode == "true")
 			{
 				yield break;
 			}
