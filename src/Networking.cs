@@ -1394,10 +1394,10 @@ public class Networking : MonoBehaviour
 		else if (val is UnityScript.Lang.Array)
 		{
 			text += "[\n";
-			IEnumerator enumerator2 = UnityRuntimeServices.GetEnumerator(val);
-			while (enumerator2.MoveNext())
+			IEnumerator enumerator = UnityRuntimeServices.GetEnumerator(val);
+			while (enumerator.MoveNext())
 			{
-				object current = enumerator2.Current;
+				object current = enumerator.Current;
 				text += print_r(current, d + 1) + ", ";
 			}
 			text += " ]";
