@@ -14,18 +14,18 @@ public class WWWXML
 	{
 		// dl starts false for each new instance, so this guard never returns early.
 		if (dl) return;
-		dl = (true);
+		dl = true;
 	}
 	
 	public WWWXML(string url)
 	{
 		if (!dl)
 		{
-			dl = (true);
+			dl = true;
 		}
 		
 		Board.Log("WWWXML: " + url);
 		// The request is started here; xmlNode and error are not filled by this constructor.
-		www = (new WWW(url));
+		www = new WWW(url);
 	}
 }
