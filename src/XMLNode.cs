@@ -25,28 +25,28 @@ public class XMLNode : Boo.Lang.Hash
 		// Path segments are split on '>'. A segment right after a list is read as an integer index
 		// into it, so "a>0>b" takes key b of the first a.
 		string [] keys = path.Split (">" [0] );
-		XMLNode rootHash = this;
+		XMLNode node = this;
 		XMLNodeList nodeList = null;
-		var found = false;
+		var inList = false;
 		object obj = null;
 		for (var i = 0; i < keys.Length; i++) 
 		{
-			if (found)
+			if (inList)
 			{
 				// The index must be numeric, and the chosen element is cast to XMLNode before the
 				// walk continues.
 				object o = nodeList[UnityScript.Lang.UnityBuiltins.parseInt (keys [i])];
-				rootHash = (XMLNode)o;
+				node = (XMLNode)o;
 				obj = o;
-				found = false;
+				inList = false;
 			}
 			else
 			{
-				obj = rootHash[keys [i]];
+				obj = node[keys [i]];
 				if (obj is UnityScript.Lang.Array)
 				{
 					nodeList = (XMLNodeList)obj;
-					found = true;	
+					inList = true;	
 				}
 				else
 				{
@@ -70,9 +70,9 @@ public class XMLNode : Boo.Lang.Hash
 		}
 		
 		// A path that ends on a list returns the whole list.
-		if (found)
+		if (inList)
 			return nodeList;
 			
-		return rootHash;
+		return node;
 	}
 }
