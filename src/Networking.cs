@@ -207,7 +207,7 @@ public class Networking : MonoBehaviour
 			if (GetLobbyInfo)
 			{
 				GetLobbyInfo = false;
-				if (!((Time.time - (float)LobbyListTime <= (float)LobbyListDelay)))
+				if (Time.time - LobbyListTime > LobbyListDelay)
 				{
 					LobbyListTime = (int)Time.time;
 					StartCoroutine_Auto(GetLobbyList(GetLobbyInfoParam));
@@ -240,7 +240,7 @@ public class Networking : MonoBehaviour
 			if (CallTopPlayers)
 			{
 				CallTopPlayers = false;
-				if (!((Time.time - (float)LobbyListTime <= (float)LobbyListDelay)))
+				if (Time.time - LobbyListTime > LobbyListDelay)
 				{
 					LobbyListTime = (int)Time.time;
 					StartCoroutine_Auto(GetTopPlayersActual());
@@ -262,7 +262,7 @@ public class Networking : MonoBehaviour
 			{
 				StartCoroutine_Auto(SendChatMessageActual(SendChatMessageParam));
 			}
-			if (ExpireSuccessMsg && !((Time.time - (float)ExpireSuccessMsgStart <= EXPIRE_SUCCESS_MSG_DURATION)))
+			if (ExpireSuccessMsg && Time.time - ExpireSuccessMsgStart > EXPIRE_SUCCESS_MSG_DURATION)
 			{
 				ExpireSuccessMsg = false;
 				NetworkStatusText = NetworkServerMessage;
@@ -393,15 +393,15 @@ public class Networking : MonoBehaviour
 						Config.LOBBY_PAGE_ROWS = Misc.GetIntFromString(GetXmlValue(_wwwXml.xmlNode, "SERVER>0>RESPONSE>0>LOBBY_LIST_ROW_LIMIT>0>_text"));
 						LobbyListDelay = Misc.GetIntFromString(GetXmlValue(_wwwXml.xmlNode, "SERVER>0>RESPONSE>0>LOBBY_LIST_UPDATE_FREQ>0>_text"));
 						GET_LATEST_MOVE_INTERVAL = Misc.GetIntFromString(GetXmlValue(_wwwXml.xmlNode, "SERVER>0>RESPONSE>0>LAST_MOVE_UPDATE_FREQ>0>_text"));
-						if ((float)Config.LOBBY_PAGE_ROWS > 25f)
+						if (Config.LOBBY_PAGE_ROWS > 25)
 						{
 							Config.LOBBY_PAGE_ROWS = 25;
 						}
-						if ((float)LobbyListDelay < 15f)
+						if (LobbyListDelay < 15)
 						{
 							LobbyListDelay = 15;
 						}
-						if ((float)GET_LATEST_MOVE_INTERVAL < 5f)
+						if (GET_LATEST_MOVE_INTERVAL < 5)
 						{
 							GET_LATEST_MOVE_INTERVAL = 5;
 						}
@@ -985,7 +985,7 @@ public class Networking : MonoBehaviour
 
 	public virtual IEnumerator GetLatestMoveActual()
 	{
-		if (Board.BoardMain != null && Board.BoardMain.networked && Time.time - (float)LatestMoveIntervalTime >= (float)GET_LATEST_MOVE_INTERVAL)
+		if (Board.BoardMain != null && Board.BoardMain.networked && Time.time - LatestMoveIntervalTime >= GET_LATEST_MOVE_INTERVAL)
 		{
 			CallGetLatestMove = false;
 			LatestMoveIntervalTime = (int)Time.time;
