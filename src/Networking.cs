@@ -69,7 +69,7 @@ public class Networking : MonoBehaviour
 
 	public static bool GetLogin;
 
-	private static XMLParser XMLParser;
+	private static XMLParser Parser;
 
 	private bool LoadingLobby;
 
@@ -818,7 +818,7 @@ public class Networking : MonoBehaviour
 	public static void LoadNetworkGame(string xml)
 	{
 		WWWXML wwwXml = new WWWXML();
-		wwwXml.xmlNode = XMLParser.Parse(xml);
+		wwwXml.xmlNode = Parser.Parse(xml);
 		instance.LoadNetworkGame(wwwXml, string.Empty);
 	}
 
@@ -1210,7 +1210,7 @@ public class Networking : MonoBehaviour
 		yield return wwwXml.www;
 		if (string.IsNullOrEmpty(wwwXml.www.error))
 		{
-			wwwXml.xmlNode = XMLParser.Parse(wwwXml.www.text);
+			wwwXml.xmlNode = Parser.Parse(wwwXml.www.text);
 			wwwXml.error = GetXmlValue(wwwXml.xmlNode, "SERVER>0>RESPONSE>0>ERROR>0>_text");
 		}
 		else
@@ -1440,7 +1440,7 @@ public class Networking : MonoBehaviour
 		PlayerID = string.Empty;
 		PlayerName = string.Empty;
 		PlayerPass = string.Empty;
-		XMLParser = new XMLParser();
+		Parser = new XMLParser();
 		LobbyGames = new XMLNodeList();
 		TopPlayers = new XMLNodeList();
 		RevokeGameParam = string.Empty;
