@@ -376,8 +376,8 @@ public class Networking : MonoBehaviour
 					SID = GetXmlValue(_wwwXml.xmlNode, "SERVER>0>RESPONSE>0>SID>0>_text");
 					if (!string.IsNullOrEmpty(SID))
 					{
-						string s = Encoding.UTF8.GetString(Convert.FromBase64String(SID));
-						string[] sidParts = s.Split(new char[1]
+						string decodedSid = Encoding.UTF8.GetString(Convert.FromBase64String(SID));
+						string[] sidParts = decodedSid.Split(new char[1]
 						{
 							"|"[0]
 						});
