@@ -1,8 +1,6 @@
 using System;
 using Boo.Lang;
-using Boo.Lang.Runtime;
 using UnityEngine;
-using UnityScript.Lang;
 
 [Serializable]
 public class MainLoop : MonoBehaviour
@@ -45,27 +43,27 @@ public class MainLoop : MonoBehaviour
 
 	public static bool PromoRookDown;
 
-	public static int PauseButtonX = checked(Screen.width - 55);
+	public static int PauseButtonX = Screen.width - 55;
 
-	public static int PauseButtonY = checked(Screen.height - 55);
+	public static int PauseButtonY = Screen.height - 55;
 
 	public static Rect UndoButtonRect = new Rect(2f, 2f, 39f, 38f);
 
-	public static Rect ContinueRect = checked(new Rect(Screen.width / 2 - 80, Screen.height / 2 - 32, 236f, 32f));
+	public static Rect ContinueRect = new Rect(Screen.width / 2 - 80, Screen.height / 2 - 32, 236f, 32f);
 
-	public static Rect YesButtonRect = checked(new Rect(Screen.width / 2 - 110, Screen.height / 2 - 50, 78f, 40f));
+	public static Rect YesButtonRect = new Rect(Screen.width / 2 - 110, Screen.height / 2 - 50, 78f, 40f);
 
-	public static Rect NoButtonRect = checked(new Rect(Screen.width / 2 + 12, Screen.height / 2 - 50, 78f, 40f));
+	public static Rect NoButtonRect = new Rect(Screen.width / 2 + 12, Screen.height / 2 - 50, 78f, 40f);
 
-	public static Rect OKButtonRect = checked(new Rect(Screen.width / 2 - 49, Screen.height / 2 - 50, 78f, 40f));
+	public static Rect OKButtonRect = new Rect(Screen.width / 2 - 49, Screen.height / 2 - 50, 78f, 40f);
 
-	public static Rect PromoBishopRect = new Rect((float)checked(Screen.width / 2 + 20), 5f, 50f, 77f);
+	public static Rect PromoBishopRect = new Rect((float)(Screen.width / 2 + 20), 5f, 50f, 77f);
 
-	public static Rect PromoKnightRect = new Rect((float)checked(Screen.width / 2 - 45), 5f, 55f, 77f);
+	public static Rect PromoKnightRect = new Rect((float)(Screen.width / 2 - 45), 5f, 55f, 77f);
 
-	public static Rect PromoQueenRect = new Rect((float)checked(Screen.width / 2 + 80), 5f, 50f, 77f);
+	public static Rect PromoQueenRect = new Rect((float)(Screen.width / 2 + 80), 5f, 50f, 77f);
 
-	public static Rect PromoRookRect = new Rect((float)checked(Screen.width / 2 - 108), 5f, 48f, 77f);
+	public static Rect PromoRookRect = new Rect((float)(Screen.width / 2 - 108), 5f, 48f, 77f);
 
 	public static Rect TalkButtonRect = new Rect(0f, 0f, 0f, 0f);
 
@@ -137,7 +135,7 @@ public class MainLoop : MonoBehaviour
 		Menu.SaveLobbySettings();
 		// Only an unfinished local game is saved, meaning one with no network and no Bluetooth
 		// link. In every other case the stored slot is deleted, so a stale game is never restored.
-		if (!RuntimeServices.EqualityOperator(Board.BoardMain, null) && Board.BoardMain.game == 0 && !Board.BoardMain.networked && !Board.BoardMain.isBluetooth)
+		if (Board.BoardMain != null && Board.BoardMain.game == 0 && !Board.BoardMain.networked && !Board.BoardMain.isBluetooth)
 		{
 			Board.BoardMain.Save(STATIC_SAVE_NAME);
 		}
@@ -156,7 +154,7 @@ public class MainLoop : MonoBehaviour
 		if (Board.LoadGameExists(STATIC_SAVE_NAME))
 		{
 			// If no board exists yet, one is created first, because Load is called on BoardMain.
-			if (RuntimeServices.EqualityOperator(Board.BoardMain, null))
+			if (Board.BoardMain == null)
 			{
 				Board.LoadGame(0, 0);
 			}
@@ -193,7 +191,7 @@ public class MainLoop : MonoBehaviour
 			return;
 		}
 		GetInput();
-		if (RuntimeServices.EqualityOperator(Board.BoardMain, null))
+		if (Board.BoardMain == null)
 		{
 			return;
 		}
@@ -337,7 +335,7 @@ public class MainLoop : MonoBehaviour
 				{
 					Menu.GraphicsModeButtonDown();
 				}
-				else if (!RuntimeServices.EqualityOperator(Board.BoardMain, null) && Board.BoardMain.promotionPending)
+				else if (Board.BoardMain != null && Board.BoardMain.promotionPending)
 				{
 					if (PromoRookRect.Contains(mousePosition))
 					{
@@ -405,7 +403,7 @@ public class MainLoop : MonoBehaviour
 				{
 					Menu.GraphicsModeButtonUp();
 				}
-				if (!RuntimeServices.EqualityOperator(Board.BoardMain, null) && Board.BoardMain.promotionPending)
+				if (Board.BoardMain != null && Board.BoardMain.promotionPending)
 				{
 					if (PromoRookDown && !PromoRookRect.Contains(mousePosition))
 					{
@@ -455,7 +453,7 @@ public class MainLoop : MonoBehaviour
 			// the spin average below divides by the same count, so five samples of 10 give a
 			// velocity of 10.
 			touchLastAverageDiffForX[swipeXCount] = mouseDelta.x;
-			swipeXCount = checked(swipeXCount + 1);
+			swipeXCount++;
 			if (swipeXCount >= SwipeInXSamplingCount)
 			{
 				swipeXCount = 0;
@@ -510,7 +508,7 @@ public class MainLoop : MonoBehaviour
 					StopBoardSpin();
 					Menu.GraphicsModeButtonClicked();
 				}
-				else if (!RuntimeServices.EqualityOperator(Board.BoardMain, null) && Board.BoardMain.promotionPending)
+				else if (Board.BoardMain != null && Board.BoardMain.promotionPending)
 				{
 					if (PromoRookDown && PromoRookRect.Contains(mousePosition))
 					{
@@ -539,7 +537,7 @@ public class MainLoop : MonoBehaviour
 						Ray ray = Camera.main.ScreenPointToRay(mousePosition);
 						if (Physics.Raycast(ray, out hit, 200f))
 						{
-							selectedObject = (GameObject)RuntimeServices.Coerce(UnityRuntimeServices.GetProperty(hit.collider, "gameObject"), typeof(GameObject));
+							selectedObject = hit.collider.gameObject;
 							Pieces.ClickedBoardOrPiece(selectedObject, selectedPiece);
 						}
 					}
@@ -553,7 +551,7 @@ public class MainLoop : MonoBehaviour
 				boardVelocityYAxis = 0f;
 				if (Menu.GraphicsModeIs3D)
 				{
-					for (int i = 0; i < SwipeInXSamplingCount; i = checked(i + 1))
+					for (int i = 0; i < SwipeInXSamplingCount; i++)
 					{
 						boardVelocityYAxis += touchLastAverageDiffForX[i];
 					}
@@ -598,7 +596,7 @@ public class MainLoop : MonoBehaviour
 	public virtual void StopBoardSpin()
 	{
 		boardVelocityYAxis = 0f;
-		for (int i = 0; i < SwipeInXSamplingCount; i = checked(i + 1))
+		for (int i = 0; i < SwipeInXSamplingCount; i++)
 		{
 			touchLastAverageDiffForX[i] = 0f;
 		}
