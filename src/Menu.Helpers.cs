@@ -1,8 +1,6 @@
 using System;
 using System.Collections;
-using Boo.Lang.Runtime;
 using UnityEngine;
-using UnityScript.Lang;
 using System.Text.RegularExpressions;
 
 public partial class Menu : MonoBehaviour
@@ -11,7 +9,7 @@ public partial class Menu : MonoBehaviour
 	{
 		// The texture for the opposite mode is the one shown as the button, so with 3D active this
 		// reads the "GUIT - 2D" texture.
-		return GameObject.Find(RuntimeServices.op_Addition("GUIT - ", GraphicsModeIs3D ? ("2D") : ("3D"))).guiTexture.enabled;
+		return GameObject.Find("GUIT - " + (GraphicsModeIs3D ? ("2D") : ("3D"))).guiTexture.enabled;
 	}
 	
 	public static void GraphicsModeButtonClicked()
@@ -211,7 +209,7 @@ public partial class Menu : MonoBehaviour
     		gs.fixedHeight = srcRect.height;
 			// The pressed-state texture shares the base name with an "_r" suffix.
 			gs.normal.background = (Texture2D) Resources.Load(ChangeResourceDir(textureName));
-			gs.active.background = (Texture2D) Resources.Load(RuntimeServices.op_Addition(ChangeResourceDir(textureName), ("_r")));
+			gs.active.background = (Texture2D) Resources.Load(ChangeResourceDir(textureName) + "_r");
 		}
 		return srcRect;
 	}
@@ -244,9 +242,9 @@ public partial class Menu : MonoBehaviour
 		// ResolutionDir + "/button". A path with no "/" still splits into one part, so a[1]
 		// throws.
 		string[] a = texturePath.Split(("/"[0]));
-		if (Extensions.get_length(a) > 0)
+		if (a.Length > 0)
 		{
-			texturePath = RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(a[0], ResolutionDir), ("/")), a[1]);
+			texturePath = a[0] + ResolutionDir + "/" + a[1];
 		}
 		return texturePath;
 	}
@@ -262,7 +260,7 @@ public partial class Menu : MonoBehaviour
           		var m = i.Key.ToString();
 				Texture2D t = null;
 				
-				Board.Log(RuntimeServices.op_Addition("sgsr: ", m));
+				Board.Log("sgsr: " + m);
 				if (i.Value is GUIStyle)
 				{
           			var s = (GUIStyle) i.Value;
@@ -270,7 +268,7 @@ public partial class Menu : MonoBehaviour
 					{
           				GUIStyle j = s;
 					j.normal.background = (Texture2D) Resources.Load(m);
-					j.active.background = (Texture2D) Resources.Load(RuntimeServices.op_Addition(m, ("_r")));
+					j.active.background = (Texture2D) Resources.Load(m + "_r");
 					}
 				}
 				else if (i.Value is Texture2DContainer)
@@ -344,7 +342,7 @@ public partial class Menu : MonoBehaviour
 	{
 		// An unknown name falls back to the first list entry.
 		tzListEntry = (0);
-		for (int a=0; a<Extensions.get_length(tzList); a = checked(a + 1))
+		for (int a=0; a<tzList.Length; a++)
 		{
 			if (tzList[a] == tz)
 			{
@@ -357,20 +355,20 @@ public partial class Menu : MonoBehaviour
 	
 	public virtual void SetTimezone(int increment)
 	{
-		tzListEntry = checked(tzListEntry + increment);
+		tzListEntry += increment;
 		// The index is clamped, not wrapped, so stepping past either end stays on the end entry.
 		if (tzListEntry < 0)
 		{
 			tzListEntry = (0);
 		}
-		if (tzListEntry >= Extensions.get_length(tzList))
+		if (tzListEntry >= tzList.Length)
 		{
-			tzListEntry = checked(Extensions.get_length(tzList) - 1);
+			tzListEntry = tzList.Length - 1;
 		}
 		// Entries are expected to hold "UTC+hh:mm". For "UTC-05:30" the offset is -(5 + 30/60) =
 		// -5.5 hours; an entry that does not match gives 0.
 		var match = Regex.Match(tzList[tzListEntry], @"UTC(.)([0-9]{2}):([0-9]{2})");
-		Board.Log(RuntimeServices.op_Addition(RuntimeServices.op_Addition(tzList[tzListEntry], ": "), !match.Success ? (string.Empty) : (match.Groups[1].Value)));
+		Board.Log(tzList[tzListEntry] + ": " + (!match.Success ? (string.Empty) : (match.Groups[1].Value)));
 		float offset = (0);
 		if (match.Success)
 		{
@@ -379,7 +377,7 @@ public partial class Menu : MonoBehaviour
 			offset += (f/60);
 			if (match.Groups[1].Value == "-") offset *= -1;
 		}
-		Board.Log(RuntimeServices.op_Addition("Timezone offset: ", (object) offset));
+		Board.Log("Timezone offset: " + offset);
 		Config.TIMEZONE_OFFSET = (offset);
 		
 		PlayerPrefs.SetString(SETTING_TIMEZONE, tzList[tzListEntry]);
