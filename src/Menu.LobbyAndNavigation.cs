@@ -115,7 +115,7 @@ public virtual void ShowLobbyList(bool force) {
 				}
 			} else {
 				if (GUI.Button(new Rect(NC4, numExtra, NETWORK_COL4_WIDTH, NRBUTH), "Accept")) {
-					Networking.JoinGame(gameID, (lobbyToolbarInt == 1 ? true : false));
+					Networking.JoinGame(gameID, lobbyToolbarInt == 1);
 					refresh = true;
 				}
 			}
@@ -486,8 +486,8 @@ public virtual bool SetLobbyPagination(int totalRows) {
 	}
 	// Prev shows unless the window starts at page 1; Next shows unless the window reaches the last
 	// page.
-	lobbyPaginationPrev = (pageStart == 1) ? false : true;
-	lobbyPaginationNext = (pageEnd == totalPages) ? false : true;
+	lobbyPaginationPrev = pageStart != 1;
+	lobbyPaginationNext = pageEnd != totalPages;
 	if (totalRows != 0) {
 		lobbyPageToolbar = GetLobbyPageToolbarIndex(totalRows);
 	}
@@ -530,7 +530,7 @@ public virtual void LoadQueuedGame(int slot) {
 } // LoadQueuedGame
 
 public virtual bool IsBeginning() {
-	return (Board.BoardMain == null) ? true : false;
+	return Board.BoardMain == null;
 }
 
 public static int GetWhiteColour() {

@@ -14,7 +14,7 @@ public partial class Menu : MonoBehaviour
 		// value.
 		Time.timeScale = 1;
 		// The FPS text is shown when any one of the three debug flags is nonzero.
-		GameObject.Find("GUI Text - FPS").active = (Config.GAME_DEBUG != 0 || Config.GAME_DEBUG_AI != 0 || Config.GAME_DEBUG_FPS != 0) ? true : false;
+		GameObject.Find("GUI Text - FPS").active = Config.GAME_DEBUG != 0 || Config.GAME_DEBUG_AI != 0 || Config.GAME_DEBUG_FPS != 0;
 
 		// Every in-game overlay is disabled so the menu starts with no game indicators showing.
 		MenuMoveYou.enabled = false;
@@ -45,7 +45,7 @@ public partial class Menu : MonoBehaviour
 		ShowTalk(false);
 		// Chat defaults to enabled when the setting has never been saved. Any stored value other
 		// than 1 disables it.
-		GlobalChatEnabled = PlayerPrefs.GetInt(SETTING_CHAT_MODE, 1) == 1 ? true : false;
+		GlobalChatEnabled = PlayerPrefs.GetInt(SETTING_CHAT_MODE, 1) == 1;
 		ShowChat(false);
 
 		ShowSelectedPiece(null);
@@ -65,8 +65,8 @@ public partial class Menu : MonoBehaviour
 		aiLevel = aiLevelLast = PlayerPrefs.GetFloat(SETTING_AI_LEVEL, 0.2f);
 
 		// Sound and music default to on. Only a stored 1 counts as on.
-		soundOn = this.soundOnLast = PlayerPrefs.GetInt(SETTING_SOUND_ON, 1) == 1 ? true : false;
-		musicOn = this.musicOnLast = PlayerPrefs.GetInt(SETTING_MUSIC_ON, 1) == 1 ? true : false;
+		soundOn = this.soundOnLast = PlayerPrefs.GetInt(SETTING_SOUND_ON, 1) == 1;
+		musicOn = this.musicOnLast = PlayerPrefs.GetInt(SETTING_MUSIC_ON, 1) == 1;
 
 		// Clock setting defaults to 6 when absent.
 		chessTime = PlayerPrefs.GetInt(SETTING_CHESS_TIME, 6);
@@ -78,7 +78,7 @@ public partial class Menu : MonoBehaviour
 
 		// 3D mode is the default, and any stored value other than 1 selects 2D. The toggle display
 		// is updated from the same flag.
-		GraphicsModeIs3D = (PlayerPrefs.GetInt(SETTING_GRAPHICS_MODE, 1) == 1) ? true : false;
+		GraphicsModeIs3D = PlayerPrefs.GetInt(SETTING_GRAPHICS_MODE, 1) == 1;
 		ShowGraphicsMode(GraphicsModeIs3D);
 
 		Board.Log("ipad=" + Config.IS_IPAD + ", iph4=" + Config.IS_IPHONE4 + ", var=" + Config.IS_VARIABLE_RESOLUTION + ", width: " + Screen.width + ", height: " + Screen.height);
@@ -100,7 +100,7 @@ public partial class Menu : MonoBehaviour
 				// = 2.5, so the aspect may stretch unevenly.
 				Config.GUI_MAGNIFICATION_X = Screen.width / 480f;
 				Config.GUI_MAGNIFICATION_Y = Screen.height / 320f;
-				autoRotate = (PlayerPrefs.GetInt(SETTING_AUTO_ROTATE, 0) == 0) ? false : true;
+				autoRotate = PlayerPrefs.GetInt(SETTING_AUTO_ROTATE, 0) != 0;
 				// All three magnified branches load the same 960 background texture and only
 				// stretch its inset to the screen size.
 				LoadGuiTexture(MenuBG, "board_with_pieces_960");
@@ -121,7 +121,7 @@ public partial class Menu : MonoBehaviour
 				Config.GUI_MAGNIFICATION_Y = 2.4f;
 				// Only this branch defaults auto-rotate to on (1) when the setting is absent. The
 				// other branches default to off.
-				autoRotate = (PlayerPrefs.GetInt(SETTING_AUTO_ROTATE, 1) == 0) ? false : true;
+				autoRotate = PlayerPrefs.GetInt(SETTING_AUTO_ROTATE, 1) != 0;
 				LoadGuiTexture(MenuBG, "board_with_pieces_960");
 				Rect inset = MenuBG.guiTexture.pixelInset;
 				inset.width = 1024;
@@ -135,7 +135,7 @@ public partial class Menu : MonoBehaviour
 				Config.IPHONE4_X2 = 2;
 				// 960x640 is exactly twice 480x320, so both axes share a factor of 2.
 				Config.GUI_MAGNIFICATION_X = Config.GUI_MAGNIFICATION_Y = 2;
-				autoRotate = (PlayerPrefs.GetInt(SETTING_AUTO_ROTATE, 0) == 0) ? false : true;
+				autoRotate = PlayerPrefs.GetInt(SETTING_AUTO_ROTATE, 0) != 0;
 				LoadGuiTexture(MenuBG, "board_with_pieces_960");
 				Rect inset = MenuBG.guiTexture.pixelInset;
 				inset.width = 960;
@@ -256,7 +256,7 @@ public partial class Menu : MonoBehaviour
 			// existing texture and is sized to 480x320.
 			Config.IS_IPHONE3 = true;
 			ResolutionDir = "_33";
-			autoRotate = (PlayerPrefs.GetInt(SETTING_AUTO_ROTATE, 0) == 0) ? false : true;
+			autoRotate = PlayerPrefs.GetInt(SETTING_AUTO_ROTATE, 0) != 0;
 			Rect inset = MenuBG.guiTexture.pixelInset;
 			inset.width = 480;
 			MenuBG.guiTexture.pixelInset = inset;
