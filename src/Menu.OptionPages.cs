@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using Boo.Lang.Runtime;
 
 
 public partial class Menu:MonoBehaviour {
@@ -71,7 +70,7 @@ public partial class Menu:MonoBehaviour {
 				PlayerPrefs.SetInt(SETTING_BOARD_COLOUR, gameColoursInt);
 				// A board colour change is applied to a board that already exists, both to the
 				// board and to all pieces.
-				if (!RuntimeServices.EqualityOperator(Board.BoardMain, null)){
+				if (Board.BoardMain != null){
 					Board.BoardMain.SetBoardType();
 					Board.BoardMain.SetAllPieceColour();
 				}
@@ -174,7 +173,7 @@ public partial class Menu:MonoBehaviour {
 					loadSaveMessage = "Please choose a slot to save the game.";
 				}else{
 					// A game value of 100 is treated as no current game to save.
-					if (!RuntimeServices.EqualityOperator(Board.BoardMain, null) && Board.BoardMain.game!=100){
+					if (Board.BoardMain != null && Board.BoardMain.game!=100){
 						Board.BoardMain.Save(Config.GAME_SAVE_NAME + slot);
 						loadSaveMessage = "Game saved to slot "+slot+".";
 					}else{

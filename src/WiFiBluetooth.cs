@@ -1,6 +1,5 @@
 using System;
 using Boo.Lang;
-using Boo.Lang.Runtime;
 using UnityEngine;
 using UnityScript.Lang;
 
@@ -151,7 +150,7 @@ public class WiFiBluetooth : MonoBehaviour
 			{
 				Board.Log("WiFiBluetoothReceiveHandshake: Loading game from slot " + LoadGameSlot);
 				// Load needs a board to exist, so one is created first when none does.
-				if (RuntimeServices.EqualityOperator(Board.BoardMain, null))
+				if (Board.BoardMain == null)
 				{
 					Board.LoadGame(0, 0);
 				}
