@@ -2,7 +2,7 @@ using UnityEngine;
 
 public partial class Menu : MonoBehaviour
 {
-    #region Init GUi
+    #region Init GUI
     /// <summary>
     /// Builds the styles and rectangles for every menu page once, on the first OnGUI that has a
     /// skin. Sizes are base pixel sizes multiplied by the X/Y magnification factors. For example,
@@ -149,7 +149,7 @@ public partial class Menu : MonoBehaviour
     }
     #endregion
 
-    #region OnGui
+    #region OnGUI
     /// <summary>
     /// Runs every IMGUI event while the component is enabled. A visible message box suppresses the
     /// whole menu, including style initialisation, so nothing is drawn or clickable underneath it.
