@@ -12,7 +12,7 @@ public partial class Menu : MonoBehaviour
 
 	public static bool MessageBoxEnabled()
 	{
-		return (bool)Menu.instance && Menu.instance.MenuMessageBox.enabled;
+		return Menu.instance && Menu.instance.MenuMessageBox.enabled;
 	}
 
 	// Dialog YES/NO buttons

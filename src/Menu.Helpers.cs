@@ -298,8 +298,8 @@ public partial class Menu : MonoBehaviour
 					if (s != null)
 					{
          				GUIStyle j = s;
-						j.normal.background = (Texture2D) null;
-						j.active.background = (Texture2D) null;
+						j.normal.background = null;
+						j.active.background = null;
 					}
 				}
 				else if (i.Value is Texture2DContainer)
@@ -393,12 +393,12 @@ public partial class Menu : MonoBehaviour
 	{
 		// Screens narrower than 960 pixels use the base skin and 12-pixel text; wider ones use the
 		// double-size skin and 24.
-		return (Screen.width < 960) ? ((Font) skin.font) : ((Font) skinX2.font);
+		return (Screen.width < 960) ? skin.font : skinX2.font;
 	}
 	
 	public static int GetFontHeight()
 	{
-		return (Screen.width < 960) ? ((int) (12)) : ((int) (24));
+		return (Screen.width < 960) ? 12 : 24;
 	}
 	
 	public virtual void Main()
