@@ -110,7 +110,7 @@ public class WiFiBluetooth : MonoBehaviour
 		// Anything other than exactly two fields shows the handshake-failed dialog.
 		if (arr != null && arr.Length == 2)
 		{
-			int myRandomCreateGameNumber = Misc.GetIntFromString(arr[1]);
+			int opponentRandomCreateGameNumber = Misc.GetIntFromString(arr[1]);
 			bool oppLoad = arr[0] == "1";
 			GameCreator = false;
 			// Roles are decided here. A side with a save slot hosts over one without. Otherwise
@@ -123,13 +123,13 @@ public class WiFiBluetooth : MonoBehaviour
 			{
 				GameCreator = true;
 			}
-			else if (MyRandomCreateGameNumber == myRandomCreateGameNumber)
+			else if (MyRandomCreateGameNumber == opponentRandomCreateGameNumber)
 			{
 				// Equal numbers are broken by peer ID order, so the two devices, comparing the
 				// same two distinct IDs from opposite sides, should pick opposite roles.
 				GameCreator = string.Compare(GameKitBinding.getPeerId(), OpponentPeerId) < 0;
 			}
-			else if (MyRandomCreateGameNumber < myRandomCreateGameNumber)
+			else if (MyRandomCreateGameNumber < opponentRandomCreateGameNumber)
 			{
 				GameCreator = true;
 			}
@@ -177,14 +177,14 @@ public class WiFiBluetooth : MonoBehaviour
 					// The WHITE tag gets the peer ID of whichever side plays white, judged from
 					// the loaded colour bit.
 					Board.BoardMain.networkedLoadGameXML = Board.BoardMain.networkedLoadGameXML.Replace("<WHITE></WHITE>", "<WHITE>" + ((Board.BoardMain.colour & Config.PIECE_WTYPE) == 0 ? OpponentPeerId : GameKitBinding.getPeerId()) + "</WHITE>");
-					string p2Name = GameKitBinding.displayNameForPeer(GameKitBinding.getPeerId());
-					if (!string.IsNullOrEmpty(p2Name) && p2Name.Length > 8)
+					string myName = GameKitBinding.displayNameForPeer(GameKitBinding.getPeerId());
+					if (!string.IsNullOrEmpty(myName) && myName.Length > 8)
 					{
-						p2Name = p2Name.Substring(0, 8);
+						myName = myName.Substring(0, 8);
 					}
 					// The peer sees us as its opponent, so our own display name goes in, cut to 8
 					// characters.
-					Board.BoardMain.networkedLoadGameXML = Board.BoardMain.networkedLoadGameXML.Replace("<OPPONENT_NAME></OPPONENT_NAME>", "<OPPONENT_NAME>" + p2Name + "</OPPONENT_NAME>");
+					Board.BoardMain.networkedLoadGameXML = Board.BoardMain.networkedLoadGameXML.Replace("<OPPONENT_NAME></OPPONENT_NAME>", "<OPPONENT_NAME>" + myName + "</OPPONENT_NAME>");
 					Board.Log("WiFiBluetoothReceiveHandshake: sending load game to opponent");
 					GameKitBinding.sendData("Main Camera", "WiFiBluetoothReceiveLoadGame", Board.BoardMain.networkedLoadGameXML, true);
 				}
@@ -207,18 +207,19 @@ public class WiFiBluetooth : MonoBehaviour
 		// to the failure dialog.
 		if (msg == string.Empty)
 		{
-			int c = Config.GI_GAME_TWOPLAYER_BLUETOOTH;
-			int w;
-			// The creator takes w = 0 and the joiner w = 1, so each side gets the opposite value.
+			int gameType = Config.GI_GAME_TWOPLAYER_BLUETOOTH;
+			int myColour;
+			// The creator takes myColour = 0 and the joiner myColour = 1, so each side gets the opposite
+			// value.
 			if (GameCreator)
 			{
-				w = 0;
+				myColour = 0;
 			}
 			else
 			{
-				w = 1;
+				myColour = 1;
 			}
-			Board.LoadGame(c, w);
+			Board.LoadGame(gameType, myColour);
 			Networking.GetLatestMoveValue = string.Empty;
 			Board.BoardMain.networkedOpponentNameShort = GameKitBinding.displayNameForPeer(OpponentPeerId);
 			Menu.ShowDialog(false, string.Empty, false, false, false, null, null);
