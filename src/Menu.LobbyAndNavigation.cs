@@ -35,8 +35,8 @@ public virtual void ShowLobbyList(bool force) {
 		scrollPosition,
 		new Rect(0, 0, 445, (float)(NRH*numRows)));
 
-	int numPlayers = 0;
-	int numExtra = 0;
+	int rowTop = 0;
+	int cellTop = 0;
 
 	string gameDesc;
 	string gameOnline;
@@ -50,17 +50,17 @@ public virtual void ShowLobbyList(bool force) {
 	string gameWhite;
 
 	for (int i = 0; i < numRows; i++) {
-		var node1 = Networking.LobbyGames[i] as XMLNode;
-		gameTimeCreated = ConvertTimestampToDateTime(Misc.GetIntFromString(Networking.GetXmlValue(node1, "TIMECREATED>0>_text"))).ToString();
-		gameStatus = Networking.GetXmlValue(node1, "STATUS>0>_text");
-		gameStatus2 = Networking.GetXmlValue(node1, "COMPLETIONSTATUS>0>_text");
-		gameID = Networking.GetXmlValue(node1, "GAMEID>0>_text");
-		gameNextMove = Networking.GetXmlValue(node1, "NEXTMOVE>0>_text");
-		gameWhite = Networking.GetXmlValue(node1, "WHITE>0>_text");
-		gameInitiator = Networking.GetXmlValue(node1, "INITIATOR>0>_text");
+		var node = Networking.LobbyGames[i] as XMLNode;
+		gameTimeCreated = ConvertTimestampToDateTime(Misc.GetIntFromString(Networking.GetXmlValue(node, "TIMECREATED>0>_text"))).ToString();
+		gameStatus = Networking.GetXmlValue(node, "STATUS>0>_text");
+		gameStatus2 = Networking.GetXmlValue(node, "COMPLETIONSTATUS>0>_text");
+		gameID = Networking.GetXmlValue(node, "GAMEID>0>_text");
+		gameNextMove = Networking.GetXmlValue(node, "NEXTMOVE>0>_text");
+		gameWhite = Networking.GetXmlValue(node, "WHITE>0>_text");
+		gameInitiator = Networking.GetXmlValue(node, "INITIATOR>0>_text");
 
-		gameOnline = Networking.GetXmlValue(node1, "OPPONENT_ONLINE>0>_text");
-		gameRating = Networking.GetXmlValue(node1, "OPPONENT_RATING>0>_text");
+		gameOnline = Networking.GetXmlValue(node, "OPPONENT_ONLINE>0>_text");
+		gameRating = Networking.GetXmlValue(node, "OPPONENT_RATING>0>_text");
 
 		// Only the first six characters of the ID fit in the first column, so longer IDs are cut.
 		gameDesc = gameID;
@@ -94,27 +94,27 @@ public virtual void ShowLobbyList(bool force) {
 		}
 
 		// Row top inside the scroll view. For example, row 3 with NRH of 20 starts at y = 60.
-		numPlayers = i * NRH;
+		rowTop = i * NRH;
 
-		GUI.Label(new Rect(NC1, (float)numPlayers, (float)NETWORK_COL1_WIDTH, (float)NRH), gameDesc);
-		GUI.Label(new Rect(NC2, (float)numPlayers, (float)NETWORK_COL2_WIDTH, (float)NRH), Networking.GetXmlValue(node1, "DESCRIPTION>0>_text"));
-		GUI.Label(new Rect(NC2B, numPlayers, NETWORK_COL2B_WIDTH, NRH), gameNextMove, skin2.GetStyle("CellCentered"));
-		GUI.Label(new Rect(NC3, numPlayers, NETWORK_COL3_WIDTH, NRH), gameOnline, skin2.GetStyle("CellCentered"));
-		GUI.Label(new Rect(NC3B, numPlayers, NETWORK_COL3B_WIDTH, NRH), gameRating, skin2.GetStyle("CellCentered"));
+		GUI.Label(new Rect(NC1, (float)rowTop, (float)NETWORK_COL1_WIDTH, (float)NRH), gameDesc);
+		GUI.Label(new Rect(NC2, (float)rowTop, (float)NETWORK_COL2_WIDTH, (float)NRH), Networking.GetXmlValue(node, "DESCRIPTION>0>_text"));
+		GUI.Label(new Rect(NC2B, rowTop, NETWORK_COL2B_WIDTH, NRH), gameNextMove, skin2.GetStyle("CellCentered"));
+		GUI.Label(new Rect(NC3, rowTop, NETWORK_COL3_WIDTH, NRH), gameOnline, skin2.GetStyle("CellCentered"));
+		GUI.Label(new Rect(NC3B, rowTop, NETWORK_COL3B_WIDTH, NRH), gameRating, skin2.GetStyle("CellCentered"));
 
 		// Buttons and status cells sit 4 pixels below the row top so they line up inside the row.
-		numExtra = numPlayers + 4;
+		cellTop = rowTop + 4;
 
 		// An initiator can only withdraw their own unaccepted game; anyone else sees Accept. The
 		// join flag is true only on toolbar tab 1.
 		if (gameStatus == "IDS_GAME_NOT_ACCEPTED") {
 			if (gameInitiator == Networking.PlayerID) {
-				if (GUI.Button(new Rect(NC4, numExtra, NETWORK_COL4_WIDTH, NRBUTH), "Remove")) {
+				if (GUI.Button(new Rect(NC4, cellTop, NETWORK_COL4_WIDTH, NRBUTH), "Remove")) {
 					Networking.RevokeGame(gameID);
 					refresh = true;
 				}
 			} else {
-				if (GUI.Button(new Rect(NC4, numExtra, NETWORK_COL4_WIDTH, NRBUTH), "Accept")) {
+				if (GUI.Button(new Rect(NC4, cellTop, NETWORK_COL4_WIDTH, NRBUTH), "Accept")) {
 					Networking.JoinGame(gameID, lobbyToolbarInt == 1);
 					refresh = true;
 				}
@@ -124,19 +124,19 @@ public virtual void ShowLobbyList(bool force) {
 			// colour. "D" is a draw. Only an unfinished game with a non-empty status gets a Load
 			// button.
 			if ((gameStatus2 == "B" && gameWhite != Networking.PlayerID) || (gameStatus2 == "W" && gameWhite == Networking.PlayerID)) {
-				GUI.Label(new Rect(NC4, numExtra, NETWORK_COL4_WIDTH, NRBUTH), "Won!", skin2.GetStyle("CellCentered"));
+				GUI.Label(new Rect(NC4, cellTop, NETWORK_COL4_WIDTH, NRBUTH), "Won!", skin2.GetStyle("CellCentered"));
 			} else if ((gameStatus2 == "B" && gameWhite == Networking.PlayerID) || (gameStatus2 == "W" && gameWhite != Networking.PlayerID)) {
-				GUI.Label(new Rect(NC4, numExtra, NETWORK_COL4_WIDTH, NRBUTH), "Lost", skin2.GetStyle("CellCentered"));
+				GUI.Label(new Rect(NC4, cellTop, NETWORK_COL4_WIDTH, NRBUTH), "Lost", skin2.GetStyle("CellCentered"));
 			} else if (gameStatus2 == "D") {
-				GUI.Label(new Rect(NC4, numExtra, NETWORK_COL4_WIDTH, NRBUTH), "Draw", skin2.GetStyle("CellCentered"));
+				GUI.Label(new Rect(NC4, cellTop, NETWORK_COL4_WIDTH, NRBUTH), "Draw", skin2.GetStyle("CellCentered"));
 			} else if (gameStatus != "") {
-				if (GUI.Button(new Rect(NC4, (float)numExtra, (float)NETWORK_COL4_WIDTH, (float)NRBUTH), "Load")) {
+				if (GUI.Button(new Rect(NC4, (float)cellTop, (float)NETWORK_COL4_WIDTH, (float)NRBUTH), "Load")) {
 					Networking.LoadGame(gameID);
 					refresh = true;
 				}
 			}
 		}
-		GUI.Label(new Rect(NC5, numPlayers, NETWORK_COL5_WIDTH, NRH), gameTimeCreated);
+		GUI.Label(new Rect(NC5, rowTop, NETWORK_COL5_WIDTH, NRH), gameTimeCreated);
 	}
 	GUI.EndScrollView();
 
@@ -225,7 +225,7 @@ public virtual void ShowDrawOrResign() {
 	float offerLeft = LEFT * Config.GUI_MAGNIFICATION_X;
 	float menusTop = TOP * Config.GUI_MAGNIFICATION_Y;
 	float menuSpacing = BUTTON_HEIGHT_SUB * Config.GUI_MAGNIFICATION_Y;
-	float xTop = offerLeft + (20 * Config.GUI_MAGNIFICATION_X);
+	float msgLeft = offerLeft + (20 * Config.GUI_MAGNIFICATION_X);
 	offerLeft += (53 * Config.GUI_MAGNIFICATION_X);
 	float menuMsgLocY = 30 * Config.GUI_MAGNIFICATION_Y;
 
@@ -253,8 +253,8 @@ public virtual void ShowDrawOrResign() {
 
 	// The error and success labels share one rect. SetGuiNetworkStatusMsg fills at most one of
 	// them, so they never overlap on screen.
-	GUILabel(new Rect(xTop, menusTop-(5 * Config.GUI_MAGNIFICATION_Y) + (menuMsgLocY * 4), 220 * Config.GUI_MAGNIFICATION_X, 40 * Config.GUI_MAGNIFICATION_Y), networkOptionsRegisterMsg, skin2.GetStyle("errors"));
-	GUILabel(new Rect(xTop, menusTop-(5 * Config.GUI_MAGNIFICATION_Y) + (menuMsgLocY * 4), 220 * Config.GUI_MAGNIFICATION_X, 40 * Config.GUI_MAGNIFICATION_Y), networkOptionsRegisterMsgSuccess, skin2.GetStyle("success"));
+	GUILabel(new Rect(msgLeft, menusTop-(5 * Config.GUI_MAGNIFICATION_Y) + (menuMsgLocY * 4), 220 * Config.GUI_MAGNIFICATION_X, 40 * Config.GUI_MAGNIFICATION_Y), networkOptionsRegisterMsg, skin2.GetStyle("errors"));
+	GUILabel(new Rect(msgLeft, menusTop-(5 * Config.GUI_MAGNIFICATION_Y) + (menuMsgLocY * 4), 220 * Config.GUI_MAGNIFICATION_X, 40 * Config.GUI_MAGNIFICATION_Y), networkOptionsRegisterMsgSuccess, skin2.GetStyle("success"));
 
 	MatrixEnd();
 

@@ -139,14 +139,14 @@ public partial class Menu:MonoBehaviour {
 		int savedSlot = slot;
 		bool actionTaken = false;
 		// This flag is true only for a Bluetooth game, and it hides the Load button.
-		bool isNetworkedGame = ((Board.BoardMain!=null)&&(Board.BoardMain.isBluetooth ));
+		bool isBluetoothGame = ((Board.BoardMain!=null)&&(Board.BoardMain.isBluetooth ));
 		
 		if (GUI.Button(new Rect(left, top,MenuSlotRect.width,MenuSlotRect.height),(slot!=1?((!Board.LoadGameExists(SlotName1))?MenuSlot1.t:MenuSlot1B.t):MenuSlot1R.t) )) slot = 1;
 		if (GUI.Button(new Rect(left, top + o,MenuSlotRect.width,MenuSlotRect.height),(slot!=2?((!Board.LoadGameExists(SlotName2))?MenuSlot2.t:MenuSlot2B.t):MenuSlot2R.t) )) slot = 2;
 		if (GUI.Button(new Rect(left, top + o*2 ,MenuSlotRect.width,MenuSlotRect.height),(slot!=3?((!Board.LoadGameExists(SlotName3))?MenuSlot3.t:MenuSlot3B.t):MenuSlot3R.t) )) slot = 3;
 		if (GUI.Button(new Rect(left, top + o*3,MenuSlotRect.width,MenuSlotRect.height),(slot!=4?((!Board.LoadGameExists(SlotName4))?MenuSlot4.t:MenuSlot4B.t):MenuSlot4R.t) )) slot = 4;
 
-		if (!isNetworkedGame)if (GUI.Button(new Rect(70*Config.GUI_MAGNIFICATION_X, top + o*5,MenuSlotLoadRect.width, MenuSlotLoadRect.height),"",MenuSlotLoadR)) {
+		if (!isBluetoothGame)if (GUI.Button(new Rect(70*Config.GUI_MAGNIFICATION_X, top + o*5,MenuSlotLoadRect.width, MenuSlotLoadRect.height),"",MenuSlotLoadR)) {
 			actionTaken = true;
 			if (savedSlot == -1){
 				loadSaveMessage = "Please choose a game slot to load.";
@@ -440,9 +440,9 @@ public partial class Menu:MonoBehaviour {
 		
 		// If the list shrank below the current page, the page is clamped to the last page, or to 1
 		// when there are no pages. A count of -1 skips this, since no list has arrived yet.
-		int top = GetLobbyTotalPages(Networking.LobbyListCount);
-		if ( (Networking.LobbyListCount!=-1) && (lobbyPage[lobbyToolbarInt]>top) ){
-			lobbyPage[lobbyToolbarInt] = (top==0?1:top);
+		int totalPages = GetLobbyTotalPages(Networking.LobbyListCount);
+		if ( (Networking.LobbyListCount!=-1) && (lobbyPage[lobbyToolbarInt]>totalPages) ){
+			lobbyPage[lobbyToolbarInt] = (totalPages==0?1:totalPages);
 			lobbyPageToolbar = GetLobbyPaginationEndPage(Networking.LobbyListCount)-1;
 			// An end page of 0 yields -1 here. That is reset to 0 without flagging a change, so
 			// nothing reloads.
