@@ -120,25 +120,25 @@ public partial class Menu : MonoBehaviour
 
 	public static void ShowAchievementMsg(bool show, string msg)
 	{
-		GameObject go1 = GameObject.Find("GUIT - Achievement");
-		GameObject go2 = GameObject.Find("GUIT - Achievement Text");
+		GameObject banner = GameObject.Find("GUIT - Achievement");
+		GameObject bannerText = GameObject.Find("GUIT - Achievement Text");
 		// Both banner objects must exist, or the call does nothing.
-		if (!go1 || !go2) return;
+		if (!banner || !bannerText) return;
 		if (show)
 		{
 			// Showing only starts the ease animation; hiding disables the textures at once without
 			// easing off.
-			EaseObjectOnAndOffScreen o = (EaseObjectOnAndOffScreen)go1.GetComponent(typeof(EaseObjectOnAndOffScreen));
+			EaseObjectOnAndOffScreen o = (EaseObjectOnAndOffScreen)banner.GetComponent(typeof(EaseObjectOnAndOffScreen));
 			if (o) o.Start = true;
-			o = (EaseObjectOnAndOffScreen)go2.GetComponent(typeof(EaseObjectOnAndOffScreen));
+			o = (EaseObjectOnAndOffScreen)bannerText.GetComponent(typeof(EaseObjectOnAndOffScreen));
 			if (o) o.Start = true;
-			go2.guiText.text = msg;
+			bannerText.guiText.text = msg;
 		}
 		else
 		{
-			go1.guiTexture.enabled = false;
-			go2.guiText.text = string.Empty;
-			go2.guiText.enabled = false;
+			banner.guiTexture.enabled = false;
+			bannerText.guiText.text = string.Empty;
+			bannerText.guiText.enabled = false;
 		}
 	}
 
@@ -212,8 +212,8 @@ public partial class Menu : MonoBehaviour
 		// applies only to the first case.
 		if (Board.BoardMain.computer)
 		{
-			int i = Board.BoardMain.historyOfMoves.length;
-			if (!(i >= 2 && Board.BoardMain.turn != 0 && (Board.BoardMain.colour & Config.PIECE_BTYPE) != 0
+			int moveCount = Board.BoardMain.historyOfMoves.length;
+			if (!(moveCount >= 2 && Board.BoardMain.turn != 0 && (Board.BoardMain.colour & Config.PIECE_BTYPE) != 0
 				|| Board.BoardMain.turn == 0 && (Board.BoardMain.colour & Config.PIECE_WTYPE) != 0)) return;
 		}
 		instance.MenuUndo.enabled = false;
@@ -243,12 +243,12 @@ public partial class Menu : MonoBehaviour
 		Board.PlaySound(Config.SOUND_FORWARD);
 		// Against the computer, two plies are undone (the player's move and the reply); otherwise
 		// one.
-		int i = (Board.BoardMain.computer) ? 2 : 1;
-		faile.instance.undo(i);
+		int plies = (Board.BoardMain.computer) ? 2 : 1;
+		faile.instance.undo(plies);
 		// lastMoves is handled as a queue: the newest entry is always at index m, and each pass
 		// shifts the entries up one place, so the next pass reads the move before it.
 		int m = Board.BoardMain.lastMoves.Length - 1;
-		for (int k = 0; k < i; k++)
+		for (int k = 0; k < plies; k++)
 		{
 			// A pieceID of -1 marks an empty slot, so undo stops when no earlier move is recorded.
 			if (Board.BoardMain.lastMoves[m].pieceID == -1) break;
@@ -360,7 +360,7 @@ public partial class Menu : MonoBehaviour
 
 		// switch to correct player
 
-		if (i == 1)
+		if (plies == 1)
 			Board.BoardMain.ChangeTurn();
 		Board.BoardMain.WriteTurn();
 
@@ -384,7 +384,7 @@ public partial class Menu : MonoBehaviour
 
 		// rotate camera
 
-		if (i == 1)
+		if (plies == 1)
 		{
 			// The camera rotates only after a single undo in a local two-player 3D game with
 			// auto-rotate on.
@@ -631,33 +631,33 @@ public partial class Menu : MonoBehaviour
 
 	public static void ShowChatMsg(bool show)
 	{
-		GameObject go1 = GameObject.Find("GUIT - Chat");
-		GameObject go2 = GameObject.Find("GUIT - Chat Text");
-		GameObject go3 = GameObject.Find("GUIT - Chat Close");
+		GameObject chatPanel = GameObject.Find("GUIT - Chat");
+		GameObject chatText = GameObject.Find("GUIT - Chat Text");
+		GameObject chatClose = GameObject.Find("GUIT - Chat Close");
 		EaseObjectOnAndOffScreen o;
-		if (!go1 || !go2) return;
+		if (!chatPanel || !chatText) return;
 		if (show)
 		{
-			o = (EaseObjectOnAndOffScreen)go1.GetComponent(typeof(EaseObjectOnAndOffScreen));
+			o = (EaseObjectOnAndOffScreen)chatPanel.GetComponent(typeof(EaseObjectOnAndOffScreen));
 			// The ease starts only when the panel is not already on screen, so repeated messages
 			// do not restart the animation.
 			if (o && !o.IsEnabled())
 			{
 				o.Start = true;
-				o = (EaseObjectOnAndOffScreen)go2.GetComponent(typeof(EaseObjectOnAndOffScreen));
+				o = (EaseObjectOnAndOffScreen)chatText.GetComponent(typeof(EaseObjectOnAndOffScreen));
 				if (o) o.Start = true;
-				o = (EaseObjectOnAndOffScreen)go3.GetComponent(typeof(EaseObjectOnAndOffScreen));
+				o = (EaseObjectOnAndOffScreen)chatClose.GetComponent(typeof(EaseObjectOnAndOffScreen));
 				if (o) o.Start = true;
 			}
 			KeyboardChatInput.Enable(true);
 		}
 		else
 		{
-			o = (EaseObjectOnAndOffScreen)go1.GetComponent(typeof(EaseObjectOnAndOffScreen));
+			o = (EaseObjectOnAndOffScreen)chatPanel.GetComponent(typeof(EaseObjectOnAndOffScreen));
 			o.MoveOffScreen();
-			o = (EaseObjectOnAndOffScreen)go2.GetComponent(typeof(EaseObjectOnAndOffScreen));
+			o = (EaseObjectOnAndOffScreen)chatText.GetComponent(typeof(EaseObjectOnAndOffScreen));
 			o.MoveOffScreen();
-			o = (EaseObjectOnAndOffScreen)go3.GetComponent(typeof(EaseObjectOnAndOffScreen));
+			o = (EaseObjectOnAndOffScreen)chatClose.GetComponent(typeof(EaseObjectOnAndOffScreen));
 			o.MoveOffScreen();
 			KeyboardChatInput.Enable(false);
 		}
