@@ -117,9 +117,9 @@ public partial class Menu : MonoBehaviour
         GUITexture result = null;
 		// Every GUITexture in the hierarchy is switched, the root included; enableTitle is not
 		// read.
-		foreach (Component __item in guit.GetComponentsInChildren(typeof(GUITexture)))
+		foreach (Component component in guit.GetComponentsInChildren(typeof(GUITexture)))
 		{
-            result = (GUITexture) __item;
+            result = (GUITexture) component;
             result.transform.guiTexture.enabled = enable;
 		}
     }
@@ -128,9 +128,9 @@ public partial class Menu : MonoBehaviour
 	{
 		GUITexture gt = null;
 		// Only the first GUITexture found gets the texture, because of the break.
-		foreach (Component __item in guit.GetComponentsInChildren(typeof(GUITexture)))
+		foreach (Component component in guit.GetComponentsInChildren(typeof(GUITexture)))
 		{
-			gt = (GUITexture) __item;
+			gt = (GUITexture) component;
 			gt.texture = (Texture) Resources.Load(resource);
 			break;
 		}
@@ -255,28 +255,28 @@ public partial class Menu : MonoBehaviour
 		{
             // Textures are only loaded here, so registered styles have no backgrounds until this
             // runs.
-            foreach (DictionaryEntry i in hs)
+            foreach (DictionaryEntry entry in hs)
 			{
-          		var m = i.Key.ToString();
+          		var resourcePath = entry.Key.ToString();
 				Texture2D t = null;
 				
-				Board.Log("sgsr: " + m);
-				if (i.Value is GUIStyle)
+				Board.Log("sgsr: " + resourcePath);
+				if (entry.Value is GUIStyle)
 				{
-          			var s = (GUIStyle) i.Value;
+          			var s = (GUIStyle) entry.Value;
 					if (s != null)
 					{
           				GUIStyle j = s;
-					j.normal.background = (Texture2D) Resources.Load(m);
-					j.active.background = (Texture2D) Resources.Load(m + "_r");
+					j.normal.background = (Texture2D) Resources.Load(resourcePath);
+					j.active.background = (Texture2D) Resources.Load(resourcePath + "_r");
 					}
 				}
-				else if (i.Value is Texture2DContainer)
+				else if (entry.Value is Texture2DContainer)
 				{
-					var c = (Texture2DContainer) i.Value;
+					var c = (Texture2DContainer) entry.Value;
 					if (c != null)
 					{
-						c.t = (Texture2D) Resources.Load(m);
+						c.t = (Texture2D) Resources.Load(resourcePath);
 					}
 				}
 			}
@@ -290,11 +290,11 @@ public partial class Menu : MonoBehaviour
 		if (Config.IS_IPHONE3 || Config.IS_IPHONE4 || Config.IS_IPAD) return;
 		if (hs != null)
 		{
-            foreach (DictionaryEntry i in hs)
+            foreach (DictionaryEntry entry in hs)
 			{
-               	if (i.Value is GUIStyle)
+               	if (entry.Value is GUIStyle)
 				{
-         			var s = (GUIStyle) i.Value;
+         			var s = (GUIStyle) entry.Value;
 					if (s != null)
 					{
          				GUIStyle j = s;
@@ -302,9 +302,9 @@ public partial class Menu : MonoBehaviour
 						j.active.background = null;
 					}
 				}
-				else if (i.Value is Texture2DContainer)
+				else if (entry.Value is Texture2DContainer)
 				{
-					Texture2DContainer c = (Texture2DContainer) i.Value;
+					Texture2DContainer c = (Texture2DContainer) entry.Value;
 					c.t = null;
 				}
 			}
