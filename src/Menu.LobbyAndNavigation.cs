@@ -715,41 +715,40 @@ public static void ShowDialog(bool show, string msg, bool yes, bool no, bool ok,
 public static void DialogOnTop(bool top) {
 	// The box goes to z 5 when on top and -0.5 when not. Text and buttons sit 0.1 above the box,
 	// so they always draw over its background.
-	float newZ = (top ? 5.0f : -0.5f);
-	float newZ2 = newZ + 0.1f;
-	float newZ3 = newZ;
+	float boxZ = (top ? 5.0f : -0.5f);
+	float contentZ = boxZ + 0.1f;
 	Vector3 pos;
 	Transform t;
 	pos = instance.MenuMessageBox.transform.position;
-	pos.z = newZ3;
+	pos.z = boxZ;
 	instance.MenuMessageBox.transform.position = pos;
 	t = GameObject.Find("GUIT - Text").transform;
 	pos = t.position;
-	pos.z = newZ2;
+	pos.z = contentZ;
 	t.position = pos;
 	t = GameObject.Find("GUIT - Yes").transform;
 	pos = t.position;
-	pos.z = newZ2;
+	pos.z = contentZ;
 	t.position = pos;
 	t = GameObject.Find("GUIT - Yes Down").transform;
 	pos = t.position;
-	pos.z = newZ2;
+	pos.z = contentZ;
 	t.position = pos;
 	t = GameObject.Find("GUIT - No").transform;
 	pos = t.position;
-	pos.z = newZ2;
+	pos.z = contentZ;
 	t.position = pos;
 	t = GameObject.Find("GUIT - No Down").transform;
 	pos = t.position;
-	pos.z = newZ2;
+	pos.z = contentZ;
 	t.position = pos;
 	t = GameObject.Find("GUIT - OK").transform;
 	pos = t.position;
-	pos.z = newZ2;
+	pos.z = contentZ;
 	t.position = pos;
 	t = GameObject.Find("GUIT - OK Down").transform;
 	pos = t.position;
-	pos.z = newZ2;
+	pos.z = contentZ;
 	t.position = pos;
 }
 }
