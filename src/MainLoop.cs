@@ -83,7 +83,7 @@ public class MainLoop : MonoBehaviour
 
 	private Vector2 LastMousePosition = default(Vector2);
 
-	private bool MBDown;
+	private bool mouseButtonDown;
 
 	private float MBInitialTimeClicked;
 
@@ -271,11 +271,11 @@ public class MainLoop : MonoBehaviour
 		{
 			return;
 		}
-		if (Input.GetMouseButtonDown(0) || Input.GetMouseButtonDown(1) || MBDown)
+		if (Input.GetMouseButtonDown(0) || Input.GetMouseButtonDown(1) || mouseButtonDown)
 		{
 			mousePosition.x = Input.mousePosition.x;
 			mousePosition.y = Input.mousePosition.y;
-			if (MBDown)
+			if (mouseButtonDown)
 			{
 				mouseDelta.x = mousePosition.x - LastMousePosition.x;
 				mouseDelta.y = mousePosition.y - LastMousePosition.y;
@@ -288,9 +288,9 @@ public class MainLoop : MonoBehaviour
 
 			// The press is routed only on the first frame of a press. Message box buttons have
 			// priority, and the board spin is stopped only when the press hits no button.
-			if (!MBDown)
+			if (!mouseButtonDown)
 			{
-				MBDown = true;
+				mouseButtonDown = true;
 				MBInitialTimeClicked = Time.time;
 				if (Menu.MessageBoxEnabled())
 				{
@@ -361,7 +361,7 @@ public class MainLoop : MonoBehaviour
 			}
 			// When the pointer moves off a pressed button, that button is released. A later
 			// release over it then does not count as a click.
-			if (MBDown && (mouseDelta.x != 0f || mouseDelta.y != 0f))
+			if (mouseButtonDown && (mouseDelta.x != 0f || mouseDelta.y != 0f))
 			{
 				if (Menu.IsYesNoButtonDown(true) && !YesButtonRect.Contains(mousePosition))
 				{
@@ -463,7 +463,7 @@ public class MainLoop : MonoBehaviour
 				// A click fires only when the button was pressed and the release also lands inside
 				// the same rectangle.
 				bool messageBoxWasUp = Menu.MessageBoxEnabled();
-				MBDown = false;
+				mouseButtonDown = false;
 				if (messageBoxWasUp)
 				{
 					if (Menu.IsYesNoButtonDown(true) && YesButtonRect.Contains(mousePosition))
