@@ -65,7 +65,7 @@ public partial class Menu : MonoBehaviour
 		// While on the networking page, the current page and its resources are kept.
 		if (currentPage != Page.Networking)
 		{
-			SelectPage(1, true);
+			SelectPage((int)Page.Main, true);
 			LoadGuiResources(true);
 		}
 		if (logout)

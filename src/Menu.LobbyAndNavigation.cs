@@ -279,17 +279,17 @@ public virtual void ShowBackButton() {
 		if (currentPage == Page.Options || currentPage == Page.TwoPlayer || currentPage == Page.GameCenter) {
 			ShowMainPage();
 		} else if (currentPage == Page.GameCenterOptions) {
-			SelectPage(24, false); // game center
+			SelectPage((int)Page.GameCenter, false); // game center
 		} else if (currentPage == Page.Networking) {
-			SelectPage(20, false); // network options
+			SelectPage((int)Page.TwoPlayer, false); // network options
 		} else if (currentPage == Page.Bluetooth) {
-			SelectPage(20, false); // network options
+			SelectPage((int)Page.TwoPlayer, false); // network options
 		} else if (currentPage == Page.NetworkOptions) {
-			SelectPage(20, false); // network options
+			SelectPage((int)Page.TwoPlayer, false); // network options
 		} else if (currentPage == Page.HelpPieces) {
-			SelectPage(8, false); // 2nd help page
+			SelectPage((int)Page.Help, false); // 2nd help page
 		} else if (currentPage == Page.Witch || currentPage == Page.Cyclops || currentPage == Page.Wyvern || currentPage == Page.Assassin || currentPage == Page.Shade || currentPage == Page.Dwarf || currentPage == Page.Skeleton || currentPage == Page.Troll) {
-			SelectPage(10, false); // characters page
+			SelectPage((int)Page.HelpPieces, false); // characters page
 		} else if (currentPage == Page.OptionsFromInGame) {
 			UnPauseGame();
 		} else {
@@ -305,7 +305,7 @@ public virtual void ShowForwardButton() {
 
 		// change page forward
 		if (currentPage == Page.Help) {
-			SelectPage(10, true); // characters page
+			SelectPage((int)Page.HelpPieces, true); // characters page
 		}
 	}
 } // ButtonForward
@@ -390,7 +390,7 @@ public virtual void SelectNetworking() {
 	// instead.
 	if (Networking.PlayerName == "" || Networking.PlayerPass == "") {
 		if (Config.GameCenterLastPlayerId == "") {
-			SelectPage(22, true); // login page
+			SelectPage((int)Page.NetworkOptions, true); // login page
 			return;
 		}
 	}
@@ -401,7 +401,7 @@ public virtual void SelectNetworking() {
 	Networking.ClearLobbyList();
 	Networking.ExpireLobbyList();
 	
-	SelectPage(21, true); // networking page
+	SelectPage((int)Page.Networking, true); // networking page
 }
 
 public virtual void LoadGuiResources(bool setMain) {

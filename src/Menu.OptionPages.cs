@@ -12,24 +12,24 @@ public partial class Menu:MonoBehaviour {
 		// This is remembered so the colour page can lock piece colour while a game is running.
 		gameIsActive = gameOn;
 		
-		if (GUI.Button(new Rect(left - (50 * Config.GUI_MAGNIFICATION_X), top, MenuOptionsColorsRect.width, MenuOptionsColorsRect.height),"",MenuOptionsColorsR)) SelectPage(3,true);
-		if (GUI.Button(new Rect(left, top+o, MenuOptionsAudioRect.width, MenuOptionsAudioRect.height),"",MenuOptionsAudioR)) SelectPage(4,true);
+		if (GUI.Button(new Rect(left - (50 * Config.GUI_MAGNIFICATION_X), top, MenuOptionsColorsRect.width, MenuOptionsColorsRect.height),"",MenuOptionsColorsR)) SelectPage((int)Page.Colors,true);
+		if (GUI.Button(new Rect(left, top+o, MenuOptionsAudioRect.width, MenuOptionsAudioRect.height),"",MenuOptionsAudioR)) SelectPage((int)Page.Audio,true);
 
 		// Difficulty and Quit share row 4. Difficulty appears only outside a game and Quit only
 		// inside one.
-		if (!gameOn && GUI.Button(new Rect(left, top+o*4, MenuOptionsDifficultyRect.width, MenuOptionsDifficultyRect.height),"",MenuOptionsDifficultyR)) SelectPage(5,true);
-		if (GUI.Button(new Rect(left, top+o*3, MenuOptionsCreditsRect.width, MenuOptionsCreditsRect.height),"",MenuOptionsCreditsR)) SelectPage(6,true);
+		if (!gameOn && GUI.Button(new Rect(left, top+o*4, MenuOptionsDifficultyRect.width, MenuOptionsDifficultyRect.height),"",MenuOptionsDifficultyR)) SelectPage((int)Page.Difficulty,true);
+		if (GUI.Button(new Rect(left, top+o*3, MenuOptionsCreditsRect.width, MenuOptionsCreditsRect.height),"",MenuOptionsCreditsR)) SelectPage((int)Page.Credits,true);
 		
 		// Load/save is hidden in debug draw/resign mode and during networked games.
 		if (Config.GAME_DEBUG_DRAW_RESIGN==0)if (Board.BoardMain==null || !Board.BoardMain.networked)if (GUI.Button(new Rect(left, top+o*2, MenuOptionsLoadSaveRect.width, MenuOptionsLoadSaveRect.height),"", MenuOptionsLoadSaveR)){
 			loadSaveMessage = "";
-			SelectPage(7,true);
+			SelectPage((int)Page.LoadSave,true);
 		}
 		
 		GUI.skin = skin2;
 		// Draw/resign is shown in debug mode or in a networked game whose game value is 0. It is
 		// drawn with skin2, and the default skin is restored afterwards.
-		if (Config.GAME_DEBUG_DRAW_RESIGN!=0 || ((Board.BoardMain != null) && (Board.BoardMain.networked) && (Board.BoardMain.game==0))) if (GUI.Button(new Rect(left-(46*Config.GUI_MAGNIFICATION_X), (10*Config.GUI_MAGNIFICATION_Y)+top+o*2, MenuOptionsDrawResignRect.width, MenuOptionsDrawResignRect.height),"",MenuOptionsDrawResignR)) SelectPage(23,true);
+		if (Config.GAME_DEBUG_DRAW_RESIGN!=0 || ((Board.BoardMain != null) && (Board.BoardMain.networked) && (Board.BoardMain.game==0))) if (GUI.Button(new Rect(left-(46*Config.GUI_MAGNIFICATION_X), (10*Config.GUI_MAGNIFICATION_Y)+top+o*2, MenuOptionsDrawResignRect.width, MenuOptionsDrawResignRect.height),"",MenuOptionsDrawResignR)) SelectPage((int)Page.DrawResign,true);
 		GUI.skin = skin;
 		
 		if (gameOn) if (GUI.Button(new Rect(left, top + o*4, MenuOptionsQuitRect.width, MenuOptionsQuitRect.height),"",MenuOptionsQuitR)) QuitGame();
@@ -217,20 +217,20 @@ public partial class Menu:MonoBehaviour {
 		float left = (LEFT + 17) * Config.GUI_MAGNIFICATION_X;
 		int g =  2;
 		if (GUI.Button(new Rect(left - (13*Config.GUI_MAGNIFICATION_X), top, Menu2PRLocalRect.width, Menu2PRLocalRect.height),"", Menu2PRLocal)) {
-			SelectPage(1,true);
+			SelectPage((int)Page.Main,true);
 			Board.LoadGame(Config.GI_GAME_TWOPLAYER_LOCAL, 0);
 			UnPauseGame();
 		}
 		
 		// A nonzero Bluetooth debug flag sends the player to the Bluetooth page instead of
 		// starting networking.
-		if (GUI.Button(new Rect(left + (69*Config.GUI_MAGNIFICATION_X), top+v, MenuNetworkedRect.width, MenuNetworkedRect.height),"",MenuNetworked))if (Config.GAME_DEBUG_BLUETOOTH_MENU != 0) SelectPage(26,true);else SelectNetworking();
+		if (GUI.Button(new Rect(left + (69*Config.GUI_MAGNIFICATION_X), top+v, MenuNetworkedRect.width, MenuNetworkedRect.height),"",MenuNetworked))if (Config.GAME_DEBUG_BLUETOOTH_MENU != 0) SelectPage((int)Page.Bluetooth,true);else SelectNetworking();
 		// An empty Game Center id shows the network options button. Otherwise the Game Center
 		// options button is shown at a different offset, and both open page 22.
 		if (Config.GameCenterLastPlayerId == ""){
-			if (GUI.Button(new Rect(left, top+v*g, MenuNetworkOptionsRect.width, MenuNetworkOptionsRect.height),"",MenuNetworkOptions)) SelectPage(22,true);
+			if (GUI.Button(new Rect(left, top+v*g, MenuNetworkOptionsRect.width, MenuNetworkOptionsRect.height),"",MenuNetworkOptions)) SelectPage((int)Page.NetworkOptions,true);
 		}else{
-			if (GUI.Button(new Rect(left+(73*Config.GUI_MAGNIFICATION_X), top+v*g, MenuGCOptionsRect.width, MenuGCOptionsRect.height),"",MenuGCOptions)) SelectPage(22,true);
+			if (GUI.Button(new Rect(left+(73*Config.GUI_MAGNIFICATION_X), top+v*g, MenuGCOptionsRect.width, MenuGCOptionsRect.height),"",MenuGCOptions)) SelectPage((int)Page.NetworkOptions,true);
 		}
 		
 		ShowBackButton();
