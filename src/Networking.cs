@@ -1383,10 +1383,8 @@ public class Networking : MonoBehaviour
 		else if (val is Hashtable)
 		{
 			text += "{\n";
-			IEnumerator enumerator = UnityRuntimeServices.GetEnumerator(val);
-			while (enumerator.MoveNext())
+			foreach (DictionaryEntry dictionaryEntry in (Hashtable)val)
 			{
-				DictionaryEntry dictionaryEntry = (DictionaryEntry)enumerator.Current;
 				text += dictionaryEntry.Key + " => " + print_r(dictionaryEntry.Value, d + 1) + ", ";
 			}
 			text += " }";
@@ -1394,10 +1392,8 @@ public class Networking : MonoBehaviour
 		else if (val is UnityScript.Lang.Array)
 		{
 			text += "[\n";
-			IEnumerator enumerator = UnityRuntimeServices.GetEnumerator(val);
-			while (enumerator.MoveNext())
+			foreach (object current in (UnityScript.Lang.Array)val)
 			{
-				object current = enumerator.Current;
 				text += print_r(current, d + 1) + ", ";
 			}
 			text += " ]";

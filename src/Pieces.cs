@@ -1,7 +1,5 @@
 using System;
-using System.Collections;
 using UnityEngine;
-using UnityScript.Lang;
 
 [Serializable]
 public class Pieces : MonoBehaviour
@@ -2157,13 +2155,10 @@ public class Pieces : MonoBehaviour
             effectName = effectName + ((p == null || !Misc.ISWHITE(p.type)) ? "Black" : "White");
             GameObject template = (GameObject)Board.GOLookup[effectName];
             GameObject effect = (GameObject)UnityEngine.Object.Instantiate(template, template.transform.position, template.transform.rotation);
-            IEnumerator enumerator = UnityRuntimeServices.GetEnumerator(effect.GetComponentsInChildren(typeof(ParticleEmitter)));
             // Only the last ParticleEmitter found among the children is switched on.
-            while (enumerator.MoveNext())
+            foreach (ParticleEmitter emitter in effect.GetComponentsInChildren(typeof(ParticleEmitter)))
             {
-                Component component = (Component)enumerator.Current;
-                particleEmitter = (ParticleEmitter)component;
-                UnityRuntimeServices.Update(enumerator, component);
+                particleEmitter = emitter;
             }
             if (particleEmitter != null)
             {

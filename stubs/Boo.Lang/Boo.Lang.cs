@@ -17,29 +17,3 @@ namespace Boo.Lang
 	{
 	}
 }
-
-namespace Boo.Lang.Runtime
-{
-	public static class RuntimeServices
-	{
-		/// <summary>value as type: returned as is when it already is one, else converted (numbers, text).</summary>
-		public static object Coerce(object value, Type type)
-		{
-			if (value == null || type.IsInstanceOfType(value))
-				return value;
-			return Convert.ChangeType(value, type);
-		}
-
-		/// <summary>Equality as the engine's scripts see it: a destroyed engine object equals null.</summary>
-		public static bool EqualityOperator(object a, object b)
-		{
-			return a == null ? (b == null || b.Equals(null)) : a.Equals(b);
-		}
-
-		/// <summary>The text of both operands joined, as C# + does with a string.</summary>
-		public static string op_Addition(object a, object b)
-		{
-			return string.Concat(a, b);
-		}
-	}
-}
