@@ -181,7 +181,7 @@ public class Board
     {
         if (Config.GAME_DEBUG_HACKS == 1)
         {
-            String[] moves = debugMoveHistory.Split(","[0]);
+            String[] moves = debugMoveHistory.Split(',');
             int num_to_remove = moves.Length - num_moves;
             int i = moves.Length - 1;
             // Walking down from the end while num_to_remove shrinks means a promotion entry widens

@@ -366,7 +366,7 @@ public partial class GameCenter : MonoBehaviour
 			return;
 		if(!string.IsNullOrEmpty(msg)) {
 			Board.Log("receiveMessageHandshake: me="+Config.GameCenterLastPlayerId+", msg="+msg);
-			string[] parts = msg.Split("|"[0]);
+			string[] parts = msg.Split('|');
 			if(parts.Length == 2) {
 				Config.GameCenterOpponentPlayerId = parts[0];
 				int opponentNumber = Misc.GetIntFromString(parts[1]);

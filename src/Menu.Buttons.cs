@@ -612,7 +612,7 @@ public partial class Menu : MonoBehaviour
 			y /= GetFontHeight() + 4 * Config.GUI_MAGNIFICATION_Y;
 			int max = (int)Mathf.Round(y);
 			Board.Log("y: " + o.GetOnY() + ", max: " + y + ", ml: " + max + ", top: " + go.guiText.pixelOffset.y);
-			string[] lines = go.guiText.text.Split("\n"[0]);
+			string[] lines = go.guiText.text.Split('\n');
 			// Only the newest max lines are kept; older ones scroll off the top.
 			if (lines.Length > max)
 			{

@@ -241,7 +241,7 @@ public partial class Menu : MonoBehaviour
 		// A path is expected as "folder/file". For "menu/button" the result is "menu" +
 		// ResolutionDir + "/button". A path with no "/" still splits into one part, so a[1]
 		// throws.
-		string[] a = texturePath.Split(("/"[0]));
+		string[] a = texturePath.Split('/');
 		if (a.Length > 0)
 		{
 			texturePath = a[0] + ResolutionDir + "/" + a[1];

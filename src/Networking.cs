@@ -377,10 +377,7 @@ public class Networking : MonoBehaviour
 					if (!string.IsNullOrEmpty(SID))
 					{
 						string decodedSid = Encoding.UTF8.GetString(Convert.FromBase64String(SID));
-						string[] sidParts = decodedSid.Split(new char[1]
-						{
-							"|"[0]
-						});
+						string[] sidParts = decodedSid.Split('|');
 						if (sidParts.Length > 1)
 						{
 							PlayerID = sidParts[1];
@@ -1318,10 +1315,7 @@ public class Networking : MonoBehaviour
 				i++;
 			}
 			text = text.Replace("&#x10;&#x10;", "\n");
-			string[] lines = text.Split(new char[1]
-			{
-				"\n"[0]
-			});
+			string[] lines = text.Split('\n');
 			if (lines != null)
 			{
 				text = string.Empty;

@@ -105,7 +105,7 @@ public class WiFiBluetooth : MonoBehaviour
 		string[] arr = null;
 		if (!string.IsNullOrEmpty(msg))
 		{
-			arr = msg.Split("|"[0]);
+			arr = msg.Split('|');
 		}
 		// Anything other than exactly two fields shows the handshake-failed dialog.
 		if (arr != null && arr.Length == 2)
