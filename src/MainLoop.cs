@@ -608,7 +608,7 @@ public class MainLoop : MonoBehaviour
 	/// </summary>
 	public virtual void UpdateBoardSpin()
 	{
-		if (!(boardVelocityYAxis == 0f))
+		if (boardVelocityYAxis != 0f)
 		{
 			myTransform.RotateAround(Vector3.zero, Vector3.up, boardVelocityYAxis * BoardSpinRotationMultiplier * Time.deltaTime);
 			if (boardVelocityYAxis > 0f)

@@ -234,9 +234,9 @@ public partial class Menu : MonoBehaviour
 			GameObject.Find("GUIT - Achievement Text").guiText.font = GetFont();
 
 			ease = (EaseObjectOnAndOffScreen)(GameObject.Find("GUIT - Achievement").GetComponent(typeof(EaseObjectOnAndOffScreen)));
-			// The cast to UnityEngine.Object uses Unity's overloaded truth test, which is false
+			// The truth test on the component is Unity's overloaded one, which is false
 			// for a missing or destroyed component. SetOnOff is then skipped instead of failing.
-			if ((UnityEngine.Object)ease)
+			if (ease)
 			{
 				// The second coordinate pair matches the position set just above, and the first
 				// pair sits above the screen edge. With magnification 2, the achievement bar rests
@@ -245,7 +245,7 @@ public partial class Menu : MonoBehaviour
 			}
 
 			ease = (EaseObjectOnAndOffScreen)(GameObject.Find("GUIT - Achievement Text").GetComponent(typeof(EaseObjectOnAndOffScreen)));
-			if ((UnityEngine.Object)ease)
+			if (ease)
 			{
 				ease.SetOnOff((int)(0 * Config.GUI_MAGNIFICATION_X), (int)(-47 * Config.GUI_MAGNIFICATION_Y), (int)(0 * Config.GUI_MAGNIFICATION_X), (int)(27 * Config.GUI_MAGNIFICATION_Y));
 			}
@@ -295,7 +295,7 @@ public partial class Menu : MonoBehaviour
 		ChatScriptEase = ease;
 		
 		
-		if ((UnityEngine.Object)ease)
+		if (ease)
 		{
 			// The chat box is placed at y = -20 and eased between -140 and -20 times
 			// magnification. These calls run on every branch, while the placement runs only on the
@@ -304,13 +304,13 @@ public partial class Menu : MonoBehaviour
 		}
 		
 		ease = (EaseObjectOnAndOffScreen)(GameObject.Find("GUIT - Chat Text").GetComponent(typeof(EaseObjectOnAndOffScreen)));
-		if ((UnityEngine.Object)ease)
+		if (ease)
 		{
 			ease.SetOnOff((int)(-173 * Config.GUI_MAGNIFICATION_X), (int)(0 * Config.GUI_MAGNIFICATION_Y), (int)(-173 * Config.GUI_MAGNIFICATION_X), (int)(108 * Config.GUI_MAGNIFICATION_Y));
 		}
 
 		ease = (EaseObjectOnAndOffScreen)GameObject.Find("GUIT - Chat Close").GetComponent(typeof(EaseObjectOnAndOffScreen));
-		if ((UnityEngine.Object)ease)
+		if (ease)
 		{
 			ease.SetOnOff((int)(-190 * Config.GUI_MAGNIFICATION_X), (int)(-20 * Config.GUI_MAGNIFICATION_Y), (int)(-190 * Config.GUI_MAGNIFICATION_X), (int)(94 * Config.GUI_MAGNIFICATION_Y));
 		}
